@@ -1,0 +1,70 @@
+using System.Windows;
+using QuareFen.Core.Contracts.Interfaces;
+
+namespace QuareFen.AppCenter;
+
+/// <summary>
+/// Represents a dispatcher that operates on the main thread.
+/// </summary>
+public class MainThreadDispatcher : IDispatcher
+{
+    /// <summary>
+    /// Initializes a new instance of the <see cref="MainThreadDispatcher"/> class.
+    /// </summary>
+    public MainThreadDispatcher() : base()
+    {
+    }
+
+    /// <inheritdoc/>
+    public bool CheckAccess()
+    {
+        // With no current Application this reports no access instead of throwing.
+        return Application.Current?.Dispatcher.CheckAccess() ?? false;
+    }
+
+    /// <inheritdoc/>
+    public void Invoke(Action callback)
+    {
+        // Does nothing when there is no current Application.
+        Application.Current?.Dispatcher.Invoke(callback);
+    }
+
+    /// <inheritdoc/>
+    public Task InvokeAsync(Action callback)
+    {
+        // Returns null when there is no current Application, despite the non-nullable return type.
+        return Application.Current?.Dispatcher.InvokeAsync(callback).Task!;
+    }
+
+    /// <inheritdoc/>
+    public T? InvokeFunc<T>(Func<T> callback)
+    {
+        if (Application.Current != null)
+        {
+            return Application.Current.Dispatcher.Invoke(callback);
+        }
+
+        // Without an Application the callback never runs and default(T) is returned.
+        return default(T);
+    }
+
+    /// <inheritdoc/>
+    public Task<T>? InvokeFuncAsync<T>(Func<T> callback)
+    {
+        return Application.Current?.Dispatcher.InvokeAsync(callback).Task;
+    }
+
+    /// <inheritdoc/>
+    public Task InvokeAsync(Action callback, DispatcherPriority priority)
+    {
+        // The local priority is cast to the WPF enum by numeric value.
+        return Application.Current?.Dispatcher.InvokeAsync(callback, (System.Windows.Threading.DispatcherPriority)priority).Task!;
+    }
+
+    /// <inheritdoc/>
+    public void VerifyAccess()
+    {
+        // Without an Application no check is made, so nothing is thrown.
+        Application.Current?.Dispatcher.VerifyAccess();
+    }
+}
