@@ -116,7 +116,7 @@ namespace QuareFen.AppCenter
                         var name = Path.GetFileName(uri.LocalPath);
 
                         // Return the image ID and the BitmapImage.
-                        result = new ImageInfo(name, absolutePath: uri.AbsolutePath, source: bitmapImage);
+                        result = new ImageInfo(name, Url: uri.AbsolutePath, ImageSource: bitmapImage);
                     }
                 }
                 catch (OperationCanceledException) { }
