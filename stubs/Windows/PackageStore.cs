@@ -268,9 +268,10 @@ namespace Windows.Internal
             return null;
         }
 
-        /// <summary>The full path of a handler's program (resolved against its package's install location).</summary>
+        /// <summary>The handler of a scheme among the installed packages; null when none declares it.</summary>
         public static StoredProtocolHandler GetProtocolHandler(string scheme) => GetProtocolHandler(scheme, out _);
 
+        /// <summary>The full path of a handler's program (resolved against its package's install location).</summary>
         public static string ResolveExecutablePath(StoredPackage package, StoredProtocolHandler handler)
         {
             if (Path.IsPathRooted(handler.Executable) || string.IsNullOrEmpty(package?.InstallLocation))
