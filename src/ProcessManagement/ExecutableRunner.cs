@@ -5,7 +5,7 @@ namespace QuareFen.AppCenter.ProcessManagement
     using QuareFen.Core.Contracts.Interfaces;
     using System;
     using System.Threading.Tasks;
-    using Windows.System;
+    using global::Windows.System;
 
     internal class ExecutableRunner : IExecutableRunner
     {
