@@ -1,0 +1,9 @@
+namespace QuareFen.AppCenter;
+
+/// <summary>
+/// Downloads the data of an image.
+/// </summary>
+internal interface IImageDownloader
+{
+    Task<byte[]> DownloadImageDataAsync(Uri uri, CancellationToken cancellationToken);
+}

@@ -1,0 +1,9 @@
+namespace QuareFen.AppCenter;
+
+/// <summary>
+/// The user flow of this installer.
+/// </summary>
+internal interface IUserFlowProvider
+{
+    UserFlow GetUserFlow();
+}

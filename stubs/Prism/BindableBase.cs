@@ -1,0 +1,37 @@
+// Stand-in for Prism's Prism.Mvvm.BindableBase (the Prism package is not served here): INotifyPropertyChanged for
+// the view models.
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+
+namespace Prism.Mvvm
+{
+    public abstract class BindableBase : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// Sets the field and raises PropertyChanged when the value differs; returns whether it changed.
+        /// </summary>
+        protected virtual bool SetProperty<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(storage, value))
+            {
+                return false;
+            }
+
+            storage = value;
+            RaisePropertyChanged(propertyName);
+            return true;
+        }
+
+        protected void RaisePropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
+        }
+
+        protected virtual void OnPropertyChanged(PropertyChangedEventArgs args)
+        {
+            PropertyChanged?.Invoke(this, args);
+        }
+    }
+}
