@@ -13,7 +13,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Baml2006;
 using System.Windows.Markup;
-using QuareFen.Utils;
 
 namespace QuareFen.AppCenter
 {

@@ -1,5 +1,4 @@
 using CommonServiceLocator;
-using QuareFen.AppCenter.MVVM.Models;
 using QuareFen.AppCenter.Resources;
 using System;
 using System.Globalization;

@@ -1,5 +1,4 @@
 using CommonServiceLocator;
-using QuareFen.AppCenter.MVVM.Models;
 using QuareFen.AppCenter.ViewModels;
 using System;
 using System.Windows.Data;

@@ -1,6 +1,5 @@
 using QuareFen.AppCenter.Helpers;
 using QuareFen.AppCenter.ViewModels;
-using QuareFen.Core.Serialization;
 using System.Windows;
 using System.Windows.Controls;
 
