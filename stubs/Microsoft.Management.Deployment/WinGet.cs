@@ -144,7 +144,7 @@ namespace Microsoft.Management.Deployment
                     return string.IsNullOrEmpty(manifest.DisplayName) ? manifest.Name : manifest.DisplayName;
                 }
             }
-            catch (Exception ex) when (ex is IOException || ex is InvalidDataException || ex is System.Xml.XmlException || ex is UnauthorizedAccessException)
+            catch (Exception ex) when (ex is IOException || ex is InvalidDataException || ex is global::System.Xml.XmlException || ex is UnauthorizedAccessException)
             {
                 // An unreadable package is shown by its id; the install reports the failure.
             }

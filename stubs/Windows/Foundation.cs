@@ -76,7 +76,7 @@ namespace Windows.Internal
         protected Task<TResult> Start(Func<Task<TResult>> work)
         {
             var completion = new TaskCompletionSource<TResult>(TaskCreationOptions.RunContinuationsAsynchronously);
-            System.Threading.Tasks.Task.Run(async () =>
+            global::System.Threading.Tasks.Task.Run(async () =>
             {
                 try
                 {

@@ -326,7 +326,7 @@ namespace Windows.Internal
                     return file;
                 }
             }
-            catch (Exception ex) when (ex is InvalidDataException || ex is IOException || ex is System.Xml.XmlException || ex is FormatException || ex is ArgumentException)
+            catch (Exception ex) when (ex is InvalidDataException || ex is IOException || ex is global::System.Xml.XmlException || ex is FormatException || ex is ArgumentException)
             {
                 throw Failure(ErrorInstallOpenPackageFailed, $"The package {uri} could not be opened: {ex.Message}");
             }
@@ -434,12 +434,12 @@ namespace Windows.Internal
 
                 try
                 {
-                    using (var chmod = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("chmod", $"+x \"{path}\"") { UseShellExecute = false }))
+                    using (var chmod = global::System.Diagnostics.Process.Start(new global::System.Diagnostics.ProcessStartInfo("chmod", $"+x \"{path}\"") { UseShellExecute = false }))
                     {
                         chmod?.WaitForExit();
                     }
                 }
-                catch (System.ComponentModel.Win32Exception)
+                catch (global::System.ComponentModel.Win32Exception)
                 {
                     // No chmod: the handler is still started through its interpreter if it has one.
                 }
@@ -518,7 +518,7 @@ namespace Windows.Internal
             {
                 Name = name,
                 Publisher = publisher,
-                Version = System.Version.Parse((string)identity.Attribute("Version") ?? "0.0.0.0"),
+                Version = global::System.Version.Parse((string)identity.Attribute("Version") ?? "0.0.0.0"),
                 Architecture = ((string)identity.Attribute("ProcessorArchitecture") ?? "neutral").ToLowerInvariant(),
                 ResourceId = (string)identity.Attribute("ResourceId"),
             };
@@ -535,7 +535,7 @@ namespace Windows.Internal
                     manifest.Dependencies.Add(new PackageManifestDependency(
                         (string)element.Attribute("Name"),
                         (string)element.Attribute("Publisher"),
-                        System.Version.TryParse((string)element.Attribute("MinVersion"), out var minVersion) ? minVersion : new Version(0, 0, 0, 0)));
+                        global::System.Version.TryParse((string)element.Attribute("MinVersion"), out var minVersion) ? minVersion : new Version(0, 0, 0, 0)));
                 }
                 else if (element.Name.LocalName == "MainPackageDependency")
                 {

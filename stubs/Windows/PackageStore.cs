@@ -48,7 +48,7 @@ namespace Windows.Internal
         public string InstallLocation { get; set; }
         public DateTime InstalledDate { get; set; }
 
-        public Version GetVersion() => System.Version.TryParse(Version, out var v) ? v : new Version(0, 0, 0, 0);
+        public Version GetVersion() => global::System.Version.TryParse(Version, out var v) ? v : new Version(0, 0, 0, 0);
     }
 
     /// <summary>What changed in the store.</summary>
