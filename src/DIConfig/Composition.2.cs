@@ -61,8 +61,8 @@ namespace QuareFen.AppCenter.DIConfig
                             // These are method-group delegates, not calls. The logger and
                             // telemetry are only produced when Bootstrapper invokes them, not
                             // while this getter runs.
-                            Func<QuareFen.Core.Contracts.Interfaces.ILogger> funcM05D04di5 = LoggerProvider;
-                            Func<QuareFen.Telemetry.ITelemetry> funcM05D04di6 = TelemetryInstanceProvider;
+                            Func<QuareFen.Core.Contracts.Interfaces.ILogger> funcM05D04di5 = GetLogger;
+                            Func<QuareFen.Telemetry.ITelemetry> funcM05D04di6 = GetTelemetry;
                             if (_rootM05D04di._singletonActionQueueM05D04di45 == null)
                             {
                                 // ActionQueue is shared with the main window view model. Whichever
@@ -81,11 +81,11 @@ namespace QuareFen.AppCenter.DIConfig
                                 QuareFen.AppCenter.Configuration.ConfigurationManager configurationManagerM05D04di68 = _rootM05D04di._singletonConfigurationManagerM05D04di67;
                                 _rootM05D04di._singletonConfigurationManagerM05D04di69 = configurationManagerM05D04di68;
                             }
-                            EnsureAnalyticsServiceDisposed();
-                            Func<QuareFen.AppCenter.IO.ILockedFileManager> funcM05D04di8 = LockedFileManagerProvider;
-                            Func<QuareFen.Wpf.IAppResourcesProvider> funcM05D04di9 = AppResourcesProviderProvider;
+                            EnsureAnalyticsService();
+                            Func<QuareFen.AppCenter.IO.ILockedFileManager> funcM05D04di8 = GetLockedFileManager;
+                            Func<QuareFen.Wpf.IAppResourcesProvider> funcM05D04di9 = GetAppResourcesProvider;
                             // The analytics service field is read here right after
-                            // EnsureAnalyticsServiceDisposed(), so that call has to stay before
+                            // EnsureAnalyticsService(), so that call has to stay before
                             // this constructor.
                             _rootM05D04di._singletonBootstrapperM05D04di35 = new Bootstrapper(funcM05D04di5, funcM05D04di6, _rootM05D04di._singletonActionQueueM05D04di45, _rootM05D04di._singletonConfigurationManagerM05D04di69, _rootM05D04di._singletonAnalyticsServiceM05D04di79, funcM05D04di8, funcM05D04di9);
                         }
@@ -115,7 +115,7 @@ namespace QuareFen.AppCenter.DIConfig
                         {
                             // This must run before _singletonMicrosoftLoggerImplM05D04di39 is read
                             // on the next line, because that field is what the adapter wraps.
-                            EnsureMicrosoftLoggerFactoryDisposed();
+                            EnsureMicrosoftLogger();
                             QuareFen.Logging.MicrosoftLoggerImpl microsoftLoggerImplM05D04di6 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                             _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(microsoftLoggerImplM05D04di6);
                         }
@@ -170,19 +170,19 @@ namespace QuareFen.AppCenter.DIConfig
                             // first caller.
                             if ((object)_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
                             {
-                                EnsureMicrosoftLoggerFactory3Disposed();
+                                EnsureMicrosoftLogger();
                                 QuareFen.Logging.MicrosoftLoggerImpl microsoftLoggerImplM05D04di7 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                                 _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(microsoftLoggerImplM05D04di7);
                             }
-                            EnsureLockedFileManagerProviderDisposed();
+                            aen();
                             if ((object)_rootM05D04di._singletonFuncM05D04di50 == null)
                             {
                                 // The lambda captures the Composition instance whose getter ran
                                 // first and is then cached on the root. Later scopes receive that
                                 // same delegate, still bound to the first instance.
-                                _rootM05D04di._singletonFuncM05D04di50 = (installationSourceM05D04di2, installationSourceViewModelM05D04di7) => CreateSelectableInstallationSource(installationSourceM05D04di2, installationSourceViewModelM05D04di7);
+                                _rootM05D04di._singletonFuncM05D04di50 = (installationSourceM05D04di2, installationSourceViewModelM05D04di7) => CreateInstallationSourceViewModel(installationSourceM05D04di2, installationSourceViewModelM05D04di7);
                             }
-                            EnsureMicrosoftLoggerFactory4Disposed();
+                            EnsureAnalyticsService();
                             if (_rootM05D04di._singletonActionQueueM05D04di45 == null)
                             {
                                 _rootM05D04di._singletonActionQueueM05D04di45 = new QuareFen.AppCenter.Installations.ActionQueue();
@@ -198,14 +198,14 @@ namespace QuareFen.AppCenter.DIConfig
                             {
                                 _rootM05D04di._singletonITelemetryM05D04di41 = QuareFen.Telemetry.MsTelemetry.Instance;
                             }
-                            EnsureAppConfigurationDisposed();
+                            EnsureConfigurationManager();
                             if (_rootM05D04di._singletonAutoInstallationsProviderM05D04di83 == null)
                             {
                                 // Both Ensure calls must precede the constructor, which reads the
                                 // configuration manager and install configuration data provider
                                 // fields.
-                                EnsureAppConfigurationDisposed();
-                                EnsureInstallationSourceUiDescriptorProviderDisposed();
+                                EnsureConfigurationManager();
+                                EnsureInstallConfigurationDataProvider();
                                 _rootM05D04di._singletonAutoInstallationsProviderM05D04di83 = new QuareFen.AppCenter.Installations.AutoInstallationsProvider(_rootM05D04di._singletonConfigurationManagerM05D04di68, _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77);
                             }
                             // SideLoadingPolicyChecker is only needed to build
@@ -215,7 +215,7 @@ namespace QuareFen.AppCenter.DIConfig
                             {
                                 if (_rootM05D04di._singletonSideLoadingPolicyCheckerM05D04di112 == null)
                                 {
-                                    EnsureMicrosoftLoggerFactory5Disposed();
+                                    EnsureLoggerAdapter();
                                     if (_rootM05D04di._singletonITelemetryM05D04di41 == null)
                                     {
                                         _rootM05D04di._singletonITelemetryM05D04di41 = QuareFen.Telemetry.MsTelemetry.Instance;
@@ -229,7 +229,7 @@ namespace QuareFen.AppCenter.DIConfig
                             // arguments.
                             if (_rootM05D04di._singletonImageProviderM05D04di115 == null)
                             {
-                                EnsureMicrosoftLoggerFactory5Disposed();
+                                EnsureLoggerAdapter();
                                 if (_rootM05D04di._singletonImageDownloaderM05D04di114 == null)
                                 {
                                     _rootM05D04di._singletonImageDownloaderM05D04di114 = new ImageDownloader();
@@ -240,7 +240,7 @@ namespace QuareFen.AppCenter.DIConfig
                                 }
                                 if (_rootM05D04di._singletonImageUrisProviderM05D04di113 == null)
                                 {
-                                    EnsureMicrosoftLoggerFactory5Disposed();
+                                    EnsureLoggerAdapter();
                                     if (_rootM05D04di._singletonITelemetryM05D04di41 == null)
                                     {
                                         _rootM05D04di._singletonITelemetryM05D04di41 = QuareFen.Telemetry.MsTelemetry.Instance;
@@ -250,10 +250,10 @@ namespace QuareFen.AppCenter.DIConfig
                                     // before it.
                                     if ((object)_rootM05D04di._singletonEnvironmentContextM05D04di56 == null)
                                     {
-                                        EnsureTestConfigurationDisposed();
+                                        EnsureTestConfiguration();
                                         _rootM05D04di._singletonEnvironmentContextM05D04di56 = new EnvironmentContext(_rootM05D04di._singletonITestConfigurationM05D04di55);
                                     }
-                                    EnsureInstallationSourceUiDescriptorProviderDisposed();
+                                    EnsureInstallConfigurationDataProvider();
                                     _rootM05D04di._singletonImageUrisProviderM05D04di113 = new ImageUrisProvider(_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40, _rootM05D04di._singletonITelemetryM05D04di41, _rootM05D04di._singletonEnvironmentContextM05D04di56, _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77);
                                 }
                                 _rootM05D04di._singletonImageProviderM05D04di115 = new ImageProvider(_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40, _rootM05D04di._singletonImageDownloaderM05D04di114, _rootM05D04di._singletonImageUrisProviderM05D04di113);
@@ -261,7 +261,7 @@ namespace QuareFen.AppCenter.DIConfig
                             }
                             if (_rootM05D04di._singletonUserFlowProviderM05D04di117 == null)
                             {
-                                EnsureInstallationSourceUiDescriptorProviderDisposed();
+                                EnsureInstallConfigurationDataProvider();
                                 _rootM05D04di._singletonUserFlowProviderM05D04di117 = new UserFlowProvider(_rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77);
                             }
                             if ((object)_rootM05D04di._singletonFuncM05D04di118 == null)
@@ -272,11 +272,11 @@ namespace QuareFen.AppCenter.DIConfig
                             }
                             if ((object)_rootM05D04di._singletonFuncM05D04di120 == null)
                             {
-                                _rootM05D04di._singletonFuncM05D04di120 = (installationSourceViewModelM05D04di5) => CreateAdditionalInstallationSource(installationSourceViewModelM05D04di5);
+                                _rootM05D04di._singletonFuncM05D04di120 = (installationSourceViewModelM05D04di5) => CreateAdditionalInstallationSourceViewModel(installationSourceViewModelM05D04di5);
                             }
                             if (_rootM05D04di._singletonInstallConfigurationDataUpdaterM05D04di123 == null)
                             {
-                                EnsureInstallationSourceUiDescriptorProviderDisposed();
+                                EnsureInstallConfigurationDataProvider();
                                 // The locked file manager is built around the file write lock
                                 // factory, which has to be created first and needs both the logger
                                 // and telemetry.
@@ -284,7 +284,7 @@ namespace QuareFen.AppCenter.DIConfig
                                 {
                                     if (_rootM05D04di._singletonFileWriteLockFactoryM05D04di81 == null)
                                     {
-                                        EnsureMicrosoftLoggerFactory5Disposed();
+                                        EnsureLoggerAdapter();
                                         if (_rootM05D04di._singletonITelemetryM05D04di41 == null)
                                         {
                                             _rootM05D04di._singletonITelemetryM05D04di41 = QuareFen.Telemetry.MsTelemetry.Instance;
@@ -309,7 +309,7 @@ namespace QuareFen.AppCenter.DIConfig
                                     // second provider being built.
                                     if (_rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76 == null)
                                     {
-                                        Func<QuareFen.Configuration.Installer.IInstallConfigurationManager> funcM05D04di9 = Install_ConfigurationManager_Provider;
+                                        Func<QuareFen.Configuration.Installer.IInstallConfigurationManager> funcM05D04di9 = GetInstallConfigurationManager;
                                         _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76 = new QuareFen.AppCenter.Configuration.InstallConfigurationDataProvider(funcM05D04di9);
                                     }
                                     installConfigurationDataProviderM05D04di2 = _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76;
@@ -325,16 +325,16 @@ namespace QuareFen.AppCenter.DIConfig
                                 {
                                     _rootM05D04di._singletonFullTrustProcessLauncherM05D04di127 = new QuareFen.Windows.FullTrustProcessLauncher();
                                 }
-                                EnsureMicrosoftLoggerFactory5Disposed();
+                                EnsureLoggerAdapter();
                                 _rootM05D04di._singletonDefaultAppExtensionDialogServiceM05D04di128 = new QuareFen.Windows.DefaultAppExtensionDialogService(_rootM05D04di._singletonFullTrustProcessLauncherM05D04di127, _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40);
                             }
                             if (_rootM05D04di._singletonAppLauncherM05D04di129 == null)
                             {
                                 // AppLauncher reads the executable runner field, so
-                                // EnsureExecutableRunnerDisposed() has to run before the
+                                // aep() has to run before the
                                 // constructor below.
-                                EnsureMicrosoftLoggerFactory4Disposed();
-                                EnsureExecutableRunnerDisposed();
+                                EnsureAnalyticsService();
+                                aep();
                                 if (_rootM05D04di._singletonProtocolNamesProviderM05D04di121 == null)
                                 {
                                     _rootM05D04di._singletonProtocolNamesProviderM05D04di121 = new QuareFen.AppCenter.Installations.ProtocolNamesProvider();
@@ -343,14 +343,14 @@ namespace QuareFen.AppCenter.DIConfig
                                 {
                                     _rootM05D04di._singletonProductNameProviderM05D04di122 = new QuareFen.AppCenter.Installations.ProductNameProvider();
                                 }
-                                EnsureMicrosoftLoggerFactory5Disposed();
+                                EnsureLoggerAdapter();
                                 if (_rootM05D04di._singletonITelemetryM05D04di41 == null)
                                 {
                                     _rootM05D04di._singletonITelemetryM05D04di41 = QuareFen.Telemetry.MsTelemetry.Instance;
                                 }
                                 _rootM05D04di._singletonAppLauncherM05D04di129 = new QuareFen.AppCenter.Installations.AppLauncher(_rootM05D04di._singletonAnalyticsServiceM05D04di79, _rootM05D04di._singletonExecutableRunnerM05D04di43, _rootM05D04di._singletonProtocolNamesProviderM05D04di121, _rootM05D04di._singletonProductNameProviderM05D04di122, _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40, _rootM05D04di._singletonITelemetryM05D04di41);
                             }
-                            EnsureExecutableRunnerDisposed();
+                            aep();
                             // MainThreadDispatcher is created new rather than cached. It still
                             // exists only once, because this constructor runs only while the view
                             // model field is null.
@@ -393,7 +393,7 @@ namespace QuareFen.AppCenter.DIConfig
                                 string configDirPath;
                                 if ((object)_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
                                 {
-                                    EnsureMicrosoftLoggerFactory6Disposed();
+                                    EnsureMicrosoftLogger();
                                     QuareFen.Logging.MicrosoftLoggerImpl microsoftLoggerImplM05D04di2 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                                     _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(microsoftLoggerImplM05D04di2);
                                 }
@@ -432,18 +432,18 @@ namespace QuareFen.AppCenter.DIConfig
                             }
                             // Both Ensure calls precede the converters that read the default
                             // configuration and the install configuration data provider.
-                            EnsureDefaultAnalyticsConfigurationDisposed();
-                            EnsureAnalyticStreamToNicknamesConverterDisposed();
+                            EnsureTestConfiguration();
+                            EnsureInstallConfigurationDataProvider();
                             if (_rootM05D04di._singletonNicknamesToGAConfigurationConverterM05D04di70 == null)
                             {
                                 if ((object)_rootM05D04di._singletonEnvironmentContextM05D04di56 == null)
                                 {
-                                    EnsureDefaultAnalyticsConfigurationDisposed();
+                                    EnsureTestConfiguration();
                                     _rootM05D04di._singletonEnvironmentContextM05D04di56 = new EnvironmentContext(_rootM05D04di._singletonITestConfigurationM05D04di55);
                                 }
                                 if ((object)_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
                                 {
-                                    EnsureMicrosoftLoggerFactory6Disposed();
+                                    EnsureMicrosoftLogger();
                                     QuareFen.Logging.MicrosoftLoggerImpl microsoftLoggerImplM05D04di6 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                                     _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(microsoftLoggerImplM05D04di6);
                                 }
@@ -457,7 +457,7 @@ namespace QuareFen.AppCenter.DIConfig
                             }
                             if (_rootM05D04di._singletonAnalyticStreamToNicknamesConverterM05D04di71 == null)
                             {
-                                EnsureAnalyticStreamToNicknamesConverterDisposed();
+                                EnsureInstallConfigurationDataProvider();
                                 _rootM05D04di._singletonAnalyticStreamToNicknamesConverterM05D04di71 = new QuareFen.AppCenter.Analytics.AnalyticStreamToNicknamesConverter(_rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77);
                             }
                             if (_rootM05D04di._singletonAppVersionProviderM05D04di93 == null)
@@ -498,7 +498,7 @@ namespace QuareFen.AppCenter.DIConfig
                                 QuareFen.AppCenter.Configuration.ConfigurationManager configurationManagerM05D04di7 = _rootM05D04di._singletonConfigurationManagerM05D04di67;
                                 _rootM05D04di._singletonConfigurationManagerM05D04di68 = configurationManagerM05D04di7;
                             }
-                            EnsureInstallationSourceUiDescriptorProvider3Disposed();
+                            EnsureInstallConfigurationDataProvider();
                             _rootM05D04di._singletonAutoInstallationsProviderM05D04di83 = new QuareFen.AppCenter.Installations.AutoInstallationsProvider(_rootM05D04di._singletonConfigurationManagerM05D04di68, _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77);
                         }
                     }
@@ -562,7 +562,7 @@ namespace QuareFen.AppCenter.DIConfig
                         {
                             if (_rootM05D04di._singletonUserFlowProviderM05D04di117 == null)
                             {
-                                EnsureInstallationSourceUiDescriptorProvider2Disposed();
+                                EnsureInstallConfigurationDataProvider();
                                 _rootM05D04di._singletonUserFlowProviderM05D04di117 = new UserFlowProvider(_rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77);
                             }
                             _rootM05D04di._singletonInstallationErrorInfoProviderM05D04di116 = new InstallationErrorInfoProvider(_rootM05D04di._singletonUserFlowProviderM05D04di117);
@@ -592,7 +592,7 @@ namespace QuareFen.AppCenter.DIConfig
                                 QuareFen.AppCenter.Configuration.InstallConfigurationDataProvider installConfigurationDataProviderM05D04di5;
                                 if (_rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76 == null)
                                 {
-                                    Func<QuareFen.Configuration.Installer.IInstallConfigurationManager> funcM05D04di9 = Install_ConfigurationManager_Provider3;
+                                    Func<QuareFen.Configuration.Installer.IInstallConfigurationManager> funcM05D04di9 = GetInstallConfigurationManager;
                                     _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76 = new QuareFen.AppCenter.Configuration.InstallConfigurationDataProvider(funcM05D04di9);
                                 }
                                 installConfigurationDataProviderM05D04di5 = _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76;
@@ -630,7 +630,7 @@ namespace QuareFen.AppCenter.DIConfig
             // example, hash 47 falls into bucket 7, so the index is 7 × _bucketSizeM05D04di, the
             // first slot of that bucket.
             int indexM05D04di = (int) (_bucketSizeM05D04di * ((uint)hashCodeM05D04di % 20));
-            ref Pair<Type, IResolver<Composition, object>> resolverM05D04di = ref _bucketsM05D04di[indexM05D04di];
+            ref Pair<IResolver<Composition, object>> resolverM05D04di = ref _bucketsM05D04di[indexM05D04di];
             // Checking the first slot inline keeps the common case short. Only a miss falls
             // through to the non-inlined scan.
             return resolverM05D04di.Key == type ? resolverM05D04di.Value.Resolve(this) : ResolveM05D04di(type, indexM05D04di);
@@ -647,7 +647,7 @@ namespace QuareFen.AppCenter.DIConfig
             // stops before the next bucket begins. Only this bucket is ever scanned.
             while (++index < lastIndexM05D04di)
             {
-                ref Pair<Type, IResolver<Composition, object>> resolverRefM05D04di = ref _bucketsM05D04di[index];
+                ref Pair<IResolver<Composition, object>> resolverRefM05D04di = ref _bucketsM05D04di[index];
                 if (resolverRefM05D04di.Key == type)
                 {
                     return resolverRefM05D04di.Value.Resolve(this);
@@ -666,7 +666,7 @@ namespace QuareFen.AppCenter.DIConfig
             // call passes the tag through.
             int hashCodeM05D04di = System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(type);
             int indexM05D04di = (int) (_bucketSizeM05D04di * ((uint)hashCodeM05D04di % 20));
-            ref Pair<Type, IResolver<Composition, object>> resolverM05D04di = ref _bucketsM05D04di[indexM05D04di];
+            ref Pair<IResolver<Composition, object>> resolverM05D04di = ref _bucketsM05D04di[indexM05D04di];
             return resolverM05D04di.Key == type ? resolverM05D04di.Value.ResolveByTag(this, tag) : ResolveM05D04di(type, tag, indexM05D04di);
         }
     }

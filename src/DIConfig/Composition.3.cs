@@ -11,15 +11,15 @@ namespace QuareFen.AppCenter.DIConfig
         {
             if (_rootM05D04di._singletonAnalyticsClientM05D04di74 is null)
             {
-                acn();
-                ack();
-                acs();
-                acu();
+                EnsureGA4Analytics();
+                EnsureTestConfiguration();
+                EnsureInstallConfigurationDataProvider();
+                EnsureNicknamesToGAConfigurationConverter();
                 // The converter is created only if no earlier path has already built it, so every
                 // consumer shares one instance.
                 if (_rootM05D04di._singletonAnalyticStreamToNicknamesConverterM05D04di71 is null)
                 {
-                    acs();
+                    EnsureInstallConfigurationDataProvider();
                     // The converter takes the install configuration data provider, so that field
                     // must be set before this line runs.
                     _rootM05D04di._singletonAnalyticStreamToNicknamesConverterM05D04di71 = new global::QuareFen.AppCenter.Analytics.AnalyticStreamToNicknamesConverter(_rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77);
@@ -65,7 +65,7 @@ namespace QuareFen.AppCenter.DIConfig
             // in its constructor.
             if (_rootM05D04di._singletonAnalyticsServiceM05D04di79 is null)
             {
-                acm();
+                EnsureLoggerAdapter();
                 if (_rootM05D04di._singletonAnalyticsClientM05D04di75 is null)
                 {
                     EnsureAnalyticsClient();
@@ -80,7 +80,7 @@ namespace QuareFen.AppCenter.DIConfig
                 // configuration manager and the install configuration data provider. Each must be
                 // set before this constructor call.
                 EnsureConfigurationManager();
-                acs();
+                EnsureInstallConfigurationDataProvider();
                 _rootM05D04di._singletonAnalyticsServiceM05D04di79 = new global::QuareFen.AppCenter.Analytics.AnalyticsService(_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40, _rootM05D04di._singletonAnalyticsClientM05D04di75, _rootM05D04di._singletonConfigurationManagerM05D04di68, _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77);
             }
         }
@@ -101,7 +101,7 @@ namespace QuareFen.AppCenter.DIConfig
                         // instance even when threads race to create the manager.
                         if (_rootM05D04di._singletonFileWriteLockFactoryM05D04di81 is null)
                         {
-                            acm();
+                            EnsureLoggerAdapter();
                             if (_rootM05D04di._singletonITelemetryM05D04di41 is null)
                             {
                                 // Stores the process-wide telemetry instance the first time it is
@@ -222,7 +222,7 @@ namespace QuareFen.AppCenter.DIConfig
                                     global::QuareFen.AppCenter.ProcessManagement.IExecutableRunner executableRunner = _rootM05D04di._singletonExecutableRunnerM05D04di43;
                                     aeq();
                                     global::QuareFen.AppCenter.Installations.IPrioritizedInstallationsProvider prioritizedInstallationsProvider = _rootM05D04di._singletonPrioritizedInstallationsProviderM05D04di46;
-                                    adx();
+                                    EnsureAnalyticsService();
                                     global::QuareFen.AppCenter.Analytics.IAnalyticsService analyticsService = _rootM05D04di._singletonAnalyticsServiceM05D04di79;
                                     // The package watcher and protocol names provider are shared
                                     // by every view model that either factory creates. The check
@@ -285,7 +285,7 @@ namespace QuareFen.AppCenter.DIConfig
                                     global::QuareFen.AppCenter.ProcessManagement.IExecutableRunner executableRunner = _rootM05D04di._singletonExecutableRunnerM05D04di43;
                                     aeq();
                                     global::QuareFen.AppCenter.Installations.IPrioritizedInstallationsProvider prioritizedInstallationsProvider = _rootM05D04di._singletonPrioritizedInstallationsProviderM05D04di46;
-                                    adx();
+                                    EnsureAnalyticsService();
                                     global::QuareFen.AppCenter.Analytics.IAnalyticsService analyticsService = _rootM05D04di._singletonAnalyticsServiceM05D04di79;
                                     if ((object)_rootM05D04di._singletonPackageWatcherM05D04di80 is null)
                                     {
@@ -350,10 +350,19 @@ namespace QuareFen.AppCenter.DIConfig
             return new global::QuareFen.AppCenter.ViewModels.AdditionalInstallationSourceViewModel(installationSourceViewModelBase, descriptorProvider);
         }
 
+        /// <summary>
+        /// Builds a new progress accumulator over the given sources on every call, as the
+        /// installations manager's factory does.
+        /// </summary>
+        private global::QuareFen.AppCenter.Installations.IInstallationProgressAccumulator CreateInstallationProgressAccumulator(global::System.Collections.Generic.IReadOnlyList<global::QuareFen.AppCenter.Installations.InstallationSource> installationSources)
+        {
+            return new global::QuareFen.AppCenter.Installations.InstallationProgressAccumulator(installationSources);
+        }
+
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
         private global::QuareFen.Configuration.Installer.IInstallConfigurationManager GetInstallConfigurationManager()
         {
-            adq();
+            EnsureInstallConfigurationManager();
             global::QuareFen.Configuration.Installer.IInstallConfigurationManager installConfigurationManager = _rootM05D04di._singletonInstallConfigurationManagerM05D04di64;
             return installConfigurationManager;
         }

@@ -46,18 +46,18 @@ namespace QuareFen.AppCenter.DIConfig
                     if (_rootM05D04di._singletonInstallConfigurationManagerM05D04di64 is null)
                     {
 
-                        // The adapter wraps the logger that _initializeMicrosoftLoggerImpl stores.
+                        // The adapter wraps the logger that EnsureMicrosoftLogger stores.
                         // Every initializer in this file repeats this block, so whichever runs
                         // first creates the shared adapter and the others reuse it.
                         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                         {
-                            _initializeMicrosoftLoggerImpl();
+                            EnsureMicrosoftLogger();
                             var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                             _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
                         }
-                        { _initializeFileInstallConfigurationDataSource(); }
-                        { _initializePayloadInstallConfigurationDataSource(); }
-                        { _initializeFileInstallConfigurationDataStore(); }
+                        { EnsureFileInstallConfigurationDataSource(); }
+                        { EnsurePayloadInstallConfigurationDataSource(); }
+                        { EnsureFileInstallConfigurationDataStore(); }
 
                         // The pair field gets the AppCenter default constant only while it is
                         // still null, so a value already stored there is kept and passed to the
@@ -78,9 +78,9 @@ namespace QuareFen.AppCenter.DIConfig
                         _rootM05D04di._singletonInstallConfigurationManagerM05D04di64 =
                             new InstallConfigurationManager(
                                 logger: _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40,
-                                launchSourceDataSource: _rootM05D04di._singletonFileInstallConfigurationDataSourceM05D04di61,
-                                payloadSourceDataSource: _rootM05D04di._singletonPayloadInstallConfigurationDataSourceM05D04di98,
-                                configurationDataStore: _rootM05D04di._singletonFileInstallConfigurationDataStoreM05D04di62,
+                                globalInstallConfigurationDataSource: _rootM05D04di._singletonFileInstallConfigurationDataSourceM05D04di61,
+                                payloadInstallConfigurationDataSource: _rootM05D04di._singletonPayloadInstallConfigurationDataSourceM05D04di98,
+                                globalInstallConfigurationDataStore: _rootM05D04di._singletonFileInstallConfigurationDataStoreM05D04di62,
                                 installConfigurationDataGenerator: _rootM05D04di._singletonDefaultInstallConfigurationDataGeneratorM05D04di63);
 
                     }
@@ -148,7 +148,7 @@ namespace QuareFen.AppCenter.DIConfig
                 var arg1M05D04di = _rootM05D04di._singletonDeploymentContextM05D04di53;
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
-                    _initializeMicrosoftLoggerImpl();
+                    EnsureMicrosoftLogger();
                     var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                     _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
                 }
@@ -202,18 +202,18 @@ namespace QuareFen.AppCenter.DIConfig
             if (_rootM05D04di._singletonNicknamesToGAConfigurationConverterM05D04di70 is null)
             {
                 // EnvironmentContext is built from the test configuration, so
-                // _initializeITestConfiguration must run before its constructor. It is called here
+                // EnsureTestConfiguration must run before its constructor. It is called here
                 // only when the context is still null.
                 if (_rootM05D04di._singletonEnvironmentContextM05D04di56 is null)
                 {
-                    { _initializeITestConfiguration(); }
+                    { EnsureTestConfiguration(); }
 
                     _rootM05D04di._singletonEnvironmentContextM05D04di56 = new EnvironmentContext(_rootM05D04di._singletonITestConfigurationM05D04di55);
                 }
 
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
-                    _initializeMicrosoftLoggerImpl();
+                    EnsureMicrosoftLogger();
                     var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                     _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
                 }
@@ -245,7 +245,7 @@ namespace QuareFen.AppCenter.DIConfig
             if (_rootM05D04di._singletonAnalyticsClientM05D04di74 is null)
             {
                 { _initializeGA4AnalyticsAsync(); }
-                { _initializeITestConfiguration(); }
+                { EnsureTestConfiguration(); }
                 { _initializeInstallConfigurationDataProvider(); }
                 { _initializeNicknamesToGAConfigurationConverter(); }
 
@@ -265,11 +265,11 @@ namespace QuareFen.AppCenter.DIConfig
 
                 _rootM05D04di._singletonAnalyticsClientM05D04di74 =
                         new AnalyticsClient(
-                            ga4Analytics: _rootM05D04di._singletonGA4AnalyticsAsyncImplM05D04di73,
+                            analytics: _rootM05D04di._singletonGA4AnalyticsAsyncImplM05D04di73,
                             testConfiguration: _rootM05D04di._singletonITestConfigurationM05D04di55,
                             installConfigurationDataProvider: _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77,
-                            nicknamesToGAConfigurationConverter: _rootM05D04di._singletonNicknamesToGAConfigurationConverterM05D04di70,
-                            analyticStreamToNicknamesConverter: _rootM05D04di._singletonAnalyticStreamToNicknamesConverterM05D04di71,
+                            nicknamesToGAConverter: _rootM05D04di._singletonNicknamesToGAConfigurationConverterM05D04di70,
+                            streamToNicknamesConverter: _rootM05D04di._singletonAnalyticStreamToNicknamesConverterM05D04di71,
                             appVersionProvider: _rootM05D04di._singletonAppVersionProviderM05D04di93);
 
                 // The client goes into the next slot of _disposablesM05D04di and the index
@@ -310,7 +310,7 @@ namespace QuareFen.AppCenter.DIConfig
             {
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
-                    _initializeMicrosoftLoggerImpl();
+                    EnsureMicrosoftLogger();
                     var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                     _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
                 }
@@ -335,7 +335,7 @@ namespace QuareFen.AppCenter.DIConfig
                 _rootM05D04di._singletonAnalyticsServiceM05D04di79 = new AnalyticsService(
                         logger: _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40,
                         analyticsClient: _rootM05D04di._singletonAnalyticsClientM05D04di75,
-                        configurationManager: _rootM05D04di._singletonConfigurationManagerM05D04di68,
+                        configurationProvider: _rootM05D04di._singletonConfigurationManagerM05D04di68,
                         installConfigurationDataProvider: _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77);
             }
         }
@@ -351,7 +351,7 @@ namespace QuareFen.AppCenter.DIConfig
             {
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
-                    _initializeMicrosoftLoggerImpl();
+                    EnsureMicrosoftLogger();
                     var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                     _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
                 }
@@ -369,7 +369,7 @@ namespace QuareFen.AppCenter.DIConfig
             {
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
-                    _initializeMicrosoftLoggerImpl();
+                    EnsureMicrosoftLogger();
                     var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                     _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
                 }
@@ -406,7 +406,7 @@ namespace QuareFen.AppCenter.DIConfig
             {
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
-                    _initializeMicrosoftLoggerImpl();
+                    EnsureMicrosoftLogger();
                     var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                     _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
                 }
@@ -435,7 +435,7 @@ namespace QuareFen.AppCenter.DIConfig
         {
             if (_rootM05D04di._singletonUpdateUriProviderM05D04di57 is null)
             {
-                { _initializeITestConfiguration(); }
+                { EnsureTestConfiguration(); }
 
                 if (_rootM05D04di._singletonUpdateChannelTypeProviderM05D04di60 is null)
                 {
@@ -471,7 +471,7 @@ namespace QuareFen.AppCenter.DIConfig
             {
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
-                    _initializeMicrosoftLoggerImpl();
+                    EnsureMicrosoftLogger();
                     var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                     _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
                 }
@@ -493,7 +493,7 @@ namespace QuareFen.AppCenter.DIConfig
             {
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
-                    _initializeMicrosoftLoggerImpl();
+                    EnsureMicrosoftLogger();
                     var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                     _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
                 }
@@ -512,7 +512,7 @@ namespace QuareFen.AppCenter.DIConfig
             {
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
-                    _initializeMicrosoftLoggerImpl();
+                    EnsureMicrosoftLogger();
                     var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                     _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
                 }
@@ -540,7 +540,7 @@ namespace QuareFen.AppCenter.DIConfig
                 }
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
-                    _initializeMicrosoftLoggerImpl();
+                    EnsureMicrosoftLogger();
                     var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                     _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
                 }
@@ -579,7 +579,7 @@ namespace QuareFen.AppCenter.DIConfig
                 }
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
-                    _initializeMicrosoftLoggerImpl();
+                    EnsureMicrosoftLogger();
                     var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                     _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
                 }
@@ -619,7 +619,7 @@ namespace QuareFen.AppCenter.DIConfig
                 }
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
-                    _initializeMicrosoftLoggerImpl();
+                    EnsureMicrosoftLogger();
                     var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                     _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
                 }
@@ -658,7 +658,7 @@ namespace QuareFen.AppCenter.DIConfig
                         }
                         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                         {
-                            _initializeMicrosoftLoggerImpl();
+                            EnsureMicrosoftLogger();
                             var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                             _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
                         }
@@ -693,7 +693,7 @@ namespace QuareFen.AppCenter.DIConfig
                         }
                         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                         {
-                            _initializeMicrosoftLoggerImpl();
+                            EnsureMicrosoftLogger();
                             var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                             _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
                         }

@@ -17,35 +17,35 @@ namespace QuareFen.AppCenter.DIConfig
       if (_rootM05D04di._singletonABTestWinGetInstallerM05D04di110 == null)
       {
         // The adapter wraps the MicrosoftLoggerImpl in field 39. That field is read on the next
-        // line, so adi runs before it.
+        // line, so aes runs before it.
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
-          adi();
+          aes();
           global::QuareFen.Logging.MicrosoftLoggerImpl initParam500 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
           _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam500);
         }
         // The constructor at the end of this method also takes field 77, and nothing else in this
         // method sets that field.
-        adr();
+        afb();
         // Neither installer is built here. Each is wrapped in a delegate, so it is created only
-        // when the A/B installer invokes that delegate. Every call runs aei and returns whatever
+        // when the A/B installer invokes that delegate. Every call runs _initializeWinGetInstaller and returns whatever
         // field 106 then holds, so repeated calls share that field's instance.
         if (_rootM05D04di._singletonFuncM05D04di107 == null)
         {
           _rootM05D04di._singletonFuncM05D04di107 = () =>
           {
-            aei();
+            _initializeWinGetInstaller();
             global::QuareFen.AppCenter.Installations.WinGetInstaller returnValue4898 = _rootM05D04di._singletonWinGetInstallerM05D04di106;
             return returnValue4898;
           }
           ;
         }
-        // Same deferral for the CLI installer. Each call returns field 108 after aej.
+        // Same deferral for the CLI installer. Each call returns field 108 after _initializeWinGetCliInstaller.
         if (_rootM05D04di._singletonFuncM05D04di109 == null)
         {
           _rootM05D04di._singletonFuncM05D04di109 = () =>
           {
-            aej();
+            _initializeWinGetCliInstaller();
             global::QuareFen.AppCenter.Installations.WinGetCliInstaller returnValue4899 = _rootM05D04di._singletonWinGetCliInstallerM05D04di108;
             return returnValue4899;
           }
@@ -70,7 +70,7 @@ namespace QuareFen.AppCenter.DIConfig
         // adapter, the other reuses it.
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
-          adi();
+          aes();
           global::QuareFen.Logging.MicrosoftLoggerImpl initParam501 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
           _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam501);
         }
@@ -82,7 +82,7 @@ namespace QuareFen.AppCenter.DIConfig
           {
             _rootM05D04di._singletonProductionPackageInfoProviderM05D04di92 = new global::QuareFen.AppCenter.Installations.ProductionPackageInfoProvider();
           }
-          adr();
+          afb();
           _rootM05D04di._singletonInstallationSourcesProviderM05D04di44 = new global::QuareFen.AppCenter.Installations.InstallationSourcesProvider(_rootM05D04di._singletonProductionPackageInfoProviderM05D04di92, _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77);
         }
         // The ActionQueue goes into the disposables array in the same block that creates it. Once
@@ -95,8 +95,8 @@ namespace QuareFen.AppCenter.DIConfig
         }
         // The manager constructor below reads fields 79 and 90, and no step in this method assigns
         // either of them.
-        adx();
-        aeh();
+        EnsureAnalyticsService();
+        _initializePackageInstaller();
         // Only the delegate is cached. Each invocation builds a new accumulator, so two calls with
         // the same source list give two separate objects.
         if (_rootM05D04di._singletonFuncM05D04di118 == null)
@@ -137,7 +137,7 @@ namespace QuareFen.AppCenter.DIConfig
         {
           if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
           {
-            adi();
+            aes();
             global::QuareFen.Logging.MicrosoftLoggerImpl initParam30 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
             _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam30);
           }
@@ -166,7 +166,7 @@ namespace QuareFen.AppCenter.DIConfig
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
     private void aeq()
     {
-      // As in aep, aeo and adr run inside the held lock. The provider gets the same adapter and
+      // As in aep, aeo and afb run inside the held lock. The provider gets the same adapter and
       // field 77 as every other consumer.
       if (_rootM05D04di._singletonPrioritizedInstallationsProviderM05D04di46 == null)
       {
@@ -175,7 +175,7 @@ namespace QuareFen.AppCenter.DIConfig
           if (_rootM05D04di._singletonPrioritizedInstallationsProviderM05D04di46 == null)
           {
             aeo();
-            adr();
+            afb();
             _rootM05D04di._singletonPrioritizedInstallationsProviderM05D04di46 = new global::QuareFen.AppCenter.Installations.PrioritizedInstallationsProvider(_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40, _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77);
           }
         }
@@ -220,10 +220,10 @@ namespace QuareFen.AppCenter.DIConfig
         aer();
         if (_rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38 == null)
         {
-          _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38 = new global::AppCenterLoggerFactory();
+          _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38 = new global::QuareFen.AppCenter.AppCenterLoggerFactory();
         }
         global::QuareFen.Configuration.ITestConfiguration initParam505 = _rootM05D04di._singletonITestConfigurationM05D04di55;
-        global::IAppCenterLoggerFactory initParam506 = _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38;
+        global::QuareFen.AppCenter.IAppCenterLoggerFactory initParam506 = _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38;
         _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39 = initParam506.CreateLogger(initParam505);
         // The logger is added to the disposables array on the one call that creates it. The null
         // guard keeps it from being added twice.
@@ -490,10 +490,10 @@ namespace QuareFen.AppCenter.DIConfig
         afd();
         if (_rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38 == null)
         {
-          _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38 = new global::AppCenterLoggerFactory();
+          _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38 = new global::QuareFen.AppCenter.AppCenterLoggerFactory();
         }
         global::QuareFen.Configuration.ITestConfiguration initParam529 = _rootM05D04di._singletonITestConfigurationM05D04di55;
-        global::IAppCenterLoggerFactory initParam530 = _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38;
+        global::QuareFen.AppCenter.IAppCenterLoggerFactory initParam530 = _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38;
         _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39 = initParam530.CreateLogger(initParam529);
         _rootM05D04di._disposablesM05D04di[_rootM05D04di._disposeIndexM05D04di++] = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
       }

@@ -16,13 +16,13 @@ internal partial class Composition
     {
         if (_rootM05D04di._singletonFallbackPayloadReaderM05D04di97 == null)
         {
-            this.SignaturePayloadReaderScope10004();
+            this.SignaturePayloadReaderScope10000();
             this.ExePayloadReaderScope10004();
             // Every builder here repeats this adapter block on the shared root fields. Whichever
             // runs first creates the single adapter, and the rest reuse it.
             if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
             {
-                this.MicrosoftLoggerImplScope10004();
+                this.MicrosoftLoggerImplScope10000();
                 // The adapter wraps field 39, so the logger call above must run first. Swapping
                 // the two lines would pass the field before it is filled.
                 _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
@@ -42,7 +42,7 @@ internal partial class Composition
         {
             if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
             {
-                this.MicrosoftLoggerImplScope10004();
+                this.MicrosoftLoggerImplScope10000();
                 _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
             }
             if (_rootM05D04di._singletonITelemetryM05D04di41 == null)
@@ -51,7 +51,7 @@ internal partial class Composition
                 // object is created here.
                 _rootM05D04di._singletonITelemetryM05D04di41 = QuareFen.Telemetry.MsTelemetry.Instance;
             }
-            this.JsonPayloadParserScope10004();
+            this.JsonPayloadParserScope10000();
             this.FallbackPayloadReaderScope10004();
             _rootM05D04di._singletonPayloadInstallConfigurationDataSourceM05D04di98 = new QuareFen.AppCenter.Configuration.PayloadInstallConfigurationDataSource(_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40, _rootM05D04di._singletonITelemetryM05D04di41, _rootM05D04di._singletonJsonPayloadParserM05D04di99, _rootM05D04di._singletonFallbackPayloadReaderM05D04di97);
         }
@@ -68,7 +68,7 @@ internal partial class Composition
         {
             if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
             {
-                this.MicrosoftLoggerImplScope10004();
+                this.MicrosoftLoggerImplScope10000();
                 _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
             }
             if (_rootM05D04di._singletonDefaultInstallConfigurationDataGeneratorM05D04di63 == null)
@@ -104,12 +104,12 @@ internal partial class Composition
                 {
                     if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
                     {
-                        this.MicrosoftLoggerImplScope10004();
+                        this.MicrosoftLoggerImplScope10000();
                         _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                     }
                     // Each dependency is built before the manager constructor reads its field.
                     // That way none of the five arguments is null.
-                    this.FileInstallConfigurationDataSourceScope10004();
+                    this.FileInstallConfigurationDataSourceScope10000();
                     this.PayloadInstallConfigurationDataSourceScope10004();
                     this.FileInstallConfigurationDataStoreScope10004();
                     if (_rootM05D04di._singletonDefaultInstallConfigurationDataGeneratorM05D04di63 == null)
@@ -198,7 +198,7 @@ internal partial class Composition
         {
             if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
             {
-                this.MicrosoftLoggerImplScope10004();
+                this.MicrosoftLoggerImplScope10000();
                 _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
             }
             if (_rootM05D04di._singletonITelemetryM05D04di41 == null)

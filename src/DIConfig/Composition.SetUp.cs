@@ -49,7 +49,7 @@ namespace QuareFen.AppCenter.DIConfig
         /// </summary>
         private void Setup() =>
             // Singletons
-            DI.Setup(nameof(Composition))
+            DI.Setup(nameof(Composition), CompositionKind.Internal)
                 // Root helper
                 .Bind<Bootstrapper>()
                     .As(Lifetime.Singleton)

@@ -33,7 +33,7 @@ internal partial class Composition: IDisposable
   /// Each entry pairs a type with the resolver that returns it. The array is static, so every
   /// Composition instance shares the same lookup table.
   /// </summary>
-  private static readonly Pure.DI.Pair<Type, Pure.DI.IResolver<Composition, object>>[] _bucketsM05D04di;
+  private static readonly Pure.DI.Pair<Pure.DI.IResolver<Composition, object>>[] _bucketsM05D04di;
   /// <summary>
   /// The trailing space matters, because this fragment is joined with the next one into a message
   /// like "Cannot resolve composition root of type X".

@@ -95,111 +95,6 @@ namespace QuareFen.AppCenter.DIConfig
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        private void EnsureFallbackPayloadReader()
-        {
-            if (_rootM05D04di._singletonFallbackPayloadReaderM05D04di97 == default)
-            {
-                // The signature reader and the exe reader share the same logger and telemetry
-                // singletons. Each one is created only if its own field is still unset.
-                if (_rootM05D04di._singletonSignaturePayloadReaderM05D04di95 == default)
-                {
-                    EnsureLoggerAdapter();
-                    if (_rootM05D04di._singletonITelemetryM05D04di41 == default)
-                    {
-                        // Telemetry is always the MsTelemetry.Instance singleton; it is never
-                        // constructed here.
-                        _rootM05D04di._singletonITelemetryM05D04di41 = QuareFen.Telemetry.MsTelemetry.Instance;
-                    }
-
-                    var signatureLogger = _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40;
-                    var signatureTelemetry = _rootM05D04di._singletonITelemetryM05D04di41;
-                    _rootM05D04di._singletonSignaturePayloadReaderM05D04di95 = new QuareFen.AppCenter.Payload.SignaturePayloadReader(signatureLogger, signatureTelemetry);
-                }
-
-                if (_rootM05D04di._singletonExePayloadReaderM05D04di96 == default)
-                {
-                    EnsureLoggerAdapter();
-                    if (_rootM05D04di._singletonITelemetryM05D04di41 == default)
-                    {
-                        _rootM05D04di._singletonITelemetryM05D04di41 = QuareFen.Telemetry.MsTelemetry.Instance;
-                    }
-
-                    var exeLogger = _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40;
-                    var exeTelemetry = _rootM05D04di._singletonITelemetryM05D04di41;
-                    _rootM05D04di._singletonExePayloadReaderM05D04di96 = new QuareFen.AppCenter.Payload.ExePayloadReader(exeLogger, exeTelemetry);
-                }
-
-                EnsureLoggerAdapter();
-                var signatureReader = _rootM05D04di._singletonSignaturePayloadReaderM05D04di95;
-                var exeReader = _rootM05D04di._singletonExePayloadReaderM05D04di96;
-                var logger = _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40;
-                // The fallback reader takes the signature reader first and the exe reader second.
-                _rootM05D04di._singletonFallbackPayloadReaderM05D04di97 = new QuareFen.AppCenter.Payload.FallbackPayloadReader(signatureReader, exeReader, logger);
-            }
-        }
-
-        [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        private void EnsurePayloadInstallConfigurationDataSource()
-        {
-            if (_rootM05D04di._singletonPayloadInstallConfigurationDataSourceM05D04di98 == default)
-            {
-                EnsureLoggerAdapter();
-                if (_rootM05D04di._singletonITelemetryM05D04di41 == default)
-                {
-                    _rootM05D04di._singletonITelemetryM05D04di41 = QuareFen.Telemetry.MsTelemetry.Instance;
-                }
-
-                if (_rootM05D04di._singletonJsonPayloadParserM05D04di99 == default)
-                {
-                    EnsureLoggerAdapter();
-                    if (_rootM05D04di._singletonITelemetryM05D04di41 == default)
-                    {
-                        _rootM05D04di._singletonITelemetryM05D04di41 = QuareFen.Telemetry.MsTelemetry.Instance;
-                    }
-
-                    var parserLogger = _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40;
-                    var parserTelemetry = _rootM05D04di._singletonITelemetryM05D04di41;
-                    _rootM05D04di._singletonJsonPayloadParserM05D04di99 = new QuareFen.AppCenter.Payload.JsonPayloadParser(parserLogger, parserTelemetry);
-                }
-
-                // This builds the fallback reader and its two inner readers before the fields
-                // below are read.
-                EnsureFallbackPayloadReader();
-                var logger = _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40;
-                var telemetry = _rootM05D04di._singletonITelemetryM05D04di41;
-                var parser = _rootM05D04di._singletonJsonPayloadParserM05D04di99;
-                var reader = _rootM05D04di._singletonFallbackPayloadReaderM05D04di97;
-                _rootM05D04di._singletonPayloadInstallConfigurationDataSourceM05D04di98 = new QuareFen.AppCenter.Configuration.PayloadInstallConfigurationDataSource(logger, telemetry, parser, reader);
-            }
-        }
-
-        [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        private void EnsureFileInstallConfigurationDataStore()
-        {
-            if (_rootM05D04di._singletonFileInstallConfigurationDataStoreM05D04di62 == default)
-            {
-                EnsureLoggerAdapter();
-                if (_rootM05D04di._singletonDefaultInstallConfigurationDataGeneratorM05D04di63 == default)
-                {
-                    if (_rootM05D04di._singletonDefaultProductModulesPairM05D04di65 == default)
-                    {
-                        // The product/modules pair is a shared constant from
-                        // InstallConfigurationDataConstants.
-                        _rootM05D04di._singletonDefaultProductModulesPairM05D04di65 = QuareFen.Constants.InstallConfigurationDataConstants.AppCenterDefaultProductModulesPair;
-                    }
-
-                    _rootM05D04di._singletonDefaultInstallConfigurationDataGeneratorM05D04di63 = new QuareFen.Configuration.Installer.DefaultInstallConfigurationDataGenerator(_rootM05D04di._singletonDefaultProductModulesPairM05D04di65);
-                }
-
-                QuareFen.Core.Contracts.Interfaces.ILogger logger = _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40;
-                QuareFen.Data.IInstallConfigurationDataGenerator generator = _rootM05D04di._singletonDefaultInstallConfigurationDataGeneratorM05D04di63;
-                // Built on the same file path as FileInstallConfigurationDataSource, with
-                // different numeric arguments.
-                _rootM05D04di._singletonFileInstallConfigurationDataStoreM05D04di62 = new QuareFen.Configuration.Installer.FileInstallConfigurationDataStore(logger, generator, QuareFen.Constants.FilePathConstants.InstallConfigurationDataFilePath, 100, 10);
-            }
-        }
-
-        [MethodImpl(MethodImplOptions.AggressiveInlining)]
         private void EnsureInstallConfigurationManager()
         {
             if (_rootM05D04di._singletonInstallConfigurationManagerM05D04di64 == default)
@@ -271,14 +166,6 @@ namespace QuareFen.AppCenter.DIConfig
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        private QuareFen.Configuration.Installer.IInstallConfigurationManager GetInstallConfigurationManager()
-        {
-            EnsureInstallConfigurationManager();
-            var transientResult = _rootM05D04di._singletonInstallConfigurationManagerM05D04di64;
-            return transientResult;
-        }
-
-        [MethodImpl(MethodImplOptions.AggressiveInlining)]
         private QuareFen.Telemetry.ITelemetry GetTelemetry()
         {
             // Double-checked lock. Every caller gets the same MsTelemetry.Instance.
@@ -300,7 +187,7 @@ namespace QuareFen.AppCenter.DIConfig
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         private QuareFen.AppCenter.IO.ILockedFileManager GetLockedFileManager()
         {
-            acy();
+            EnsureLockedFileManager();
             var transientResult = _rootM05D04di._singletonLockedFileManagerM05D04di82;
             return transientResult;
         }
@@ -344,58 +231,6 @@ namespace QuareFen.AppCenter.DIConfig
 
             var transientResult = _rootM05D04di._singletonAppResourcesProviderM05D04di126;
             return transientResult;
-        }
-
-        [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        private void EnsureTestConfiguration()
-        {
-            if (_rootM05D04di._singletonITestConfigurationM05D04di55 == default)
-            {
-                if (_rootM05D04di._singletonDeploymentContextM05D04di53 == default)
-                {
-                    _rootM05D04di._singletonDeploymentContextM05D04di53 = new QuareFen.Windows.DeploymentContext();
-                }
-
-                if (_rootM05D04di._singletonXDocumentLoaderM05D04di54 == default)
-                {
-                    // The loader gets a NullLogger because the real logger is itself built from
-                    // the test configuration this loader reads. Using that logger here would be
-                    // circular.
-                    _rootM05D04di._singletonXDocumentLoaderM05D04di54 = new QuareFen.Configuration.XDocumentLoader(new QuareFen.Logging.NullLogger());
-                }
-
-                QuareFen.Windows.IDeploymentContext deploymentContext = _rootM05D04di._singletonDeploymentContextM05D04di53;
-                QuareFen.Configuration.IXDocumentLoader documentLoader = _rootM05D04di._singletonXDocumentLoaderM05D04di54;
-                // The configuration path depends on the deployment type, so DeploymentContext must
-                // exist first.
-                var configurationPath = QuareFen.Windows.TestConfigurationPathProvider.GetConfigurationPath(deploymentContext.DeploymentType);
-                // Passes a null TimeSpan? to ReloadingXDocumentProvider.
-                QuareFen.Configuration.IXDocumentProvider documentProvider = new QuareFen.Configuration.ReloadingXDocumentProvider(documentLoader, configurationPath, default(TimeSpan?));
-                QuareFen.Configuration.ITestConfiguration testConfiguration = new QuareFen.Configuration.TestConfiguration(documentProvider);
-                _rootM05D04di._singletonITestConfigurationM05D04di55 = testConfiguration;
-            }
-        }
-
-        [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        private void EnsureMicrosoftLogger()
-        {
-            if (_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39 == default)
-            {
-                // The Microsoft logger is created from the test configuration, so that must exist
-                // before CreateLogger is called.
-                EnsureTestConfiguration();
-                if (_rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38 == default)
-                {
-                    _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38 = new AppCenterLoggerFactory();
-                }
-
-                QuareFen.Configuration.ITestConfiguration testConfiguration = _rootM05D04di._singletonITestConfigurationM05D04di55;
-                IAppCenterLoggerFactory loggerFactory = _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38;
-                _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39 = loggerFactory.CreateLogger(testConfiguration);
-                // Only this logger is registered for disposal here. Dispose releases it together
-                // with the other registered entries.
-                _rootM05D04di._disposablesM05D04di[_rootM05D04di._disposeIndexM05D04di++] = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-            }
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -475,7 +310,8 @@ namespace QuareFen.AppCenter.DIConfig
             ResolverM05D04di<IUserFlowProvider>.Value = resolver9;
             // The table is built from the ten pairs listed here. The 20u argument is passed to
             // Buckets.Create, which returns the bucket size used by ResolveM05D04di.
-            _bucketsM05D04di = Buckets<Type, IResolver<Composition, object>>.Create(20u, out _bucketSizeM05D04di, new Pair<Type, IResolver<Composition, object>>(typeof(Bootstrapper), resolver0), new Pair<Type, IResolver<Composition, object>>(typeof(QuareFen.Core.Contracts.Interfaces.ILogger), resolver1), new Pair<Type, IResolver<Composition, object>>(typeof(QuareFen.Telemetry.ITelemetry), resolver2), new Pair<Type, IResolver<Composition, object>>(typeof(QuareFen.AppCenter.ViewModels.MainWindowViewModel), resolver3), new Pair<Type, IResolver<Composition, object>>(typeof(QuareFen.AppCenter.Analytics.AnalyticsClient), resolver4), new Pair<Type, IResolver<Composition, object>>(typeof(QuareFen.AppCenter.Installations.IAutoInstallationsProvider), resolver5), new Pair<Type, IResolver<Composition, object>>(typeof(IAppVersionProvider), resolver6), new Pair<Type, IResolver<Composition, object>>(typeof(IInstallationSourceUiDescriptorProvider), resolver7), new Pair<Type, IResolver<Composition, object>>(typeof(IInstallationErrorInfoProvider), resolver8), new Pair<Type, IResolver<Composition, object>>(typeof(IUserFlowProvider), resolver9));
+            _bucketsM05D04di = Buckets<IResolver<Composition, object>>.Create(20u, out uint bucketSizeM05D04di, new Pair<IResolver<Composition, object>>[] { new Pair<IResolver<Composition, object>>(typeof(Bootstrapper), resolver0), new Pair<IResolver<Composition, object>>(typeof(QuareFen.Core.Contracts.Interfaces.ILogger), resolver1), new Pair<IResolver<Composition, object>>(typeof(QuareFen.Telemetry.ITelemetry), resolver2), new Pair<IResolver<Composition, object>>(typeof(QuareFen.AppCenter.ViewModels.MainWindowViewModel), resolver3), new Pair<IResolver<Composition, object>>(typeof(QuareFen.AppCenter.Analytics.AnalyticsClient), resolver4), new Pair<IResolver<Composition, object>>(typeof(QuareFen.AppCenter.Installations.IAutoInstallationsProvider), resolver5), new Pair<IResolver<Composition, object>>(typeof(IAppVersionProvider), resolver6), new Pair<IResolver<Composition, object>>(typeof(IInstallationSourceUiDescriptorProvider), resolver7), new Pair<IResolver<Composition, object>>(typeof(IInstallationErrorInfoProvider), resolver8), new Pair<IResolver<Composition, object>>(typeof(IUserFlowProvider), resolver9) });
+            _bucketSizeM05D04di = (int)bucketSizeM05D04di;
         }
 
         /// <summary>
