@@ -100,8 +100,7 @@ namespace Windows.Internal
     {
         private readonly object sync = new object();
         private AsyncOperationProgressHandler<TResult, TProgress> progress;
-        private bool hasPendingReport;
-        private TProgress pendingReport;
+        private readonly List<TProgress> pendingReports = new List<TProgress>();
 
         public TaskAsyncOperationWithProgress(Func<CancellationToken, Action<TProgress>, Task<TResult>> work)
         {
@@ -109,30 +108,28 @@ namespace Windows.Internal
         }
 
         /// <summary>
-        /// The handler of progress reports. The work starts before a caller can attach it, so the latest report made
-        /// before then is handed to the handler when it is attached.
+        /// The handler of progress reports. The work starts before a caller can attach it, so the reports made before
+        /// then are handed to the first handler when it is attached.
         /// </summary>
         public AsyncOperationProgressHandler<TResult, TProgress> Progress
         {
             get => progress;
             set
             {
-                TProgress pending = default;
-                bool replay;
+                List<TProgress> pending;
                 lock (sync)
                 {
                     progress = value;
-                    replay = value != null && hasPendingReport;
-                    if (replay)
+                    pending = value != null ? pendingReports.ToList() : new List<TProgress>();
+                    if (value != null)
                     {
-                        pending = pendingReport;
-                        hasPendingReport = false;
+                        pendingReports.Clear();
                     }
                 }
 
-                if (replay)
+                foreach (var report in pending)
                 {
-                    value(this, pending);
+                    value(this, report);
                 }
             }
         }
@@ -145,8 +142,7 @@ namespace Windows.Internal
                 handler = progress;
                 if (handler == null)
                 {
-                    hasPendingReport = true;
-                    pendingReport = value;
+                    pendingReports.Add(value);
                     return;
                 }
             }
