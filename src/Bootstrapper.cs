@@ -81,14 +81,14 @@ namespace QuareFen.AppCenter
 
             // Create default configuration and parse arguments.
             var launchContext = new LaunchContext();
-            // When the arguments cannot be parsed, defaults apply: a user launch, a fresh session
-            // ID and no restore. A parse failure never stops the launch.
+            // When the arguments cannot be parsed, defaults apply: a user launch, a fresh tracking
+            // ID and not silent. A parse failure never stops the launch.
             if (!new ConfigurationParser(logger, telemetry).TryParse(args, launchContext, out AppCenterConfiguration parsedConfiguration))
             {
                 parsedConfiguration = new AppCenterConfiguration(
                     launchType: AppCenterEvents.LaunchType.User,
-                    sessionId: Guid.NewGuid().ToString(),
-                    restore: false);
+                    trackingId: Guid.NewGuid().ToString(),
+                    isSilent: false);
             }
 
             // Write configuration values.
