@@ -193,12 +193,13 @@ namespace QuareFen.AppCenter.Installations
             }
 
             // Status, version and error come from the last source that ran, which is either the
-            // first failure or the final success.
+            // first failure or the final success. When no source ran, nothing was left to install,
+            // so the snapshot counts as completed.
             var aggregatedInstallationResult = new PackageInstallationResult(installationSourceSnapshot.PackageInfo,
                                                                              installationSourceSnapshot.Children.Select(x => x.PackageInfo).ToList(),
-                                                                             installationResult.InstallationStatus,
-                                                                             installationResult.Version,
-                                                                             installationResult.Error);
+                                                                             installationResult?.InstallationStatus ?? InstallationResultStatus.Completed,
+                                                                             installationResult?.Version,
+                                                                             installationResult?.Error);
 
             return (aggregatedInstallationResult, installationResults);
         }
