@@ -2,6 +2,7 @@ using QuareFen.AppCenter.Configuration;
 using QuareFen.AppCenter.Installations;
 using QuareFen.Configuration;
 using QuareFen.Core.Contracts.Interfaces;
+using QuareFen.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;
