@@ -504,7 +504,7 @@ namespace QuareFen.AppCenter.DIConfig
                     .To<PackageInstaller>()
                 .Bind<IPackageUpdater>()
                     .As(Lifetime.Singleton)
-                    .To<PackageUpdater>()
+                    .To<global::QuareFen.PackageUpdater.Service.PackageUpdater>()
                 .Bind<IPackageInfoProvider>()
                     .As(Lifetime.Singleton)
                     .To<ProductionPackageInfoProvider>()
