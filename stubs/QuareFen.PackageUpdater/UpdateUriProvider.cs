@@ -3,6 +3,7 @@
 // the test setting UpdateServiceBaseUri when set (so that a run here points at this machine), else the
 // maker's update host.
 using QuareFen.Configuration;
+using QuareFen.Windows.ABTests;
 using System;
 
 namespace QuareFen.PackageUpdater.Service
@@ -22,11 +23,6 @@ namespace QuareFen.PackageUpdater.Service
     {
     }
 
-    /// <summary>The per-mille bucket of the client for staged roll-outs.</summary>
-    public interface IPermileProvider
-    {
-    }
-
     public class UpdateChannelTypeProvider : IUpdateChannelTypeProvider
     {
         public UpdateChannelTypeProvider(string channelType)
@@ -38,11 +34,6 @@ namespace QuareFen.PackageUpdater.Service
     }
 
     public class ClientVersionProvider : IClientVersionProvider
-    {
-    }
-
-    /// <summary>No staged roll-out bucket: every client gets the released manifest.</summary>
-    public class NullPermileProvider : IPermileProvider
     {
     }
 
@@ -85,5 +76,20 @@ namespace QuareFen.PackageUpdater.Service
 
             return new Uri(new Uri(baseAddress, UriKind.Absolute), Uri.EscapeDataString(appName) + ".appinstaller");
         }
+    }
+}
+
+namespace QuareFen.Windows.ABTests
+{
+    // Stand-in for the maker's A/B-test helpers (QuareFen.Windows.ABTests): the client's per-mille bucket.
+
+    /// <summary>The per-mille bucket of the client for staged roll-outs.</summary>
+    public interface IPermileProvider
+    {
+    }
+
+    /// <summary>No staged roll-out bucket: every client gets the released manifest.</summary>
+    public class NullPermileProvider : IPermileProvider
+    {
     }
 }
