@@ -1,0 +1,67 @@
+using System.Net;
+using QuareFen.AppCenter.Installations;
+using Xunit;
+
+namespace QuareFen.AppCenter.Tests
+{
+    public class InstallTests
+    {
+        public InstallTests()
+        {
+            TestEnvironment.Init();
+            TestEnvironment.Reset();
+        }
+
+        [Fact]
+        public async Task InstallingAnItem_DeploysTheManifestsPackage_RaisesCompletedAndSendsTheSuccessAnalytic()
+        {
+            using var collect = new CollectListener();
+            var folder = TestPackages.NewFolder();
+            var source = TestPackages.MobiPdf();
+            var msix = TestPackages.Msix(folder, source.PackageInfo.Id, "1.2.3.0");
+            TestPackages.AppInstaller(folder, source.PackageInfo.AppName, source.PackageInfo.Id, "1.2.3.0", Path.GetFileName(msix));
+            TestEnvironment.WriteSettings(("GA4Endpoint", collect.Endpoint), ("UpdateServiceBaseUri", TestPackages.BaseUri(folder)));
+            using var graph = new ProgramGraph();
+            graph.UseAnalyticsStreams();
+            var item = graph.ViewModel(source);
+            InstallationCompletedEventArgs completed = null;
+            graph.Manager.InstallationCompleted += (_, e) => completed = e;
+
+            var result = await item.RunInstallOrUninstallAsync(new InstallationSourceSnapshot(source, source.Children));
+
+            Assert.Equal(InstallationResultStatus.Completed, result.Result);
+            Assert.Equal(new Version(1, 2, 3, 0), graph.Manager.GetInstalledPackageVersion(source.PackageInfo));
+            Assert.Equal(InstallationResultStatus.Completed, completed?.PackageInstallationResult.InstallationStatus);
+            Assert.Contains("\"install_success_mobipdf\"", collect.WaitFor("install_success_mobipdf"));
+        }
+
+        [Fact]
+        public async Task CancellingAnInstallWhileItDeploys_EndsCancelled()
+        {
+            // The package is served by a local server that answers only once the test is over, so the deployment is
+            // still downloading it when the item's Cancel runs.
+            var port = TestPackages.FreePort();
+            using var server = new HttpListener();
+            server.Prefixes.Add($"http://127.0.0.1:{port}/");
+            server.Start();
+            var requested = server.GetContextAsync();
+            var folder = TestPackages.NewFolder();
+            var source = TestPackages.MobiPdf();
+            TestPackages.AppInstaller(folder, source.PackageInfo.AppName, source.PackageInfo.Id, "1.0.0.0", $"http://127.0.0.1:{port}/MobiPdf.msix");
+            TestEnvironment.WriteSettings(("UpdateServiceBaseUri", TestPackages.BaseUri(folder)));
+            using var graph = new ProgramGraph();
+            var item = graph.ViewModel(source);
+
+            var install = item.RunInstallOrUninstallAsync(new InstallationSourceSnapshot(source, source.Children));
+            Assert.Same(requested, await Task.WhenAny(requested, Task.Delay(TimeSpan.FromSeconds(20))));
+            Assert.True(item.CancelCommand.CanExecute());
+            item.CancelCommand.Execute();
+            var finished = await Task.WhenAny(install, Task.Delay(TimeSpan.FromSeconds(20)));
+
+            Assert.Same(install, finished);
+            Assert.Equal(InstallationResultStatus.Cancelled, install.Result.Result);
+            Assert.Null(graph.Manager.GetInstalledPackageVersion(source.PackageInfo));
+            Assert.False(item.CanCancel);
+        }
+    }
+}
