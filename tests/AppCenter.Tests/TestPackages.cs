@@ -73,7 +73,7 @@ namespace QuareFen.AppCenter.Tests
                 new XElement(ns + "Applications", application)));
 
             var path = Path.Combine(folder, $"{name}_{version}.msix");
-            using (var archive = ZipFile.Open(path, ZipArchiveMode.Create))
+            using (var archive = new ZipArchive(File.Create(path), ZipArchiveMode.Create))
             {
                 using (var writer = new StreamWriter(archive.CreateEntry("AppxManifest.xml").Open()))
                 {
