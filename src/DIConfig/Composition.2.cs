@@ -407,7 +407,7 @@ namespace QuareFen.AppCenter.DIConfig
                                 // Worked example: for a Desktop deployment, configDirPath becomes
                                 // LocalApplicationData combined with this folder name and
                                 // "AppCenter".
-                                quareFenFolderName = MsAppDataPathProvider.GetQuareFenFolderName(deploymentContextM05D04di2.DeploymentType);
+                                quareFenFolderName = QuareFen.Windows.MsAppDataPathProvider.GetQuareFenFolderName(deploymentContextM05D04di2.DeploymentType);
                                 if (deploymentContextM05D04di2.DeploymentType == QuareFen.Platform.DeploymentType.SideLoading)
                                 {
                                     // ApplicationData.Current needs package identity, so it is

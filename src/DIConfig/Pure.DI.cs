@@ -42,7 +42,7 @@ namespace QuareFen.AppCenter.DIConfig
                 QuareFen.Windows.IDeploymentContext deploymentContext = _rootM05D04di._singletonDeploymentContextM05D04di53;
                 QuareFen.Core.Contracts.Interfaces.ILogger logger = _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40;
                 Quarefen.GA4Analytics.IApplicationActivation applicationActivation = _rootM05D04di._singletonUIApplicationActivationM05D04di72;
-                var folderName = MsAppDataPathProvider.GetQuareFenFolderName(deploymentContext.DeploymentType);
+                var folderName = QuareFen.Windows.MsAppDataPathProvider.GetQuareFenFolderName(deploymentContext.DeploymentType);
                 string baseFolder;
                 // Only SideLoading and Desktop deployments have a data folder. Any other type
                 // throws NotSupportedException.
