@@ -217,7 +217,7 @@ namespace QuareFen.AppCenter.Tests
                 new PackageDependenciesProvider(Logger, Telemetry,
                     new AppInstallerDependenciesProvider(Logger, new AppxPackageReaderFactory(Logger), new AppxManifestReader(new AsyncXDocumentLoader()))),
                 new AppInstallerDownloader("QuareFen-Installer/1.0"),
-                new UpdateUriProvider(TestConfiguration, new UpdateChannelTypeProvider("AppCenter"), new ClientVersionProvider(), new NullPermileProvider()),
+                new UpdateUriProvider(TestConfiguration, new UpdateChannelTypeProvider("AppCenter"), new ClientVersionProvider(), new QuareFen.Windows.ABTests.NullPermileProvider()),
                 new ExternalPackageInstallationManager(
                     new ExternalPackageInstallationDetector(new WebView2InstallationDetector(Logger, Telemetry)),
                     new ExternalPackageInstaller(comInstanceProvider, new WebView2Installer(Logger), Telemetry, Logger), Telemetry, Logger),
