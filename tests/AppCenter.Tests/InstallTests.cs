@@ -59,7 +59,7 @@ namespace QuareFen.AppCenter.Tests
             var finished = await Task.WhenAny(install, Task.Delay(TimeSpan.FromSeconds(20)));
 
             Assert.Same(install, finished);
-            Assert.Equal(InstallationResultStatus.Cancelled, install.Result.Result);
+            Assert.Equal(InstallationResultStatus.Cancelled, (await install).Result);
             Assert.Null(graph.Manager.GetInstalledPackageVersion(source.PackageInfo));
             Assert.False(item.CanCancel);
         }

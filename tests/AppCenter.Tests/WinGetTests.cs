@@ -83,7 +83,7 @@ namespace QuareFen.AppCenter.Tests
             cancellation.Cancel();
 
             Assert.Same(install, await Task.WhenAny(install, Task.Delay(TimeSpan.FromSeconds(20))));
-            Assert.Equal(InstallationResultStatus.Cancelled, install.Result.InstallationStatus);
+            Assert.Equal(InstallationResultStatus.Cancelled, (await install).InstallationStatus);
         }
     }
 }
