@@ -198,9 +198,17 @@ namespace QuareFen.AppCenter.Tests
     {
         private const string StampOid = "1.3.6.1.4.1.35432.134517";
 
+        // Every copy of this run lives under one temporary folder, removed when the test domain ends.
+        private static readonly string Root = Path.Combine(Path.GetTempPath(), "appcenter-exe-" + Guid.NewGuid().ToString("N"));
+
+        static Exe()
+        {
+            AppDomain.CurrentDomain.DomainUnload += (_, _) => Directory.Delete(Root, true);
+        }
+
         private static string NewPath(string name)
         {
-            string directory = Path.Combine(Path.GetTempPath(), "appcenter-exe-" + Guid.NewGuid().ToString("N"));
+            string directory = Path.Combine(Root, Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(directory);
             return Path.Combine(directory, name);
         }
