@@ -53,9 +53,13 @@ namespace QuareFen.AppCenter.Tests
             AppDomain.Unload(domain);
 
             var received = new List<(string Query, JsonElement Body)>();
+            // Only this program's requests: a program object of an earlier test may still be sending its own.
             while (received.Count < 4 && requests.TryTake(out var request, TimeSpan.FromSeconds(20)))
             {
-                received.Add(request);
+                if (request.Body.GetRawText().Contains(trackingId))
+                {
+                    received.Add(request);
+                }
             }
 
             Assert.Equal(
