@@ -50,6 +50,9 @@ namespace QuareFen.AppCenter.Tests
             releaseFirst.SetResult(true);
             Task both = Task.WhenAll(first, second);
             Assert.Same(both, await Task.WhenAny(both, Task.Delay(Timeout)));
+            // The queue completes its callers' tasks on its own loop, so this method may now be running there, where the
+            // action has not yet ended and Dispose would wait for the loop itself: leave it.
+            await Task.Yield();
 
             Assert.Equal(new[] { "first start", "first end", "second start", "second end" }, log);
             Assert.Equal(1, mostRunning);
@@ -70,6 +73,7 @@ namespace QuareFen.AppCenter.Tests
             var exception = await Assert.ThrowsAsync<InvalidOperationException>(() => failing);
             Assert.Equal("boom", exception.Message);
             Assert.Same(expected, await next);
+            await Task.Yield();
         }
     }
 }
