@@ -73,12 +73,10 @@ namespace QuareFen.AppCenter.Installations {
             if (currentExecutingIndex >= 0) {
                 InstallationSource installationSource = this.installationSources[currentExecutingIndex];
                 var progressWeight = this.GetProgressWeight(installationSource);
-                // Example: weights [1, 3, 1] give a total of 5. Index 1 at 50% yields 1/5*100 =
-                // 20, plus 50*0.6 = 30, which is 50 overall. The cast truncates, for example 49.9
+                // Example: weights [1, 3, 1] give a total of 5. Index 1 at 50% yields (1*100 +
+                // 50*3) / 5 = 50 overall. The integer division truncates, for example 49.9
                 // becomes 49.
-                double percentageWeight = (double)progressWeight / (double)totalProgressWeight;
-                double accumulatedPercentage = (double)this.GetAccumulatedProgressWeight(currentExecutingIndex) / (double)totalProgressWeight * 100;
-                progressPercentage = (uint)(accumulatedPercentage + (packageProgress * percentageWeight));
+                progressPercentage = (uint)((this.GetAccumulatedProgressWeight(currentExecutingIndex) * 100 + packageProgress * progressWeight) / totalProgressWeight);
                 progressState = this.GetAccumulatedState(currentExecutingIndex, packageState, packageProgress);
             }
 

@@ -34,6 +34,11 @@ namespace QuareFen.AppCenter.Tests
             var other = new PackageInfo("other", "app.other", "publisher", PackageType.Package, "other");
             Assert.Equal((42u, InstallationProgressState.Preparing),
                 accumulator.GetProgressInfo(other, 42, InstallationProgressState.Preparing));
+
+            // Three equal weights: the last package at 100 is the whole batch, exactly 100.
+            InstallationSource third = Source("third");
+            var equalWeights = new InstallationProgressAccumulator(new[] { Source("first"), Source("second"), third });
+            Assert.Equal(100u, equalWeights.GetProgressInfo(third.PackageInfo, 100, InstallationProgressState.Processing).Progress);
         }
     }
 }
