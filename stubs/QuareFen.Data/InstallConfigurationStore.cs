@@ -83,8 +83,10 @@ namespace QuareFen.Configuration.Installer
             {
                 try
                 {
-                    using (var stream = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.None))
+                    // Emptied only once the open has succeeded, so a file another holder keeps open stays as it is.
+                    using (var stream = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None))
                     {
+                        stream.SetLength(0);
                         stream.Write(json, 0, json.Length);
                     }
 

@@ -105,7 +105,7 @@ namespace QuareFen.AppCenter.Tests
         }
 
         [Fact]
-        public void Update_AfterLock_RewritesTheLockedFileWithEulaVersion_AndInvalidatesTheCache()
+        public void Update_AfterLock_RewritesTheLockedFileWithEulaVersion_InvalidatesTheCache_AndKeepsTheFile()
         {
             TestEnvironment.Reset();
             using var program = new ProgramObjects();
@@ -116,6 +116,8 @@ namespace QuareFen.AppCenter.Tests
 
             new InstallConfigurationDataUpdater(program.DataProvider, lockedFileManager, program.DataProvider)
                 .Update(data => data.EulaVersion = 4);
+            // The running program reads the data again while it holds the lock: that read rebuilds it and tries to store it.
+            Assert.NotSame(before, program.DataProvider.GetInstallConfigurationData());
 
             using (var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
             {
@@ -123,8 +125,6 @@ namespace QuareFen.AppCenter.Tests
                 Assert.Equal(4, stored.EulaVersion);
                 Assert.Equal(before.AnalyticsId, stored.AnalyticsId);
             }
-
-            Assert.NotSame(before, program.DataProvider.GetInstallConfigurationData());
         }
 
         private static InstallConfigurationData Deserialize(string json) =>
