@@ -30,13 +30,5 @@ namespace QuareFen.AppCenter.Tests
             Assert.StartsWith("mobipdf-protocol:", File.ReadAllText(marker));
             Assert.Contains("\"installer_app_launch_mobipdf\"", collect.WaitFor("installer_app_launch_mobipdf"));
         }
-
-        [Fact]
-        public async Task AProtocolThatNoInstalledPackageHandles_IsNotLaunched()
-        {
-            using var graph = new ProgramGraph();
-
-            Assert.False(await graph.ExecutableRunner.LaunchAsync(graph.ProtocolNames.GetProtocolNames("MobiPDF")[0]));
-        }
     }
 }

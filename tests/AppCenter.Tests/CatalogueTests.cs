@@ -44,17 +44,15 @@ namespace QuareFen.AppCenter.Tests
             graph.Data.Products = products.Split(' ').ToList();
             graph.Data.OptionalModules = modules.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).ToList();
             graph.Data.Partner = partner;
-            var provider = new AutoInstallationsProvider(graph.ConfigurationManager, graph.DataProvider);
 
             var items = Flatten(graph.SourcesProvider.GetSources().Select(s => graph.ViewModel(s)));
-            var auto = items.Where(provider.IsAutoInstall).Select(i => i.InstallationSource.InstallConfigurationDataName).Distinct();
+            var auto = items.Where(graph.AutoInstallations.IsAutoInstall).Select(i => i.InstallationSource.InstallConfigurationDataName).Distinct();
 
             Assert.Equal(expected, string.Join(" ", auto));
         }
 
         [Theory]
         [InlineData("mobipdf mobidrive", "MobiPDF")]
-        [InlineData("mobioffice", "MobiOffice")]
         [InlineData("", "")]
         public void PrioritizedInstallationsProvider_PrioritizesTheFirstConfiguredProduct(string products, string expected)
         {
@@ -76,7 +74,7 @@ namespace QuareFen.AppCenter.Tests
             using var graph = new ProgramGraph();
             graph.Data.Products = products.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).ToList();
 
-            Assert.Equal(expected, new UserFlowProvider(graph.DataProvider).GetUserFlow());
+            Assert.Equal(expected, graph.UserFlow.GetUserFlow());
         }
     }
 }

@@ -1,8 +1,5 @@
-using System.Reflection;
 using CommonServiceLocator;
 using QuareFen.AppCenter.Analytics;
-using QuareFen.AppCenter.Configuration;
-using QuareFen.AppCenter.DIConfig;
 using QuareFen.AppCenter.Installations;
 using QuareFen.Core.Contracts.Interfaces;
 using QuareFen.Telemetry;
@@ -21,17 +18,8 @@ namespace QuareFen.AppCenter.Tests
         [Fact]
         public void EveryLoadableRootResolvesOnceThroughEachPath()
         {
-            using var composition = new Composition();
-            var serviceLocator = new PureDiServiceLocator(composition);
-            ServiceLocator.SetLocatorProvider(() => serviceLocator);
-
-            // RunApp stores the parsed configuration before anything reads it; do the same through the Bootstrapper's storage.
-            var bootstrapper = composition.Resolve<Bootstrapper>();
-            var storage = (IConfigurationStorage)typeof(Bootstrapper)
-                .GetField("configurationStorage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bootstrapper);
-            new ConfigurationParser(new QuareFen.Logging.NullLogger(), composition.Resolve<ITelemetry>())
-                .TryParse(["--silent"], new LaunchContext(), out var configuration);
-            storage.SetConfiguration(configuration);
+            using var graph = new ProgramGraph("--silent");
+            var composition = graph.Composition;
 
             void Check<T>()
                 where T : class
@@ -52,7 +40,7 @@ namespace QuareFen.AppCenter.Tests
             Check<IInstallationSourceUiDescriptorProvider>();
             Check<IInstallationErrorInfoProvider>();
             Check<IUserFlowProvider>();
-            Assert.Same(bootstrapper, composition.Resolve<Bootstrapper>());
+            Assert.Same(graph.Bootstrapper, composition.Resolve<Bootstrapper>());
         }
     }
 }

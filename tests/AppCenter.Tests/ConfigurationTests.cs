@@ -13,8 +13,8 @@ namespace QuareFen.AppCenter.Tests
         [InlineData(false)]
         public void TryParse_ReadsSilentFromTheArgumentOrTheProtocolUri(bool expectedSilent, params string[] args)
         {
-            using var program = new ProgramObjects();
-            var parser = new ConfigurationParser(program.Logger, program.Telemetry);
+            using var graph = new ProgramGraph();
+            var parser = new ConfigurationParser(graph.Logger, graph.Telemetry);
 
             Assert.True(parser.TryParse(args, new LaunchContext(), out var configuration));
             Assert.True(parser.TryParse(args, new LaunchContext(), out var secondConfiguration));
@@ -29,8 +29,8 @@ namespace QuareFen.AppCenter.Tests
         {
             var manager = new ConfigurationManager();
             Assert.Throws<InvalidOperationException>(() => manager.GetConfiguration());
-            using var program = new ProgramObjects();
-            var parser = new ConfigurationParser(program.Logger, program.Telemetry);
+            using var graph = new ProgramGraph();
+            var parser = new ConfigurationParser(graph.Logger, graph.Telemetry);
             parser.TryParse(new string[0], new LaunchContext(), out var first);
             parser.TryParse(new[] { "--silent" }, new LaunchContext(), out var second);
 

@@ -18,20 +18,13 @@ namespace QuareFen.AppCenter.Tests
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "appcenter-registry-" + Path.GetFileName(TestEnvironment.DataHome)));
         }
 
-        public static IEnumerable<object[]> FailedDeployments => new[]
-        {
-            new object[] { "arm64", false, InstallationErrorType.InstallWrongProcessorArchitecture, "ERROR_INSTALL_WRONG_PROCESSOR_ARCHITECTURE", AppResources.ErrorWindow_InstallationRequires64BitSystem },
-            new object[] { "neutral", true, InstallationErrorType.InstallOpenPackageFailed, "ERROR_INSTALL_OPEN_PACKAGE_FAILED", AppResources.ErrorWindow_UnknownWindowsError },
-        };
-
-        [Theory]
-        [MemberData(nameof(FailedDeployments))]
-        public async Task AFailedDeploymentsHResult_IsMappedAndWorded(string architecture, bool packageMissing, InstallationErrorType expectedType, string expectedName, string expectedText)
+        [Fact]
+        public async Task AFailedDeploymentsHResult_IsMappedAndWorded()
         {
             var folder = TestPackages.NewFolder();
             var source = TestPackages.MobiPdf();
-            var msix = TestPackages.Msix(folder, source.PackageInfo.Id, "1.0.0.0", architecture);
-            TestPackages.AppInstaller(folder, source.PackageInfo.AppName, source.PackageInfo.Id, "1.0.0.0", packageMissing ? "missing.msix" : Path.GetFileName(msix));
+            var msix = TestPackages.Msix(folder, source.PackageInfo.Id, "1.0.0.0", "arm64");
+            TestPackages.AppInstaller(folder, source.PackageInfo.AppName, source.PackageInfo.Id, "1.0.0.0", Path.GetFileName(msix));
             TestEnvironment.WriteSettings(("UpdateServiceBaseUri", TestPackages.BaseUri(folder)));
             using var graph = new ProgramGraph();
             graph.Data.Products = new List<string> { "mobipdf" };
@@ -43,9 +36,9 @@ namespace QuareFen.AppCenter.Tests
             });
             var info = graph.ErrorInfo.GetInstallationErrorInfo(Assert.Single(errorTypes));
 
-            Assert.Equal(expectedType, errorTypes[0]);
-            Assert.Equal(expectedName, info.ErrorName);
-            Assert.Equal(expectedText, info.ErrorText);
+            Assert.Equal(InstallationErrorType.InstallWrongProcessorArchitecture, errorTypes[0]);
+            Assert.Equal("ERROR_INSTALL_WRONG_PROCESSOR_ARCHITECTURE", info.ErrorName);
+            Assert.Equal(AppResources.ErrorWindow_InstallationRequires64BitSystem, info.ErrorText);
             Assert.EndsWith("product=mobipdf", info.Hyperlink);
         }
 

@@ -1,21 +1,9 @@
 using System.Diagnostics;
 using System.Text;
 using System.Text.Json;
-using QuareFen.AppCenter.Analytics;
-using QuareFen.AppCenter.Configuration;
-using QuareFen.AppCenter.IO;
 using QuareFen.AppCenter.Payload;
-using QuareFen.Configuration;
-using QuareFen.Configuration.Installer;
 using QuareFen.Constants;
-using QuareFen.Constants.Analytics;
-using QuareFen.Core.Contracts.Interfaces;
 using QuareFen.Data;
-using QuareFen.Logging;
-using QuareFen.Telemetry;
-using QuareFen.Windows;
-using Quarefen.GA4Analytics;
-using Quarefen.GA4AnalyticsLegacy;
 using Xunit;
 
 namespace QuareFen.AppCenter.Tests
@@ -73,7 +61,7 @@ namespace QuareFen.AppCenter.Tests
 
         private static void ReadInstallConfigurationInProgram()
         {
-            using var program = new ProgramObjects();
+            using var program = new ProgramGraph();
             var data = program.DataProvider.GetInstallConfigurationData();
             AppDomain.CurrentDomain.SetData("data", JsonSerializer.Serialize(data, JsonSourceGenerationContext.Default.InstallConfigurationData));
         }
@@ -100,22 +88,21 @@ namespace QuareFen.AppCenter.Tests
             Assert.Equal(expectedException, exception?.GetType());
             Assert.Equal(expectedException == null ? stamp : null, read == null ? null : Encoding.UTF8.GetString(read));
             // SignaturePayloadReader turns every outcome but the stamp into a failed read, so the fallback runs.
-            using var program = new ProgramObjects();
-            Assert.Equal(expectedException == null, new SignaturePayloadReader(program.Logger, program.Telemetry).TryReadPayload(exe, out _));
+            using var program = new ProgramGraph();
+            Assert.Equal(expectedException == null, program.SignaturePayloadReader.TryReadPayload(exe, out _));
         }
 
         [Fact]
         public void Update_AfterLock_RewritesTheLockedFileWithEulaVersion_InvalidatesTheCache_AndKeepsTheFile()
         {
             TestEnvironment.Reset();
-            using var program = new ProgramObjects();
+            using var program = new ProgramGraph();
             var before = program.DataProvider.GetInstallConfigurationData();
             string path = FilePathConstants.InstallConfigurationDataFilePath;
-            using var lockedFileManager = new LockedFileManager(new FileWriteLockFactory(program.Logger, program.Telemetry), path);
-            lockedFileManager.Lock();
+            // As Bootstrapper does for the whole run.
+            program.LockedFileManager.Lock();
 
-            new InstallConfigurationDataUpdater(program.DataProvider, lockedFileManager, program.DataProvider)
-                .Update(data => data.EulaVersion = 4);
+            program.Updater.Update(data => data.EulaVersion = 4);
             // The running program reads the data again while it holds the lock: that read rebuilds it and tries to store it.
             Assert.NotSame(before, program.DataProvider.GetInstallConfigurationData());
 
@@ -129,68 +116,6 @@ namespace QuareFen.AppCenter.Tests
 
         private static InstallConfigurationData Deserialize(string json) =>
             JsonSerializer.Deserialize(json, JsonSourceGenerationContext.Default.InstallConfigurationData);
-    }
-
-    /// <summary>
-    /// The objects of the install configuration and analytics, built as Composition.SetUp.cs binds them, with the
-    /// test settings file, the data folder and the running AppCenter.exe of this app domain behind them.
-    /// </summary>
-    internal sealed class ProgramObjects : IDisposable
-    {
-        private readonly MicrosoftLoggerImpl microsoftLogger;
-        private readonly Lazy<AnalyticsClient> analyticsClient;
-
-        public ProgramObjects()
-        {
-            var deploymentContext = new DeploymentContext();
-            TestConfiguration = new TestConfiguration(new ReloadingXDocumentProvider(
-                new XDocumentLoader(new NullLogger()), TestConfigurationPathProvider.GetConfigurationPath(deploymentContext.DeploymentType)));
-            microsoftLogger = new AppCenterLoggerFactory().CreateLogger(TestConfiguration);
-            Logger = new QuareFenLoggerAdapter(microsoftLogger);
-            Telemetry = MsTelemetry.Instance;
-
-            string path = FilePathConstants.InstallConfigurationDataFilePath;
-            var generator = new DefaultInstallConfigurationDataGenerator(InstallConfigurationDataConstants.AppCenterDefaultProductModulesPair);
-            var manager = new InstallConfigurationManager(
-                Logger,
-                new FileInstallConfigurationDataSource(Logger, path, 100, 100),
-                new PayloadInstallConfigurationDataSource(Logger, Telemetry, new JsonPayloadParser(Logger, Telemetry),
-                    new FallbackPayloadReader(new SignaturePayloadReader(Logger, Telemetry), new ExePayloadReader(Logger, Telemetry), Logger)),
-                new FileInstallConfigurationDataStore(Logger, generator, path, 100, 10),
-                generator);
-            DataProvider = new InstallConfigurationDataProvider(() => manager);
-
-            string analyticsFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-                MsAppDataPathProvider.GetQuareFenFolderName(deploymentContext.DeploymentType), "AppCenter");
-            analyticsClient = new Lazy<AnalyticsClient>(() => new AnalyticsClient(
-                new GA4AnalyticsAsyncImpl(analyticsFolder, Logger, new UIApplicationActivation()),
-                TestConfiguration,
-                DataProvider,
-                new NicknamesToGAConfigurationConverter(new EnvironmentContext(TestConfiguration), Logger, DefaultAnalyticsConfigurations.AppCenter),
-                new AnalyticStreamToNicknamesConverter(DataProvider),
-                new AppVersionProvider()));
-        }
-
-        public ITestConfiguration TestConfiguration { get; }
-
-        public ILogger Logger { get; }
-
-        public ITelemetry Telemetry { get; }
-
-        public InstallConfigurationDataProvider DataProvider { get; }
-
-        public AnalyticsClient AnalyticsClient => analyticsClient.Value;
-
-        /// <summary>Shuts the analytics down (sending what waits) and flushes the log.</summary>
-        public void Dispose()
-        {
-            if (analyticsClient.IsValueCreated)
-            {
-                AnalyticsClient.Dispose();
-            }
-
-            microsoftLogger.Dispose();
-        }
     }
 
     /// <summary>Copies of the built AppCenter.exe, signed with osslsigncode, stamped, with a trailer, and run.</summary>
@@ -270,7 +195,7 @@ namespace QuareFen.AppCenter.Tests
         /// so that the program's Assembly.Location is that exe, and gives back the domain (its data holds what the
         /// callback set); the caller unloads it.
         /// </summary>
-        public static AppDomain RunAsProgram(string exe, CrossAppDomainDelegate callback, params (string Key, object Value)[] data)
+        public static AppDomain RunAsProgram(string exe, CrossAppDomainDelegate callback)
         {
             string directory = Path.GetDirectoryName(NewPath("x"));
             foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
@@ -287,11 +212,6 @@ namespace QuareFen.AppCenter.Tests
             }
 
             var domain = AppDomain.CreateDomain("AppCenter " + Path.GetFileName(directory), null, setup);
-            foreach (var (key, value) in data)
-            {
-                domain.SetData(key, value);
-            }
-
             domain.DoCallBack(callback);
             return domain;
         }

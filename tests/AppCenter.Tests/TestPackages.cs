@@ -3,22 +3,19 @@ using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Xml.Linq;
+using System.Reflection;
+using CommonServiceLocator;
 using QuareFen.AppCenter.Analytics;
 using QuareFen.AppCenter.Configuration;
+using QuareFen.AppCenter.DIConfig;
 using QuareFen.AppCenter.Installations;
+using QuareFen.AppCenter.IO;
 using QuareFen.AppCenter.Payload;
 using QuareFen.AppCenter.ProcessManagement;
 using QuareFen.AppCenter.ViewModels;
-using QuareFen.Configuration;
-using QuareFen.Configuration.Installer;
-using QuareFen.Constants;
-using QuareFen.Constants.Analytics;
 using QuareFen.Core.Contracts.Interfaces;
 using QuareFen.Data;
-using QuareFen.Logging;
-using QuareFen.PackageUpdater.Service;
 using QuareFen.Telemetry;
-using QuareFen.Windows;
 using QuareFen.Windows.Packages;
 using Windows.Internal;
 
@@ -179,91 +176,53 @@ namespace QuareFen.AppCenter.Tests
     }
 
     /// <summary>
-    /// The program's objects joined as src/DIConfig joins them (same constructors, same collaborators, the stand-ins
-    /// of stubs/ behind them). The install configuration data is the program's own (read from the payload, else
-    /// generated); tests set on it what a payload would carry.
+    /// The program's objects taken from its composition as Program.Main builds it: the service locator set over it and
+    /// the launch options stored through the Bootstrapper's configuration storage. A root comes from Resolve; a
+    /// singleton that only MainWindowViewModel's getter reaches comes from the composition's own builder method that
+    /// fills its field. The install configuration data is the program's own (read from the payload, else generated);
+    /// tests set on it what a payload would carry.
     /// </summary>
     internal sealed class ProgramGraph : IDisposable
     {
+        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+
         public ProgramGraph(params string[] args)
         {
-            TestConfiguration = new TestConfiguration(new ReloadingXDocumentProvider(
-                new XDocumentLoader(new NullLogger()), TestConfigurationPathProvider.GetConfigurationPath(new DeploymentContext().DeploymentType)));
-            Logger = new QuareFenLoggerAdapter(new AppCenterLoggerFactory().CreateLogger(TestConfiguration));
-
-            var generator = new DefaultInstallConfigurationDataGenerator(InstallConfigurationDataConstants.AppCenterDefaultProductModulesPair);
-            var manager = new InstallConfigurationManager(Logger,
-                new FileInstallConfigurationDataSource(Logger, FilePathConstants.InstallConfigurationDataFilePath, 100, 100),
-                new PayloadInstallConfigurationDataSource(Logger, Telemetry, new JsonPayloadParser(Logger, Telemetry),
-                    new FallbackPayloadReader(new SignaturePayloadReader(Logger, Telemetry), new ExePayloadReader(Logger, Telemetry), Logger)),
-                new FileInstallConfigurationDataStore(Logger, generator, FilePathConstants.InstallConfigurationDataFilePath, 100, 10),
-                generator);
-            DataProvider = new InstallConfigurationDataProvider(() => manager);
-
+            var serviceLocator = new PureDiServiceLocator(Composition);
+            ServiceLocator.SetLocatorProvider(() => serviceLocator);
+            Bootstrapper = Composition.Resolve<Bootstrapper>();
             new ConfigurationParser(Logger, Telemetry).TryParse(args, new LaunchContext(), out var configuration);
             ConfigurationManager.SetConfiguration(configuration);
-
-            var analyticsFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-                MsAppDataPathProvider.GetQuareFenFolderName(new DeploymentContext().DeploymentType), "AppCenter");
-            Analytics = new AnalyticsService(Logger,
-                new AnalyticsClient(new GA4AnalyticsAsyncImpl(analyticsFolder, Logger, new Quarefen.GA4AnalyticsLegacy.UIApplicationActivation()),
-                    TestConfiguration, DataProvider,
-                    new NicknamesToGAConfigurationConverter(new EnvironmentContext(TestConfiguration), Logger, DefaultAnalyticsConfigurations.AppCenter),
-                    new AnalyticStreamToNicknamesConverter(DataProvider), new AppVersionProvider()),
-                ConfigurationManager, DataProvider);
-
-            var comInstanceProvider = new ComInstanceProvider(Logger);
-            PackageInstaller = new PackageInstaller(
-                new PackageDependenciesProvider(Logger, Telemetry,
-                    new AppInstallerDependenciesProvider(Logger, new AppxPackageReaderFactory(Logger), new AppxManifestReader(new AsyncXDocumentLoader()))),
-                new AppInstallerDownloader("QuareFen-Installer/1.0"),
-                new UpdateUriProvider(TestConfiguration, new UpdateChannelTypeProvider("AppCenter"), new ClientVersionProvider(), new QuareFen.Windows.ABTests.NullPermileProvider()),
-                new ExternalPackageInstallationManager(
-                    new ExternalPackageInstallationDetector(new WebView2InstallationDetector(Logger, Telemetry)),
-                    new ExternalPackageInstaller(comInstanceProvider, new WebView2Installer(Logger), Telemetry, Logger), Telemetry, Logger),
-                Telemetry, Logger);
-            var winGetInstaller = new WinGetInstaller(comInstanceProvider, Telemetry, Logger);
-            var winGetCliInstaller = new WinGetCliInstaller(Telemetry, Logger);
-            SourcesProvider = new InstallationSourcesProvider(new ProductionPackageInfoProvider(), DataProvider);
-            Manager = new InstallationsManager(Logger, SourcesProvider, ActionQueue, Analytics, PackageInstaller,
-                sources => new InstallationProgressAccumulator(sources), new InstallationSourcesBuilder(),
-                new ABTestWinGetInstaller(Logger, DataProvider, () => winGetInstaller, () => winGetCliInstaller), Telemetry);
-            ExecutableRunner = new ExecutableRunner(Logger);
-            Prioritized = new PrioritizedInstallationsProvider(Logger, DataProvider);
-            ErrorTypes = new InstallationErrorTypeProvider(new SideLoadingPolicyChecker(Logger, Telemetry));
-            ErrorInfo = new InstallationErrorInfoProvider(new UserFlowProvider(DataProvider));
-            Launcher = new AppLauncher(Analytics, ExecutableRunner, ProtocolNames, new ProductNameProvider(), Logger, Telemetry);
         }
 
-        public ITestConfiguration TestConfiguration { get; }
-        public ILogger Logger { get; }
-        public ITelemetry Telemetry { get; } = MsTelemetry.Instance;
-        public InstallConfigurationDataProvider DataProvider { get; }
-        public ConfigurationManager ConfigurationManager { get; } = new ConfigurationManager();
-        public AnalyticsService Analytics { get; }
-        public PackageInstaller PackageInstaller { get; }
-        public ActionQueue ActionQueue { get; } = new ActionQueue();
-        public InstallationSourcesProvider SourcesProvider { get; }
-        public InstallationsManager Manager { get; }
-        public ExecutableRunner ExecutableRunner { get; }
-        public PrioritizedInstallationsProvider Prioritized { get; }
+        public Composition Composition { get; } = new Composition();
+        public Bootstrapper Bootstrapper { get; }
+        public ConfigurationManager ConfigurationManager => Field<ConfigurationManager>(Bootstrapper, "configurationStorage");
+        public ILockedFileManager LockedFileManager => Field<ILockedFileManager>(Bootstrapper, "lockedFileManager");
+        public IAnalyticsService Analytics => Field<IAnalyticsService>(Bootstrapper, "analyticsService");
+        public ILogger Logger => Composition.Resolve<ILogger>();
+        public ITelemetry Telemetry => Composition.Resolve<ITelemetry>();
+        public IInstallationErrorInfoProvider ErrorInfo => Composition.Resolve<IInstallationErrorInfoProvider>();
+        public IAutoInstallationsProvider AutoInstallations => Composition.Resolve<IAutoInstallationsProvider>();
+        public IUserFlowProvider UserFlow => Composition.Resolve<IUserFlowProvider>();
+        public InstallConfigurationDataProvider DataProvider => Built<InstallConfigurationDataProvider>("EnsureInstallConfigurationDataProvider", "_singletonInstallConfigurationDataProviderM05D04di77");
+        public SignaturePayloadReader SignaturePayloadReader => Built<SignaturePayloadReader>("EnsureSignaturePayloadReader", "_singletonSignaturePayloadReaderM05D04di95");
+        public InstallationsManager Manager => Built<InstallationsManager>("aen", "_singletonInstallationsManagerM05D04di42");
+        public InstallationSourcesProvider SourcesProvider => Built<InstallationSourcesProvider>("aen", "_singletonInstallationSourcesProviderM05D04di44");
+        public PackageInstaller PackageInstaller => Built<PackageInstaller>("_initializePackageInstaller", "_singletonPackageInstallerM05D04di90");
+        public WinGetCliInstaller WinGetCliInstaller => Built<WinGetCliInstaller>("_initializeWinGetCliInstaller", "_singletonWinGetCliInstallerM05D04di108");
+        public ExecutableRunner ExecutableRunner => Built<ExecutableRunner>("aep", "_singletonExecutableRunnerM05D04di43");
+        public PrioritizedInstallationsProvider Prioritized => Built<PrioritizedInstallationsProvider>("aeq", "_singletonPrioritizedInstallationsProviderM05D04di46");
+
+        // The composition creates these in the same methods as WPF types (MainWindowViewModel's getter and the item
+        // view models' factories, which take a MainThreadDispatcher), which Mono cannot load; so they are built here by
+        // hand from its objects, and the item view models get the tests' inline dispatcher.
         public ProtocolNamesProvider ProtocolNames { get; } = new ProtocolNamesProvider();
-        public InstallationErrorTypeProvider ErrorTypes { get; }
-        public InstallationErrorInfoProvider ErrorInfo { get; }
-        public AppLauncher Launcher { get; }
         public PackageWatcher PackageWatcher { get; } = new PackageWatcher();
+        public InstallationErrorTypeProvider ErrorTypes => new InstallationErrorTypeProvider(new SideLoadingPolicyChecker(Logger, Telemetry));
+        public AppLauncher Launcher => new AppLauncher(Analytics, ExecutableRunner, ProtocolNames, new ProductNameProvider(), Logger, Telemetry);
+        public InstallConfigurationDataUpdater Updater => new InstallConfigurationDataUpdater(DataProvider, LockedFileManager, DataProvider);
 
-        /// <summary>The install configuration data the program holds (what the payload would carry).</summary>
-        public InstallConfigurationData Data => DataProvider.GetInstallConfigurationData();
-
-        /// <summary>Points the analytics streams at the nicknames of the stream table.</summary>
-        public void UseAnalyticsStreams()
-        {
-            Data.GA4QuareFenPrimary = "quarefen";
-            Data.GA4MobiPdfPrimary = "mobipdf";
-        }
-
-        /// <summary>An item view model as the composition's factory makes it: a group when the source has children.</summary>
         public InstallationSourceViewModelBase ViewModel(InstallationSource source, InstallationSourceViewModelBase parent = null)
         {
             var dispatcher = new ImmediateDispatcher();
@@ -277,6 +236,25 @@ namespace QuareFen.AppCenter.Tests
                 ExecutableRunner, Prioritized, Analytics, PackageWatcher, ProtocolNames);
         }
 
-        public void Dispose() => ActionQueue.Dispose();
+        /// <summary>The install configuration data the program holds (what the payload would carry).</summary>
+        public InstallConfigurationData Data => DataProvider.GetInstallConfigurationData();
+
+        /// <summary>Points the analytics streams at the nicknames of the stream table.</summary>
+        public void UseAnalyticsStreams()
+        {
+            Data.GA4QuareFenPrimary = "quarefen";
+            Data.GA4MobiPdfPrimary = "mobipdf";
+        }
+
+        private static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, Private).GetValue(owner);
+
+        private T Built<T>(string builder, string field)
+        {
+            typeof(Composition).GetMethod(builder, Private).Invoke(Composition, null);
+            return Field<T>(Composition, field);
+        }
+
+        /// <summary>Disposes what the composition holds: the action queue, the analytics (sending what waits) and the log.</summary>
+        public void Dispose() => Composition.Dispose();
     }
 }

@@ -56,9 +56,8 @@ namespace QuareFen.AppCenter.Tests
         public async Task WinGetCliInstaller_AnIdTheCatalogLacks_IsAnError()
         {
             using var graph = new ProgramGraph();
-            var installer = new WinGetCliInstaller(graph.Telemetry, graph.Logger);
 
-            var result = await installer.InstallAsync(TestPackages.MobiPdf().PackageInfo, null, null, CancellationToken.None);
+            var result = await graph.WinGetCliInstaller.InstallAsync(TestPackages.MobiPdf().PackageInfo, null, null, CancellationToken.None);
 
             Assert.Equal(InstallationResultStatus.Error, result.InstallationStatus);
             Assert.Null(graph.Manager.GetInstalledPackageVersion(TestPackages.MobiPdf().PackageInfo));
@@ -78,7 +77,7 @@ namespace QuareFen.AppCenter.Tests
             using var graph = new ProgramGraph();
             using var cancellation = new CancellationTokenSource();
 
-            var install = new WinGetCliInstaller(graph.Telemetry, graph.Logger).InstallAsync(packageInfo, null, null, cancellation.Token);
+            var install = graph.WinGetCliInstaller.InstallAsync(packageInfo, null, null, cancellation.Token);
             Assert.Same(requested, await Task.WhenAny(requested, Task.Delay(TimeSpan.FromSeconds(30))));
             cancellation.Cancel();
 
