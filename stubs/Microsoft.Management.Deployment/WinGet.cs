@@ -11,60 +11,38 @@ namespace Microsoft.Management.Deployment
     public enum ConnectResultStatus
     {
         Ok = 0,
-        CatalogError = 1,
-        SourceAgreementsNotAccepted = 2,
     }
 
     public enum FindPackagesResultStatus
     {
         Ok = 0,
-        BlockedByPolicy = 1,
-        CatalogError = 2,
-        InternalError = 3,
-        InvalidOptions = 4,
     }
 
     public enum PackageMatchField
     {
-        CatalogDefault = 0,
         Id = 1,
     }
 
     public enum PackageFieldMatchOption
     {
         Equals = 0,
-        EqualsCaseInsensitive = 1,
-        StartsWithCaseInsensitive = 2,
-        ContainsCaseInsensitive = 3,
     }
 
     public enum PackageInstallMode
     {
-        Default = 0,
         Silent = 1,
-        Interactive = 2,
     }
 
     public enum PackageInstallScope
     {
-        Any = 0,
         User = 1,
-        System = 2,
     }
 
     public enum InstallResultStatus
     {
         Ok = 0,
-        BlockedByPolicy = 1,
-        CatalogError = 2,
-        InternalError = 3,
-        InvalidOptions = 4,
         DownloadError = 5,
         InstallError = 6,
-        ManifestError = 7,
-        NoApplicableInstallers = 8,
-        NoApplicableUpgrade = 9,
-        PackageAgreementsNotAccepted = 10,
     }
 
     public enum PackageInstallProgressState
@@ -73,14 +51,11 @@ namespace Microsoft.Management.Deployment
         Downloading = 1,
         Installing = 2,
         PostInstall = 3,
-        Finished = 4,
     }
 
     public struct InstallProgress
     {
         public PackageInstallProgressState State;
-        public ulong BytesDownloaded;
-        public ulong BytesRequired;
         public double DownloadProgress;
         public double InstallationProgress;
     }
@@ -93,21 +68,8 @@ namespace Microsoft.Management.Deployment
 
         public string Value { get; set; }
 
-        internal bool Matches(string id)
-        {
-            var value = Value ?? string.Empty;
-            switch (Option)
-            {
-                case PackageFieldMatchOption.Equals:
-                    return string.Equals(id, value, StringComparison.Ordinal);
-                case PackageFieldMatchOption.EqualsCaseInsensitive:
-                    return string.Equals(id, value, StringComparison.OrdinalIgnoreCase);
-                case PackageFieldMatchOption.StartsWithCaseInsensitive:
-                    return id.StartsWith(value, StringComparison.OrdinalIgnoreCase);
-                default:
-                    return id.IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0;
-            }
-        }
+        /// <summary>The Equals option: the id is the value, case included.</summary>
+        internal bool Matches(string id) => string.Equals(id, Value ?? string.Empty, StringComparison.Ordinal);
     }
 
     public sealed class FindPackagesOptions
