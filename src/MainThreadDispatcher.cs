@@ -18,22 +18,15 @@ public class MainThreadDispatcher : IDispatcher
     /// <inheritdoc/>
     public bool CheckAccess()
     {
-        // With no current Application callbacks run on the caller's thread, so it has access.
-        return Application.Current?.Dispatcher.CheckAccess() ?? true;
+        // With no current Application this reports no access instead of throwing.
+        return Application.Current?.Dispatcher.CheckAccess() ?? false;
     }
 
     /// <inheritdoc/>
     public void Invoke(Action callback)
     {
-        // Runs the callback on the caller's thread when there is no current Application.
-        if (Application.Current != null)
-        {
-            Application.Current.Dispatcher.Invoke(callback);
-        }
-        else
-        {
-            callback();
-        }
+        // Does nothing when there is no current Application.
+        Application.Current?.Dispatcher.Invoke(callback);
     }
 
     /// <inheritdoc/>
@@ -51,21 +44,21 @@ public class MainThreadDispatcher : IDispatcher
             return Application.Current.Dispatcher.Invoke(callback);
         }
 
-        // Without an Application the callback runs on the caller's thread.
-        return callback();
+        // Without an Application the callback never runs and default(T) is returned.
+        return default(T);
     }
 
     /// <inheritdoc/>
     public Task<T>? InvokeFuncAsync<T>(Func<T> callback)
     {
-        return Application.Current?.Dispatcher.InvokeAsync(callback).Task ?? RunOnCallerThread(new Task<T>(callback));
+        return Application.Current?.Dispatcher.InvokeAsync(callback).Task;
     }
 
     /// <inheritdoc/>
     public Task InvokeAsync(Action callback, DispatcherPriority priority)
     {
         // The local priority is cast to the WPF enum by numeric value.
-        return Application.Current?.Dispatcher.InvokeAsync(callback, (System.Windows.Threading.DispatcherPriority)priority).Task ?? RunOnCallerThread(new Task(callback));
+        return Application.Current?.Dispatcher.InvokeAsync(callback, (System.Windows.Threading.DispatcherPriority)priority).Task!;
     }
 
     /// <inheritdoc/>
@@ -79,7 +72,7 @@ public class MainThreadDispatcher : IDispatcher
     /// Runs the task at once on the caller's thread, as silent mode has no WPF Application. As
     /// with the WPF dispatcher, an exception of the callback ends up in the returned task.
     /// </summary>
-    private static TTask RunOnCallerThread<TTask>(TTask task) where TTask : Task
+    private static Task RunOnCallerThread(Task task)
     {
         task.RunSynchronously();
         return task;
