@@ -12,20 +12,11 @@ namespace QuareFen.Core.Contracts.Interfaces
         void VerifyAccess();
     }
 
-    /// <summary>The numbers of WPF's System.Windows.Threading.DispatcherPriority, cast by number.</summary>
+    /// <summary>
+    /// WPF's System.Windows.Threading.DispatcherPriority, cast to it by number. The program passes no priority,
+    /// so no value is named.
+    /// </summary>
     public enum DispatcherPriority
     {
-        Invalid = -1,
-        Inactive = 0,
-        SystemIdle = 1,
-        ApplicationIdle = 2,
-        ContextIdle = 3,
-        Background = 4,
-        Input = 5,
-        Loaded = 6,
-        Render = 7,
-        DataBind = 8,
-        Normal = 9,
-        Send = 10,
     }
 }

@@ -4,12 +4,9 @@ namespace QuareFen.Logging
 {
     public enum LogLevel
     {
-        Trace,
         Debug,
         Info,
         Warn,
         Error,
-        Fatal,
-        None,
     }
 }

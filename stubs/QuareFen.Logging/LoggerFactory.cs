@@ -93,13 +93,10 @@ namespace QuareFen.Logging
     {
         public static MsLogging.LogLevel ToMicrosoft(LogLevel level) => level switch
         {
-            LogLevel.Trace => MsLogging.LogLevel.Trace,
             LogLevel.Debug => MsLogging.LogLevel.Debug,
             LogLevel.Info => MsLogging.LogLevel.Information,
             LogLevel.Warn => MsLogging.LogLevel.Warning,
-            LogLevel.Error => MsLogging.LogLevel.Error,
-            LogLevel.Fatal => MsLogging.LogLevel.Critical,
-            _ => MsLogging.LogLevel.None,
+            _ => MsLogging.LogLevel.Error,
         };
     }
 }

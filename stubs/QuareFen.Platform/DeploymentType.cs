@@ -12,7 +12,6 @@ namespace QuareFen.Platform
 
     public static class DeploymentTypeDetector
     {
-        private const int AppModelErrorNoPackage = 15700;
         private const int ErrorInsufficientBuffer = 122;
 
         private static readonly Lazy<DeploymentType> deploymentType = new Lazy<DeploymentType>(Detect);

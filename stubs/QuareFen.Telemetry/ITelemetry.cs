@@ -17,11 +17,9 @@ namespace QuareFen.Telemetry
 
     public enum SeverityLevel
     {
-        Debug,
         Info,
         Warning,
         Error,
-        Fatal,
     }
 
     public enum SpanStatus

@@ -85,11 +85,9 @@ namespace QuareFen.Telemetry
 
         internal static SentryLevel ToSentryLevel(SeverityLevel severityLevel) => severityLevel switch
         {
-            SeverityLevel.Debug => SentryLevel.Debug,
             SeverityLevel.Info => SentryLevel.Info,
             SeverityLevel.Warning => SentryLevel.Warning,
-            SeverityLevel.Error => SentryLevel.Error,
-            _ => SentryLevel.Fatal,
+            _ => SentryLevel.Error,
         };
 
         internal static Sentry.SpanStatus ToSentryStatus(SpanStatus status) => status switch

@@ -11,7 +11,6 @@ namespace QuareFen.Wpf.Dialogs
     /// <summary>The icon of the dialog (the values of WPF's MessageBoxImage).</summary>
     public enum MessageBoxImage
     {
-        None = 0,
         Hand = 16,
     }
 
