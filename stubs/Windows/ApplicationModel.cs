@@ -81,7 +81,5 @@ namespace Windows.ApplicationModel
                     .ToList();
             }
         }
-
-        public string InstalledPath => record.InstallLocation;
     }
 }

@@ -4,33 +4,20 @@
 // operation whose work stops on that request ends as cancelled.
 namespace Windows.Foundation
 {
-    public enum AsyncStatus
-    {
-        Started = 0,
-        Completed = 1,
-        Canceled = 2,
-        Error = 3,
-    }
-
     public delegate void AsyncOperationProgressHandler<TResult, TProgress>(IAsyncOperationWithProgress<TResult, TProgress> asyncInfo, TProgress progressInfo);
 
     public interface IAsyncInfo
     {
-        AsyncStatus Status { get; }
-
         void Cancel();
     }
 
     public interface IAsyncOperation<TResult> : IAsyncInfo
     {
-        TResult GetResults();
     }
 
     public interface IAsyncOperationWithProgress<TResult, TProgress> : IAsyncInfo
     {
         AsyncOperationProgressHandler<TResult, TProgress> Progress { get; set; }
-
-        TResult GetResults();
     }
 }
 
@@ -57,12 +44,6 @@ namespace Windows.Internal
 
         protected CancellationToken CancellationToken => cancellation.Token;
 
-        public AsyncStatus Status =>
-            Task.Status == TaskStatus.RanToCompletion ? AsyncStatus.Completed
-            : Task.IsCanceled ? AsyncStatus.Canceled
-            : Task.IsFaulted ? AsyncStatus.Error
-            : AsyncStatus.Started;
-
         public void Cancel()
         {
             if (!Task.IsCompleted)
@@ -70,8 +51,6 @@ namespace Windows.Internal
                 cancellation.Cancel();
             }
         }
-
-        public TResult GetResults() => Task.GetAwaiter().GetResult();
 
         protected Task<TResult> Start(Func<Task<TResult>> work)
         {

@@ -24,12 +24,7 @@ namespace Windows.System
             }
 
             var executable = PackageStore.ResolveExecutablePath(package, handler);
-            var uriText = uri.OriginalString;
-            var arguments = string.IsNullOrEmpty(handler.Arguments)
-                ? Quote(uriText)
-                : handler.Arguments.Contains("%1") ? handler.Arguments.Replace("%1", uriText) : handler.Arguments + " " + Quote(uriText);
-
-            var startInfo = new ProcessStartInfo(executable, arguments)
+            var startInfo = new ProcessStartInfo(executable, Quote(uri.OriginalString))
             {
                 UseShellExecute = false,
                 WorkingDirectory = package?.InstallLocation ?? Path.GetDirectoryName(executable) ?? string.Empty,

@@ -11,14 +11,9 @@ namespace Windows.Management.Deployment
     [Flags]
     public enum PackageTypes : uint
     {
-        None = 0,
         Main = 1,
-        Framework = 2,
-        Resource = 4,
         Bundle = 8,
-        Xap = 16,
         Optional = 32,
-        All = 0xFFFFFFFF,
     }
 
     [Flags]
@@ -26,10 +21,6 @@ namespace Windows.Management.Deployment
     {
         None = 0,
         ForceApplicationShutdown = 1,
-        DevelopmentMode = 2,
-        InstallAllResources = 32,
-        ForceTargetApplicationShutdown = 64,
-        ForceUpdateFromAnyVersion = 262144,
     }
 
     public enum DeploymentProgressState
@@ -54,8 +45,6 @@ namespace Windows.Management.Deployment
 
         public string ErrorText { get; }
 
-        public Guid ActivityId { get; } = Guid.NewGuid();
-
         /// <summary>The COMException with the deployment HRESULT; null when the deployment succeeded.</summary>
         public Exception ExtendedErrorCode { get; }
     }
@@ -68,8 +57,6 @@ namespace Windows.Management.Deployment
         }
 
         public string PackageStorePath { get; }
-
-        public bool IsSystemVolume => true;
     }
 
     public sealed class PackageManager
@@ -113,7 +100,7 @@ namespace Windows.Management.Deployment
                         packageUri,
                         dependencies,
                         optionals,
-                        (deploymentOptions & DeploymentOptions.ForceUpdateFromAnyVersion) != 0,
+                        false,
                         percentage => report(new DeploymentProgress { state = DeploymentProgressState.Processing, percentage = percentage }),
                         cancellationToken).ConfigureAwait(false);
                     return new DeploymentResult(string.Empty, null);
@@ -134,7 +121,7 @@ namespace Windows.Management.Deployment
 
             if (package.IsFramework)
             {
-                return (packageTypes & PackageTypes.Framework) != 0;
+                return false;
             }
 
             // A package installed from a bundle is both the bundle's main package and, for this view, the bundle.

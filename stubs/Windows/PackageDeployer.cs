@@ -565,7 +565,6 @@ namespace Windows.Internal
                     {
                         Scheme = scheme.ToLowerInvariant(),
                         Executable = (string)extension.Attribute("Executable") ?? executable,
-                        Arguments = (string)protocol.Attribute("Parameters") ?? (string)extension.Attribute("Parameters"),
                     });
                 }
             }

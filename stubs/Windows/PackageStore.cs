@@ -23,9 +23,6 @@ namespace Windows.Internal
 
         /// <summary>The executable, relative to the package's install location (as in the manifest) or absolute.</summary>
         public string Executable { get; set; }
-
-        /// <summary>Arguments placed before the URI (the manifest's Parameters), may be null.</summary>
-        public string Arguments { get; set; }
     }
 
     /// <summary>The record of one installed package.</summary>
@@ -46,7 +43,6 @@ namespace Windows.Internal
         public List<string> Dependencies { get; set; } = new List<string>();
         public List<StoredProtocolHandler> ProtocolHandlers { get; set; } = new List<StoredProtocolHandler>();
         public string InstallLocation { get; set; }
-        public DateTime InstalledDate { get; set; }
 
         public Version GetVersion() => global::System.Version.TryParse(Version, out var v) ? v : new Version(0, 0, 0, 0);
     }
@@ -54,14 +50,12 @@ namespace Windows.Internal
     /// <summary>What changed in the store.</summary>
     public sealed class PackageStoreChangedEventArgs : EventArgs
     {
-        public PackageStoreChangedEventArgs(StoredPackage added, StoredPackage removed)
+        public PackageStoreChangedEventArgs(StoredPackage added)
         {
             Added = added;
-            Removed = removed;
         }
 
         public StoredPackage Added { get; }
-        public StoredPackage Removed { get; }
     }
 
     /// <summary>The one place that reads and writes the simulated per-user package store.</summary>
@@ -73,7 +67,7 @@ namespace Windows.Internal
         private static readonly object Sync = new object();
         private static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { WriteIndented = true };
 
-        /// <summary>Raised in this process after a package was added or removed.</summary>
+        /// <summary>Raised in this process after a package was added.</summary>
         public static event EventHandler<PackageStoreChangedEventArgs> Changed;
 
         /// <summary>The store root; read each time so that a changed XDG_DATA_HOME/LocalApplicationData is followed.</summary>
@@ -169,9 +163,6 @@ namespace Windows.Internal
         public static IReadOnlyList<StoredPackage> FindByFamilyName(string familyName) =>
             GetPackages().Where(p => string.Equals(p.FamilyName, familyName, StringComparison.OrdinalIgnoreCase)).ToList();
 
-        public static StoredPackage FindByFullName(string fullName) =>
-            GetPackages().FirstOrDefault(p => string.Equals(p.FullName, fullName, StringComparison.OrdinalIgnoreCase));
-
         /// <summary>Records a package, replacing any other version of the same family.</summary>
         public static void Add(StoredPackage package)
         {
@@ -195,12 +186,6 @@ namespace Windows.Internal
                 package.FullName = ComputeFullName(package.Name, package.Version, package.Architecture, package.ResourceId, package.Publisher);
             }
 
-            if (package.InstalledDate == default)
-            {
-                package.InstalledDate = DateTime.UtcNow;
-            }
-
-            var replaced = new List<StoredPackage>();
             lock (Sync)
             {
                 Directory.CreateDirectory(PackagesPath);
@@ -209,7 +194,6 @@ namespace Windows.Internal
                     if (!string.Equals(old.FullName, package.FullName, StringComparison.OrdinalIgnoreCase))
                     {
                         File.Delete(RecordPath(old.FullName));
-                        replaced.Add(old);
                     }
                 }
 
@@ -217,38 +201,7 @@ namespace Windows.Internal
                 Touch();
             }
 
-            foreach (var old in replaced)
-            {
-                Changed?.Invoke(null, new PackageStoreChangedEventArgs(null, old));
-            }
-
-            Changed?.Invoke(null, new PackageStoreChangedEventArgs(package, null));
-        }
-
-        /// <summary>Removes every package of a family; true when one was there.</summary>
-        public static bool Remove(string familyName)
-        {
-            List<StoredPackage> removed;
-            lock (Sync)
-            {
-                removed = FindByFamilyName(familyName).ToList();
-                foreach (var package in removed)
-                {
-                    File.Delete(RecordPath(package.FullName));
-                }
-
-                if (removed.Count > 0)
-                {
-                    Touch();
-                }
-            }
-
-            foreach (var package in removed)
-            {
-                Changed?.Invoke(null, new PackageStoreChangedEventArgs(null, package));
-            }
-
-            return removed.Count > 0;
+            Changed?.Invoke(null, new PackageStoreChangedEventArgs(package));
         }
 
         /// <summary>The installed package that declares a scheme, with its handler; null when none does.</summary>
@@ -267,9 +220,6 @@ namespace Windows.Internal
             package = null;
             return null;
         }
-
-        /// <summary>The handler of a scheme among the installed packages; null when none declares it.</summary>
-        public static StoredProtocolHandler GetProtocolHandler(string scheme) => GetProtocolHandler(scheme, out _);
 
         /// <summary>The full path of a handler's program (resolved against its package's install location).</summary>
         public static string ResolveExecutablePath(StoredPackage package, StoredProtocolHandler handler)
