@@ -1,13 +1,13 @@
 // Stand-in for the maker's update service client QuareFen.PackageUpdater.Service (not available here):
 // reads the package dependencies (<Dependencies><PackageDependency Name MinVersion Publisher/>) of an
-// AppxManifest.xml, loaded through AsyncXDocumentLoader.
-using System;
+// AppxManifest.xml, loaded through AsyncXDocumentLoader and read as the deployment reads it
+// (Windows.Internal.PackageManifest).
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
+using Windows.Internal;
 
 namespace QuareFen.PackageUpdater.Service
 {
@@ -27,26 +27,9 @@ namespace QuareFen.PackageUpdater.Service
         }
     }
 
-    /// <summary>A PackageDependency of an AppxManifest.xml.</summary>
-    public class AppxPackageDependency
-    {
-        public AppxPackageDependency(string name, string publisher, Version minVersion)
-        {
-            Name = name;
-            Publisher = publisher;
-            MinVersion = minVersion;
-        }
-
-        public string Name { get; }
-
-        public string Publisher { get; }
-
-        public Version MinVersion { get; }
-    }
-
     public interface IAppxManifestReader
     {
-        Task<IReadOnlyList<AppxPackageDependency>> ReadPackageDependenciesAsync(Stream manifest, CancellationToken cancellationToken);
+        Task<IReadOnlyList<PackageManifestDependency>> ReadPackageDependenciesAsync(Stream manifest, CancellationToken cancellationToken);
     }
 
     public class AppxManifestReader : IAppxManifestReader
@@ -58,25 +41,10 @@ namespace QuareFen.PackageUpdater.Service
             this.xDocumentLoader = xDocumentLoader;
         }
 
-        public async Task<IReadOnlyList<AppxPackageDependency>> ReadPackageDependenciesAsync(Stream manifest, CancellationToken cancellationToken)
+        public async Task<IReadOnlyList<PackageManifestDependency>> ReadPackageDependenciesAsync(Stream manifest, CancellationToken cancellationToken)
         {
             var document = await xDocumentLoader.LoadAsync(manifest, cancellationToken).ConfigureAwait(false);
-            var root = document.Root;
-            if (root == null || root.Name.LocalName != "Package")
-            {
-                throw new InvalidDataException("The document is not an AppxManifest (root element Package expected).");
-            }
-
-            return root.Elements()
-                .Where(x => x.Name.LocalName == "Dependencies")
-                .SelectMany(x => x.Elements())
-                .Where(x => x.Name.LocalName == "PackageDependency")
-                .Select(x => new AppxPackageDependency(
-                    (string)x.Attribute("Name"),
-                    (string)x.Attribute("Publisher"),
-                    Version.TryParse((string)x.Attribute("MinVersion"), out var minVersion) ? minVersion : new Version(0, 0, 0, 0)))
-                .Where(x => !string.IsNullOrEmpty(x.Name))
-                .ToList();
+            return PackageManifest.Parse(document).Dependencies;
         }
     }
 }

@@ -1,15 +1,15 @@
 // Stand-in for the maker's update service client QuareFen.PackageUpdater.Service (not available here):
 // opens an .msix/.appx package or an .msixbundle/.appxbundle (a zip, from a file or http(s) URI) and gives
-// the AppxManifest.xml of the package, for a bundle that of its application package.
+// the AppxManifest.xml of the package, for a bundle that of the application package that fits this machine, as
+// the deployment (Windows.Internal.PackageDeployer) picks it.
 using QuareFen.Core.Contracts.Interfaces;
 using System;
 using System.IO;
 using System.IO.Compression;
-using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Xml.Linq;
+using Windows.Internal;
 
 namespace QuareFen.PackageUpdater.Service
 {
@@ -62,7 +62,7 @@ namespace QuareFen.PackageUpdater.Service
 
             try
             {
-                return new AppxPackageReader(new ZipArchive(stream, ZipArchiveMode.Read, leaveOpen: false));
+                return new AppxPackageReader(new ZipArchive(stream, ZipArchiveMode.Read, leaveOpen: false), packageUri.ToString());
             }
             catch
             {
@@ -74,73 +74,20 @@ namespace QuareFen.PackageUpdater.Service
 
     public class AppxPackageReader : IAppxPackageReader
     {
-        private const string ManifestName = "AppxManifest.xml";
-        private const string BundleManifestName = "AppxMetadata/AppxBundleManifest.xml";
-
         private readonly ZipArchive archive;
+        private readonly string source;
 
-        public AppxPackageReader(ZipArchive archive)
+        public AppxPackageReader(ZipArchive archive, string source)
         {
             this.archive = archive;
+            this.source = source;
         }
 
-        public Stream OpenManifest()
-        {
-            var manifest = FindEntry(archive, ManifestName);
-            if (manifest != null)
-            {
-                return manifest.Open();
-            }
-
-            var bundleManifest = FindEntry(archive, BundleManifestName)
-                ?? throw new InvalidDataException("The package has neither AppxManifest.xml nor AppxMetadata/AppxBundleManifest.xml.");
-
-            // A bundle: the application package named in the bundle manifest holds the manifest.
-            XDocument bundle;
-            using (var bundleStream = bundleManifest.Open())
-            {
-                bundle = XDocument.Load(bundleStream);
-            }
-
-            var fileName = bundle.Descendants()
-                .Where(x => x.Name.LocalName == "Package")
-                .Where(x => ((string)x.Attribute("Type") ?? "application").Equals("application", StringComparison.OrdinalIgnoreCase))
-                .Select(x => (string)x.Attribute("FileName"))
-                .FirstOrDefault(x => !string.IsNullOrEmpty(x))
-                ?? throw new InvalidDataException("The bundle manifest names no application package.");
-
-            var inner = FindEntry(archive, fileName)
-                ?? throw new InvalidDataException($"The bundle has no package file '{fileName}'.");
-
-            // The inner package is copied out, since a zip entry's stream cannot seek.
-            var buffer = new MemoryStream();
-            using (var innerStream = inner.Open())
-            {
-                innerStream.CopyTo(buffer);
-            }
-
-            buffer.Position = 0;
-            using var innerArchive = new ZipArchive(buffer, ZipArchiveMode.Read);
-            var innerManifest = FindEntry(innerArchive, ManifestName)
-                ?? throw new InvalidDataException($"The package '{fileName}' of the bundle has no AppxManifest.xml.");
-            var manifestCopy = new MemoryStream();
-            using (var manifestStream = innerManifest.Open())
-            {
-                manifestStream.CopyTo(manifestCopy);
-            }
-
-            manifestCopy.Position = 0;
-            return manifestCopy;
-        }
+        public Stream OpenManifest() => PackageDeployer.OpenManifest(archive, source, out _);
 
         public void Dispose()
         {
             archive.Dispose();
-        }
-
-        private static ZipArchiveEntry FindEntry(ZipArchive zip, string name)
-        {
-            return zip.Entries.FirstOrDefault(x => string.Equals(x.FullName.Replace('\\', '/'), name, StringComparison.OrdinalIgnoreCase));
         }
     }
 }

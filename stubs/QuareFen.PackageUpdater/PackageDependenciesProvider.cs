@@ -9,13 +9,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Windows.Internal;
 
 namespace QuareFen.PackageUpdater.Service
 {
     public interface IAppInstallerDependenciesProvider
     {
         /// <summary>The package dependencies that the main package of the manifest declares.</summary>
-        Task<IReadOnlyList<AppxPackageDependency>> GetDeclaredDependenciesAsync(AppInstaller appInstaller, CancellationToken cancellationToken);
+        Task<IReadOnlyList<PackageManifestDependency>> GetDeclaredDependenciesAsync(AppInstaller appInstaller, CancellationToken cancellationToken);
     }
 
     public interface IPackageDependenciesProvider
@@ -25,7 +26,7 @@ namespace QuareFen.PackageUpdater.Service
 
     public class PackageDependencies
     {
-        public PackageDependencies(IReadOnlyList<AppInstallerPackage> appInstallerDependencies, IReadOnlyList<AppxPackageDependency> otherDependencies)
+        public PackageDependencies(IReadOnlyList<AppInstallerPackage> appInstallerDependencies, IReadOnlyList<PackageManifestDependency> otherDependencies)
         {
             AppInstallerDependencies = appInstallerDependencies;
             OtherDependencies = otherDependencies;
@@ -35,7 +36,7 @@ namespace QuareFen.PackageUpdater.Service
         public IReadOnlyList<AppInstallerPackage> AppInstallerDependencies { get; }
 
         /// <summary>Declared dependencies that the manifest does not carry: to be present or installed otherwise.</summary>
-        public IReadOnlyList<AppxPackageDependency> OtherDependencies { get; }
+        public IReadOnlyList<PackageManifestDependency> OtherDependencies { get; }
     }
 
     public class AppInstallerDependenciesProvider : IAppInstallerDependenciesProvider
@@ -51,7 +52,7 @@ namespace QuareFen.PackageUpdater.Service
             this.appxManifestReader = appxManifestReader;
         }
 
-        public async Task<IReadOnlyList<AppxPackageDependency>> GetDeclaredDependenciesAsync(AppInstaller appInstaller, CancellationToken cancellationToken)
+        public async Task<IReadOnlyList<PackageManifestDependency>> GetDeclaredDependenciesAsync(AppInstaller appInstaller, CancellationToken cancellationToken)
         {
             var mainUri = appInstaller.MainBundle?.Uri ?? appInstaller.MainPackage?.Uri
                 ?? throw new InvalidOperationException("The App Installer manifest has no main package URI.");
@@ -89,7 +90,7 @@ namespace QuareFen.PackageUpdater.Service
             }
 
             var listed = appInstaller.Dependencies;
-            IReadOnlyList<AppxPackageDependency> declared;
+            IReadOnlyList<PackageManifestDependency> declared;
             try
             {
                 declared = await appInstallerDependenciesProvider.GetDeclaredDependenciesAsync(appInstaller, cancellationToken).ConfigureAwait(false);
@@ -102,7 +103,7 @@ namespace QuareFen.PackageUpdater.Service
             {
                 logger?.LogWarn("PackageDependenciesProvider: Could not read the package dependencies of the main package.", ex);
                 telemetry?.SendException(ex, true);
-                declared = Array.Empty<AppxPackageDependency>();
+                declared = Array.Empty<PackageManifestDependency>();
             }
 
             var other = declared

@@ -334,8 +334,13 @@ namespace Windows.Internal
 
         private static ZipArchive ZipFile(string path) => new ZipArchive(File.OpenRead(path), ZipArchiveMode.Read);
 
-        private static PackageFile ReadPackage(ZipArchive archive, string source)
+        /// <summary>
+        /// A copy of a package's AppxManifest.xml; for a bundle, that of the application package that fits this machine
+        /// best, whose entry comes back in <paramref name="innerEntry"/> (null for a plain package).
+        /// </summary>
+        public static Stream OpenManifest(ZipArchive archive, string source, out string innerEntry)
         {
+            innerEntry = null;
             var bundleManifest = archive.GetEntry("AppxMetadata/AppxBundleManifest.xml");
             if (bundleManifest != null)
             {
@@ -356,30 +361,46 @@ namespace Windows.Internal
 
                 var entryName = ((string)chosen.Attribute("FileName") ?? string.Empty).Replace('\\', '/');
                 var entry = archive.GetEntry(entryName) ?? throw new InvalidDataException($"The bundle {source} has no file {entryName}.");
+                innerEntry = entry.FullName;
                 using (var inner = OpenInner(archive, entry.FullName))
                 {
-                    var file = ReadPackage(inner, source + "/" + entryName);
-                    file.IsBundle = true;
-                    file.InnerEntry = entry.FullName;
-                    return file;
+                    return OpenManifest(inner, source + "/" + entryName, out _);
                 }
             }
 
             var manifestEntry = archive.GetEntry("AppxManifest.xml") ?? throw new InvalidDataException($"The package {source} has no AppxManifest.xml.");
-            var manifest = PackageManifest.Parse(LoadXml(manifestEntry));
-            return new PackageFile { Manifest = manifest, FamilyName = PackageStore.ComputeFamilyName(manifest.Name, manifest.Publisher) };
+            return Copy(manifestEntry);
         }
 
-        private static ZipArchive OpenInner(ZipArchive archive, string entryName)
+        private static PackageFile ReadPackage(ZipArchive archive, string source)
+        {
+            using (var stream = OpenManifest(archive, source, out var innerEntry))
+            {
+                var manifest = PackageManifest.Parse(XDocument.Load(stream));
+                return new PackageFile
+                {
+                    Manifest = manifest,
+                    FamilyName = PackageStore.ComputeFamilyName(manifest.Name, manifest.Publisher),
+                    IsBundle = innerEntry != null,
+                    InnerEntry = innerEntry,
+                };
+            }
+        }
+
+        private static ZipArchive OpenInner(ZipArchive archive, string entryName) =>
+            new ZipArchive(Copy(archive.GetEntry(entryName)), ZipArchiveMode.Read);
+
+        /// <summary>An entry's bytes in memory: its own stream cannot seek and ends with its archive.</summary>
+        private static MemoryStream Copy(ZipArchiveEntry entry)
         {
             var memory = new MemoryStream();
-            using (var stream = archive.GetEntry(entryName).Open())
+            using (var stream = entry.Open())
             {
                 stream.CopyTo(memory);
             }
 
             memory.Position = 0;
-            return new ZipArchive(memory, ZipArchiveMode.Read);
+            return memory;
         }
 
         private static XDocument LoadXml(ZipArchiveEntry entry)
