@@ -315,15 +315,14 @@ namespace QuareFen.AppCenter.DIConfig
                     _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
                 }
 
-                // Field 75 is set to the same client reference as 74. This path also writes that
-                // client into _disposablesM05D04di, so it takes another slot.
+                // Field 75 is set to the same client reference as 74, which is already registered
+                // for disposal when it is built.
                 if (_rootM05D04di._singletonAnalyticsClientM05D04di75 is null)
                 {
                     { _initializeAnalyticsClient(); }
 
                     var localClient = _rootM05D04di._singletonAnalyticsClientM05D04di74;
                     _rootM05D04di._singletonAnalyticsClientM05D04di75 = localClient;
-                    _rootM05D04di._disposablesM05D04di[_rootM05D04di._disposeIndexM05D04di++] = _rootM05D04di._singletonAnalyticsClientM05D04di75;
                 }
 
                 { _initializeConfigurationManager(); }

@@ -1,3 +1,4 @@
+using System.Reflection;
 using CommonServiceLocator;
 using QuareFen.AppCenter.Analytics;
 using QuareFen.AppCenter.Installations;
@@ -41,6 +42,10 @@ namespace QuareFen.AppCenter.Tests
             Check<IInstallationErrorInfoProvider>();
             Check<IUserFlowProvider>();
             Assert.Same(graph.Bootstrapper, composition.Resolve<Bootstrapper>());
+
+            // Each disposable singleton is registered once, so it is disposed once.
+            var disposables = ((object[])composition.GetType().GetField("_disposablesM05D04di", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(composition)).Where(x => x != null).ToList();
+            Assert.Equal(disposables.Distinct().Count(), disposables.Count);
         }
     }
 }
