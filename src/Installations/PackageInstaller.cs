@@ -399,11 +399,13 @@ namespace QuareFen.AppCenter.Installations
             }
             catch (OperationCanceledException operationCanceledException)
             {
-                // A cancel can arrive after the deployment has already finished, so presence on
-                // disk decides the outcome. Only presence is checked, not version. Any other
-                // package type makes this throw NotSupportedException, which escapes to the
-                // caller's catch in Install and is reported as Error.
-                var isInstallationSourceInstalled = IsInstallationSourceInstalled(packageInfo, optionalPackages);
+                // A cancel can arrive after the deployment has already finished, so the package on
+                // disk decides the outcome: it counts only at the manifest's version or newer, so a
+                // cancelled update of an older version stays Cancelled. Any other package type
+                // makes this throw NotSupportedException, which escapes to the caller's catch in
+                // Install and is reported as Error.
+                var isInstallationSourceInstalled = IsInstallationSourceInstalled(packageInfo, optionalPackages)
+                    && GetInstalledPackageVersion(packageInfo) >= resultVersion;
 
                 if (isInstallationSourceInstalled)
                 {
