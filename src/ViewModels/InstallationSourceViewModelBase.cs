@@ -107,7 +107,7 @@ namespace QuareFen.AppCenter.ViewModels
 
         private bool OpenCommandCanExecute(string productName)
         {
-            return CanOpen;
+            return CanOpen && !IsInstallInProgress;
         }
 
         private void OpenCommandExecuted(string productName)
@@ -319,7 +319,7 @@ namespace QuareFen.AppCenter.ViewModels
 
         private bool InstallCommandCanExecute()
         {
-            return CanInstall;
+            return CanInstall && !IsInstallInProgress;
         }
 
         private void InstallCommandExecuted()
