@@ -1,5 +1,6 @@
 using System.Net;
 using QuareFen.AppCenter.Installations;
+using Windows.Internal;
 using Xunit;
 
 namespace QuareFen.AppCenter.Tests
@@ -25,11 +26,13 @@ namespace QuareFen.AppCenter.Tests
             graph.UseAnalyticsStreams();
             var item = graph.ViewModel(source);
             InstallationCompletedEventArgs completed = null;
-            graph.Manager.InstallationCompleted += (_, e) => completed = e;
+            var installableWhileInstalling = true;
+            graph.Manager.InstallationCompleted += (_, e) => (completed, installableWhileInstalling) = (e, item.InstallCommand.CanExecute());
 
             var result = await item.RunInstallOrUninstallAsync(new InstallationSourceSnapshot(source, source.Children));
 
             Assert.Equal(InstallationResultStatus.Completed, result.Result);
+            Assert.False(installableWhileInstalling);
             Assert.Equal(new Version(1, 2, 3, 0), graph.Manager.GetInstalledPackageVersion(source.PackageInfo));
             Assert.Equal(InstallationResultStatus.Completed, completed?.PackageInstallationResult.InstallationStatus);
             Assert.Contains("\"install_success_mobipdf\"", collect.WaitFor("install_success_mobipdf"));
@@ -62,6 +65,47 @@ namespace QuareFen.AppCenter.Tests
             Assert.Equal(InstallationResultStatus.Cancelled, (await install).Result);
             Assert.Null(graph.Manager.GetInstalledPackageVersion(source.PackageInfo));
             Assert.False(item.CanCancel);
+        }
+
+        [Fact]
+        public async Task ReinstallingAnInstalledItem_KeepsOpenDisabledUntilItEnds()
+        {
+            var source = TestPackages.MobiPdf();
+            PackageStore.Add(new StoredPackage { Name = source.PackageInfo.Id, Publisher = TestPackages.Publisher, Version = "1.0.0.0" });
+            using var graph = new ProgramGraph();
+            var item = graph.ViewModel(source);
+            var openableWhileInstalling = true;
+            graph.Manager.InstallationCompleted += (_, e) => openableWhileInstalling = item.OpenCommand.CanExecute("MobiPDF");
+
+            await item.RunInstallOrUninstallAsync(new InstallationSourceSnapshot(source, source.Children));
+
+            Assert.False(openableWhileInstalling);
+            Assert.True(item.OpenCommand.CanExecute("MobiPDF"));
+        }
+
+        [Fact]
+        public async Task CancellingAnUpdateWhileItDeploys_EndsCancelled_AndKeepsTheOldVersion()
+        {
+            var port = TestPackages.FreePort();
+            using var server = new HttpListener();
+            server.Prefixes.Add($"http://127.0.0.1:{port}/");
+            server.Start();
+            var requested = server.GetContextAsync();
+            var folder = TestPackages.NewFolder();
+            var source = TestPackages.MobiPdf();
+            PackageStore.Add(new StoredPackage { Name = source.PackageInfo.Id, Publisher = TestPackages.Publisher, Version = "1.0.0.0" });
+            TestPackages.AppInstaller(folder, source.PackageInfo.AppName, source.PackageInfo.Id, "2.0.0.0", $"http://127.0.0.1:{port}/MobiPdf.msix");
+            TestEnvironment.WriteSettings(("UpdateServiceBaseUri", TestPackages.BaseUri(folder)));
+            using var graph = new ProgramGraph();
+            using var cancellation = new CancellationTokenSource();
+
+            var update = graph.PackageInstaller.Install(source.PackageInfo, Array.Empty<PackageInfo>(), null, null, cancellation.Token);
+            Assert.Same(requested, await Task.WhenAny(requested, Task.Delay(TimeSpan.FromSeconds(20))));
+            cancellation.Cancel();
+            var result = await update;
+
+            Assert.Equal(InstallationResultStatus.Cancelled, result.InstallationStatus);
+            Assert.Equal(new Version(1, 0, 0, 0), graph.Manager.GetInstalledPackageVersion(source.PackageInfo));
         }
     }
 }
