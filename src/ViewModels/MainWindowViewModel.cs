@@ -928,8 +928,9 @@ namespace QuareFen.AppCenter.ViewModels
         }
 
         /// <summary>
-        /// Auto and multi modes pick auto-install sources that are not installed. Every selected
-        /// optional entry is added with its children that are not installed.
+        /// Every mode picks auto-install sources that are not installed; single mode has none left,
+        /// so only its selected optional entries run. Every selected optional entry is added with
+        /// its children that are not installed.
         /// </summary>
         private IReadOnlyList<InstallationSourceSnapshot> GetSnapshotsForInstall()
         {
@@ -940,6 +941,7 @@ namespace QuareFen.AppCenter.ViewModels
                     canInstall = source => !source.IsInstalled && autoInstallationsProvider.IsAutoInstall(source);                 
                     break;
                 case AppCenter.InstallMode.AutoInstall:
+                case AppCenter.InstallMode.SingleInstall:
                     canInstall = source => !source.IsInstalled && autoInstallationsProvider.IsAutoInstall(source);
                     break;
             }
