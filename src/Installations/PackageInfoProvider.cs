@@ -29,6 +29,12 @@ namespace QuareFen.AppCenter.Installations
                                                publisherId: publisherId,
                                                PackageType.Package,
                                                "QuareFen.MobiDrive");
+
+            AppCenterPackage = new PackageInfo(id: "QuareFen.AppCenter",
+                                               appName: "com.quarefen.windows.appx.appcenter",
+                                               publisherId: publisherId,
+                                               PackageType.Package,
+                                               "QuareFen.AppCenter");
         }
 
         public PackageInfo MobiOfficePackage
