@@ -32,10 +32,9 @@ namespace QuareFen.AppCenter
                     var handle = largeIcon ? iconHandles[0] : shinfo[0];
                     if (handle != IntPtr.Zero)
                     {
-                        // Clone gives the result its own copy, so it stays valid after the native
-                        // handle is destroyed.
+                        // Clone gives the result its own copy, so it stays valid after the finally
+                        // block destroys the native handle.
                         var icon = (Icon)Icon.FromHandle(handle).Clone();
-                        NativeMethods.DestroyIcon(handle);
                         return icon;
                     }
                 }
