@@ -181,8 +181,8 @@ namespace QuareFen.AppCenter.Analytics
             // Every platform other than Windows and Linux is reported as "OSX".
             string os = RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? "Windows" : RuntimeInformation.IsOSPlatform(OSPlatform.Linux) ? "Linux" : "OSX";
             string osVersion = Environment.OSVersion.Version.ToString();
-            // Every architecture other than X64, Arm64 included, is reported as "32-bit".
-            string osArchitecture = RuntimeInformation.OSArchitecture == Architecture.X64 ? "64-bit" : "32-bit";
+            // X64 and Arm64 are reported as "64-bit", every other architecture as "32-bit".
+            string osArchitecture = RuntimeInformation.OSArchitecture == Architecture.X64 || RuntimeInformation.OSArchitecture == Architecture.Arm64 ? "64-bit" : "32-bit";
             string language = CultureInfo.CurrentCulture.Name;
 
             return new OSInformation(os, osVersion, osArchitecture, language);
