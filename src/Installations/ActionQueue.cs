@@ -13,7 +13,7 @@ namespace QuareFen.AppCenter.Installations {
         private CancellationTokenSource cancellationTokenSource;
         private Task processingTask;
         private bool disposedValue;
-        private bool isCurrentlyExecutingATask = false;
+        private int pendingActions;
 
         public ActionQueue() {
             Start();
@@ -41,10 +41,11 @@ namespace QuareFen.AppCenter.Installations {
         }
 
         /// <summary>
-        /// True while items are waiting or one action is between its start and its finally block.
+        /// True from an action's enqueue until its finally block, so an action the loop has just taken
+        /// still counts.
         /// </summary>
         public bool HasRunningActions() {
-            return this.queue.Count > 0 || isCurrentlyExecutingATask;
+            return Volatile.Read(ref this.pendingActions) > 0;
         }
 
         public Task<InstallationResult> EnqueueAsync(
@@ -62,6 +63,7 @@ namespace QuareFen.AppCenter.Installations {
             // Callers await the completion source, not this delegate. The action's result or
             // exception reaches them through it, so the loop's catch never swallows a caller's
             // failure.
+            Interlocked.Increment(ref this.pendingActions);
             this.queue.Add(async () => {
                 // The action sees cancellation from either the queue being stopped or the caller's
                 // own token.
@@ -69,7 +71,9 @@ namespace QuareFen.AppCenter.Installations {
                     this.cancellationTokenSource.Token,
                     callerCancellationToken);
                 try {
-                    this.isCurrentlyExecutingATask = true;
+                    // An action still queued when the queue is disposed does not run; its caller
+                    // gets the cancellation.
+                    this.cancellationTokenSource.Token.ThrowIfCancellationRequested();
                     InstallationResult result = await action(linkedCancellationTokenSource.Token);
                     taskCompletionSource.SetResult(result);
                 }
@@ -79,7 +83,7 @@ namespace QuareFen.AppCenter.Installations {
                     taskCompletionSource.SetException(ex);
                 }
                 finally {
-                    this.isCurrentlyExecutingATask = false;
+                    Interlocked.Decrement(ref this.pendingActions);
                 }
             }, this.cancellationTokenSource.Token);
 
@@ -110,9 +114,13 @@ namespace QuareFen.AppCenter.Installations {
             if (!this.disposedValue) {
                 if (disposing) {
                     // The loop is stopped before the collection is completed and disposed, so it
-                    // is no longer enumerating it.
+                    // is no longer enumerating it. The actions left in it are then handed their
+                    // cancellation, so no caller waits forever.
                     this.Stop();
                     this.queue.CompleteAdding();
+                    foreach (Func<Task> action in this.queue.GetConsumingEnumerable()) {
+                        action();
+                    }
                     this.queue.Dispose();
                     this.cancellationTokenSource?.Dispose();
                 }
