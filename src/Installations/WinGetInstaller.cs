@@ -137,10 +137,11 @@ namespace QuareFen.AppCenter.Installations
             try
             {
                 // A token that is already cancelled skips winget entirely. The result is Cancelled
-                // with no exception attached.
+                // with no exception attached, and the span is finished as on every other path.
                 if (cancellationToken.IsCancellationRequested)
                 {
                     status = InstallationResultStatus.Cancelled;
+                    span?.Finish(SpanStatus.Cancelled);
                 }
                 else
                 {
