@@ -89,10 +89,10 @@ namespace QuareFen.AppCenter.Payload
                                 long payloadStartPosition = realPayloadPosition - PayloadSizeLength - stashedDataSize;
 
                                 // A size larger than the bytes before it gives a negative start.
-                                // Break leaves only the inner loop, so the scan goes on with the
-                                // next, earlier window.
+                                // Such a marker is skipped, and the scan goes on with the earlier
+                                // offsets of this window.
                                 if (payloadStartPosition < 0)
-                                    break;
+                                    continue;
 
                                 payload = new byte[stashedDataSize];
 
@@ -172,9 +172,9 @@ namespace QuareFen.AppCenter.Payload
             ushort machine = BitConverter.ToUInt16(machineBytes, 0);
 
             int dataDirectoryOffset;
-            // 0x8664 is x64 with a PE32+ optional header, 0x14C is x86 with PE32. Any other
-            // machine throws rather than returning false.
-            if (machine == 0x8664)
+            // 0x8664 (x64) and 0xAA64 (ARM64) have a PE32+ optional header, 0x14C is x86 with PE32.
+            // Any other machine throws rather than returning false.
+            if (machine == 0x8664 || machine == 0xAA64)
             {
                 // 20-byte COFF header + 112 bytes of PE32+ optional fields + 4 directory entries
                 // of 8 bytes = 164 from the Machine field to the Certificate Table entry.
