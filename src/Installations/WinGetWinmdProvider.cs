@@ -56,12 +56,17 @@ namespace QuareFen.AppCenter.Installations
                 }
 
                 // Throws if the destination appeared in the meantime. The catch below removes the
-                // temporary file and rethrows.
+                // temporary file, and rethrows unless another process has put the file in place.
                 File.Move(tempFile, destinationPath);
             }
             catch
             {
                 DeleteTempFileQuietly(tempFile);
+                if (File.Exists(destinationPath))
+                {
+                    return;
+                }
+
                 throw;
             }
         }
