@@ -58,6 +58,7 @@ namespace QuareFen.AppCenter.IO
             {
                 logger.LogError(ex);
                 telemetry.SendException(ex);
+                throw;
             }
         }
 
