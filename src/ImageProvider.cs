@@ -32,6 +32,7 @@ namespace QuareFen.AppCenter
         private readonly IImageUrisProvider imageUrisProvider;
         private List<ImageInfo> imageInfos = new List<ImageInfo>();
         private List<Task<ImageInfo>> downloadTasks;
+        private readonly TaskCompletionSource<bool> imageInfosFilled = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
         private CancellationTokenSource cancellationTokenSource;
         private CancellationTokenSource downloadCancellationTokenSource;
 
@@ -89,6 +90,8 @@ namespace QuareFen.AppCenter
                 // Add the downloaded IDs in a well defined order.
                 imageInfos.AddRange(downloadedImageInfos);
             }
+
+            imageInfosFilled.SetResult(true);
         }
 
         /// <summary>
@@ -247,14 +250,16 @@ namespace QuareFen.AppCenter
         }
 
         /// <summary>
-        /// Errors are only logged. If downloads never started, WhenAll throws on the null list, and
-        /// the loop then finds no entries.
+        /// Waits until DownloadImagesAsync has put the downloaded images in the list, or the loop is
+        /// stopped. Errors are only logged. If downloads never started, WhenAll throws on the null
+        /// list, and the loop then finds no entries.
         /// </summary>
         private async Task WaitForImageDownloads()
         {
             try
             {
                 await Task.WhenAll(downloadTasks);
+                await Task.WhenAny(imageInfosFilled.Task, Task.Delay(Timeout.Infinite, cancellationTokenSource.Token));
 
             }
             catch (Exception e)
