@@ -1,4 +1,3 @@
-using System.Net;
 using QuareFen.AppCenter.Installations;
 using Windows.Internal;
 using Xunit;
@@ -43,20 +42,16 @@ namespace QuareFen.AppCenter.Tests
         {
             // The package is served by a local server that answers only once the test is over, so the deployment is
             // still downloading it when the item's Cancel runs.
-            var port = TestPackages.FreePort();
-            using var server = new HttpListener();
-            server.Prefixes.Add($"http://127.0.0.1:{port}/");
-            server.Start();
-            var requested = server.GetContextAsync();
+            using var server = new StalledServer();
             var folder = TestPackages.NewFolder();
             var source = TestPackages.MobiPdf();
-            TestPackages.AppInstaller(folder, source.PackageInfo.AppName, source.PackageInfo.Id, "1.0.0.0", $"http://127.0.0.1:{port}/MobiPdf.msix");
+            TestPackages.AppInstaller(folder, source.PackageInfo.AppName, source.PackageInfo.Id, "1.0.0.0", server.PackageUri);
             TestEnvironment.WriteSettings(("UpdateServiceBaseUri", TestPackages.BaseUri(folder)));
             using var graph = new ProgramGraph();
             var item = graph.ViewModel(source);
 
             var install = item.RunInstallOrUninstallAsync(new InstallationSourceSnapshot(source, source.Children));
-            Assert.Same(requested, await Task.WhenAny(requested, Task.Delay(TimeSpan.FromSeconds(20))));
+            Assert.Same(server.Requested, await Task.WhenAny(server.Requested, Task.Delay(TimeSpan.FromSeconds(20))));
             Assert.True(item.CancelCommand.CanExecute());
             item.CancelCommand.Execute();
             var finished = await Task.WhenAny(install, Task.Delay(TimeSpan.FromSeconds(20)));
@@ -86,21 +81,17 @@ namespace QuareFen.AppCenter.Tests
         [Fact]
         public async Task CancellingAnUpdateWhileItDeploys_EndsCancelled_AndKeepsTheOldVersion()
         {
-            var port = TestPackages.FreePort();
-            using var server = new HttpListener();
-            server.Prefixes.Add($"http://127.0.0.1:{port}/");
-            server.Start();
-            var requested = server.GetContextAsync();
+            using var server = new StalledServer();
             var folder = TestPackages.NewFolder();
             var source = TestPackages.MobiPdf();
             PackageStore.Add(new StoredPackage { Name = source.PackageInfo.Id, Publisher = TestPackages.Publisher, Version = "1.0.0.0" });
-            TestPackages.AppInstaller(folder, source.PackageInfo.AppName, source.PackageInfo.Id, "2.0.0.0", $"http://127.0.0.1:{port}/MobiPdf.msix");
+            TestPackages.AppInstaller(folder, source.PackageInfo.AppName, source.PackageInfo.Id, "2.0.0.0", server.PackageUri);
             TestEnvironment.WriteSettings(("UpdateServiceBaseUri", TestPackages.BaseUri(folder)));
             using var graph = new ProgramGraph();
             using var cancellation = new CancellationTokenSource();
 
             var update = graph.PackageInstaller.Install(source.PackageInfo, Array.Empty<PackageInfo>(), null, null, cancellation.Token);
-            Assert.Same(requested, await Task.WhenAny(requested, Task.Delay(TimeSpan.FromSeconds(20))));
+            Assert.Same(server.Requested, await Task.WhenAny(server.Requested, Task.Delay(TimeSpan.FromSeconds(20))));
             cancellation.Cancel();
             var result = await update;
 

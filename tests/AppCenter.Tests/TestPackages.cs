@@ -109,6 +109,28 @@ namespace QuareFen.AppCenter.Tests
         }
     }
 
+    /// <summary>A local HTTP server that takes requests and answers none while the test runs, so a download from it stays running.</summary>
+    internal sealed class StalledServer : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+
+        public StalledServer()
+        {
+            var port = TestPackages.FreePort();
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            Requested = listener.GetContextAsync();
+            PackageUri = $"http://127.0.0.1:{port}/MobiPdf.msix";
+        }
+
+        /// <summary>Completes when the first request arrives.</summary>
+        public Task<HttpListenerContext> Requested { get; }
+
+        public string PackageUri { get; }
+
+        public void Dispose() => listener.Close();
+    }
+
     /// <summary>A local HTTP endpoint that keeps the bodies posted to it (the GA4 collect endpoint of the settings).</summary>
     internal sealed class CollectListener : IDisposable
     {

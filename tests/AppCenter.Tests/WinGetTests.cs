@@ -1,4 +1,3 @@
-using System.Net;
 using QuareFen.AppCenter.Installations;
 using Windows.Internal;
 using Xunit;
@@ -67,18 +66,14 @@ namespace QuareFen.AppCenter.Tests
         public async Task WinGetCliInstaller_CancelledWhileWinGetRuns_IsCancelled()
         {
             // The catalog's package is served by a local server that does not answer, so winget is still running.
-            var port = TestPackages.FreePort();
-            using var server = new HttpListener();
-            server.Prefixes.Add($"http://127.0.0.1:{port}/");
-            server.Start();
-            var requested = server.GetContextAsync();
+            using var server = new StalledServer();
             var packageInfo = TestPackages.MobiPdf().PackageInfo;
-            PackageStore.AddToCatalog(packageInfo.WinGetId, $"http://127.0.0.1:{port}/MobiPdf.msix");
+            PackageStore.AddToCatalog(packageInfo.WinGetId, server.PackageUri);
             using var graph = new ProgramGraph();
             using var cancellation = new CancellationTokenSource();
 
             var install = graph.WinGetCliInstaller.InstallAsync(packageInfo, null, null, cancellation.Token);
-            Assert.Same(requested, await Task.WhenAny(requested, Task.Delay(TimeSpan.FromSeconds(30))));
+            Assert.Same(server.Requested, await Task.WhenAny(server.Requested, Task.Delay(TimeSpan.FromSeconds(30))));
             cancellation.Cancel();
 
             Assert.Same(install, await Task.WhenAny(install, Task.Delay(TimeSpan.FromSeconds(20))));
