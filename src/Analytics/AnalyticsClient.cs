@@ -182,7 +182,7 @@ namespace QuareFen.AppCenter.Analytics
             string os = RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? "Windows" : RuntimeInformation.IsOSPlatform(OSPlatform.Linux) ? "Linux" : "OSX";
             string osVersion = Environment.OSVersion.Version.ToString();
             // X64 and Arm64 are reported as "64-bit", every other architecture as "32-bit".
-            string osArchitecture = RuntimeInformation.OSArchitecture == Architecture.X64 || RuntimeInformation.OSArchitecture == Architecture.Arm64 ? "64-bit" : "32-bit";
+            string osArchitecture = RuntimeInformation.OSArchitecture is Architecture.X64 or Architecture.Arm64 ? "64-bit" : "32-bit";
             string language = CultureInfo.CurrentCulture.Name;
 
             return new OSInformation(os, osVersion, osArchitecture, language);
