@@ -174,7 +174,7 @@ namespace QuareFen.AppCenter.DIConfig
                                 QuareFen.Logging.MicrosoftLoggerImpl microsoftLoggerImplM05D04di7 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                                 _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(microsoftLoggerImplM05D04di7);
                             }
-                            aen();
+                            EnsureInstallationsManager();
                             if ((object)_rootM05D04di._singletonFuncM05D04di50 == null)
                             {
                                 // The lambda captures the Composition instance whose getter ran
@@ -331,10 +331,10 @@ namespace QuareFen.AppCenter.DIConfig
                             if (_rootM05D04di._singletonAppLauncherM05D04di129 == null)
                             {
                                 // AppLauncher reads the executable runner field, so
-                                // aep() has to run before the
+                                // EnsureExecutableRunner() has to run before the
                                 // constructor below.
                                 EnsureAnalyticsService();
-                                aep();
+                                EnsureExecutableRunner();
                                 if (_rootM05D04di._singletonProtocolNamesProviderM05D04di121 == null)
                                 {
                                     _rootM05D04di._singletonProtocolNamesProviderM05D04di121 = new QuareFen.AppCenter.Installations.ProtocolNamesProvider();
@@ -350,7 +350,7 @@ namespace QuareFen.AppCenter.DIConfig
                                 }
                                 _rootM05D04di._singletonAppLauncherM05D04di129 = new QuareFen.AppCenter.Installations.AppLauncher(_rootM05D04di._singletonAnalyticsServiceM05D04di79, _rootM05D04di._singletonExecutableRunnerM05D04di43, _rootM05D04di._singletonProtocolNamesProviderM05D04di121, _rootM05D04di._singletonProductNameProviderM05D04di122, _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40, _rootM05D04di._singletonITelemetryM05D04di41);
                             }
-                            aep();
+                            EnsureExecutableRunner();
                             // MainThreadDispatcher is created new rather than cached. It still
                             // exists only once, because this constructor runs only while the view
                             // model field is null.

@@ -206,20 +206,20 @@ namespace QuareFen.AppCenter.DIConfig
                             // then builds a new view model from the source and parent passed in.
                             _rootM05D04di._singletonFuncM05D04di49 = new global::System.Func<global::QuareFen.AppCenter.Installations.InstallationSource, global::QuareFen.AppCenter.ViewModels.InstallationSourceViewModelBase, global::QuareFen.AppCenter.ViewModels.GroupInstallationSourceViewModel>((global::QuareFen.AppCenter.Installations.InstallationSource source, global::QuareFen.AppCenter.ViewModels.InstallationSourceViewModelBase parent) =>
                                 {
-                                    aeo();
+                                    EnsureLoggerAdapterForInstallations();
                                     global::QuareFen.Core.Contracts.Interfaces.ILogger logger = _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40;
                                     // The child factory is read from the field each time this
                                     // factory runs, not when the factory is created. A value
                                     // assigned to that field later is therefore still picked up.
                                     global::System.Func<global::QuareFen.AppCenter.Installations.InstallationSource, global::QuareFen.AppCenter.ViewModels.InstallationSourceViewModelBase, global::QuareFen.AppCenter.ViewModels.InstallationSourceViewModelBase> childFactory = _rootM05D04di._singletonFuncM05D04di50;
-                                    aen();
+                                    EnsureInstallationsManager();
                                     global::QuareFen.AppCenter.Installations.IInstallationsManager installationsManager = _rootM05D04di._singletonInstallationsManagerM05D04di42;
                                     // A new MainThreadDispatcher is created for every view model,
                                     // while the other services passed in are shared singletons.
                                     global::QuareFen.Core.Contracts.Interfaces.IDispatcher dispatcher = new MainThreadDispatcher();
-                                    aep();
+                                    EnsureExecutableRunner();
                                     global::QuareFen.AppCenter.ProcessManagement.IExecutableRunner executableRunner = _rootM05D04di._singletonExecutableRunnerM05D04di43;
-                                    aeq();
+                                    EnsurePrioritizedInstallationsProvider();
                                     global::QuareFen.AppCenter.Installations.IPrioritizedInstallationsProvider prioritizedInstallationsProvider = _rootM05D04di._singletonPrioritizedInstallationsProviderM05D04di46;
                                     EnsureAnalyticsService();
                                     global::QuareFen.AppCenter.Analytics.IAnalyticsService analyticsService = _rootM05D04di._singletonAnalyticsServiceM05D04di79;
@@ -274,15 +274,15 @@ namespace QuareFen.AppCenter.DIConfig
                             // way.
                             _rootM05D04di._singletonFuncM05D04di48 = new global::System.Func<global::QuareFen.AppCenter.Installations.InstallationSource, global::QuareFen.AppCenter.ViewModels.InstallationSourceViewModelBase, global::QuareFen.AppCenter.ViewModels.InstallationSourceViewModel>((global::QuareFen.AppCenter.Installations.InstallationSource source, global::QuareFen.AppCenter.ViewModels.InstallationSourceViewModelBase parent) =>
                                 {
-                                    aeo();
+                                    EnsureLoggerAdapterForInstallations();
                                     global::QuareFen.Core.Contracts.Interfaces.ILogger logger = _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40;
                                     global::System.Func<global::QuareFen.AppCenter.Installations.InstallationSource, global::QuareFen.AppCenter.ViewModels.InstallationSourceViewModelBase, global::QuareFen.AppCenter.ViewModels.InstallationSourceViewModelBase> childFactory = _rootM05D04di._singletonFuncM05D04di50;
-                                    aen();
+                                    EnsureInstallationsManager();
                                     global::QuareFen.AppCenter.Installations.IInstallationsManager installationsManager = _rootM05D04di._singletonInstallationsManagerM05D04di42;
                                     global::QuareFen.Core.Contracts.Interfaces.IDispatcher dispatcher = new MainThreadDispatcher();
-                                    aep();
+                                    EnsureExecutableRunner();
                                     global::QuareFen.AppCenter.ProcessManagement.IExecutableRunner executableRunner = _rootM05D04di._singletonExecutableRunnerM05D04di43;
-                                    aeq();
+                                    EnsurePrioritizedInstallationsProvider();
                                     global::QuareFen.AppCenter.Installations.IPrioritizedInstallationsProvider prioritizedInstallationsProvider = _rootM05D04di._singletonPrioritizedInstallationsProviderM05D04di46;
                                     EnsureAnalyticsService();
                                     global::QuareFen.AppCenter.Analytics.IAnalyticsService analyticsService = _rootM05D04di._singletonAnalyticsServiceM05D04di79;

@@ -12,21 +12,21 @@ namespace QuareFen.AppCenter.DIConfig
     /// is skipped while its field is already set.
     /// </summary>
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void aek()
+    private void EnsureABTestWinGetInstaller()
     {
       if (_rootM05D04di._singletonABTestWinGetInstallerM05D04di110 == null)
       {
         // The adapter wraps the MicrosoftLoggerImpl in field 39. That field is read on the next
-        // line, so aes runs before it.
+        // line, so EnsureMicrosoftLoggerForInstallations runs before it.
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
-          aes();
+          EnsureMicrosoftLoggerForInstallations();
           global::QuareFen.Logging.MicrosoftLoggerImpl initParam500 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
           _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam500);
         }
         // The constructor at the end of this method also takes field 77, and nothing else in this
         // method sets that field.
-        afb();
+        EnsureInstallConfigurationDataProviderForInstallations();
         // Neither installer is built here. Each is wrapped in a delegate, so it is created only
         // when the A/B installer invokes that delegate. Every call runs _initializeWinGetInstaller and returns whatever
         // field 106 then holds, so repeated calls share that field's instance.
@@ -62,15 +62,15 @@ namespace QuareFen.AppCenter.DIConfig
     /// itself is constructed last.
     /// </summary>
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void aen()
+    private void EnsureInstallationsManager()
     {
       if (_rootM05D04di._singletonInstallationsManagerM05D04di42 == null)
       {
-        // This is the same adapter guard as in aek. If either method has already created the
+        // This is the same adapter guard as in EnsureABTestWinGetInstaller. If either method has already created the
         // adapter, the other reuses it.
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
-          aes();
+          EnsureMicrosoftLoggerForInstallations();
           global::QuareFen.Logging.MicrosoftLoggerImpl initParam501 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
           _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam501);
         }
@@ -82,7 +82,7 @@ namespace QuareFen.AppCenter.DIConfig
           {
             _rootM05D04di._singletonProductionPackageInfoProviderM05D04di92 = new global::QuareFen.AppCenter.Installations.ProductionPackageInfoProvider();
           }
-          afb();
+          EnsureInstallConfigurationDataProviderForInstallations();
           _rootM05D04di._singletonInstallationSourcesProviderM05D04di44 = new global::QuareFen.AppCenter.Installations.InstallationSourcesProvider(_rootM05D04di._singletonProductionPackageInfoProviderM05D04di92, _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77);
         }
         // The ActionQueue goes into the disposables array in the same block that creates it. Once
@@ -112,7 +112,7 @@ namespace QuareFen.AppCenter.DIConfig
           _rootM05D04di._singletonInstallationSourcesBuilderM05D04di119 = new global::QuareFen.AppCenter.Installations.InstallationSourcesBuilder();
         }
         // Fills field 110, the A/B installer passed to the manager.
-        aek();
+        EnsureABTestWinGetInstaller();
         // The field only holds the static MsTelemetry.Instance, so every consumer of field 41 gets
         // that one object.
         if (_rootM05D04di._singletonITelemetryM05D04di41 == null)
@@ -129,7 +129,7 @@ namespace QuareFen.AppCenter.DIConfig
     /// second adapter.
     /// </summary>
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void aeo()
+    private void EnsureLoggerAdapterForInstallations()
     {
       if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
       {
@@ -137,7 +137,7 @@ namespace QuareFen.AppCenter.DIConfig
         {
           if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
           {
-            aes();
+            EnsureMicrosoftLoggerForInstallations();
             global::QuareFen.Logging.MicrosoftLoggerImpl initParam30 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
             _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam30);
           }
@@ -146,17 +146,17 @@ namespace QuareFen.AppCenter.DIConfig
     }
 
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void aep()
+    private void EnsureExecutableRunner()
     {
-      // aeo is called while _lockM05D04di is already held. A C# lock can be re-entered by the
-      // thread that owns it, so the nested lock in aeo does not deadlock.
+      // EnsureLoggerAdapterForInstallations is called while _lockM05D04di is already held. A C# lock can be re-entered by the
+      // thread that owns it, so the nested lock in EnsureLoggerAdapterForInstallations does not deadlock.
       if (_rootM05D04di._singletonExecutableRunnerM05D04di43 == null)
       {
         lock (_lockM05D04di)
         {
           if (_rootM05D04di._singletonExecutableRunnerM05D04di43 == null)
           {
-            aeo();
+            EnsureLoggerAdapterForInstallations();
             _rootM05D04di._singletonExecutableRunnerM05D04di43 = new global::QuareFen.AppCenter.ProcessManagement.ExecutableRunner(_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40);
           }
         }
@@ -164,9 +164,9 @@ namespace QuareFen.AppCenter.DIConfig
     }
 
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void aeq()
+    private void EnsurePrioritizedInstallationsProvider()
     {
-      // As in aep, aeo and afb run inside the held lock. The provider gets the same adapter and
+      // As in EnsureExecutableRunner, EnsureLoggerAdapterForInstallations and EnsureInstallConfigurationDataProviderForInstallations run inside the held lock. The provider gets the same adapter and
       // field 77 as every other consumer.
       if (_rootM05D04di._singletonPrioritizedInstallationsProviderM05D04di46 == null)
       {
@@ -174,8 +174,8 @@ namespace QuareFen.AppCenter.DIConfig
         {
           if (_rootM05D04di._singletonPrioritizedInstallationsProviderM05D04di46 == null)
           {
-            aeo();
-            afb();
+            EnsureLoggerAdapterForInstallations();
+            EnsureInstallConfigurationDataProviderForInstallations();
             _rootM05D04di._singletonPrioritizedInstallationsProviderM05D04di46 = new global::QuareFen.AppCenter.Installations.PrioritizedInstallationsProvider(_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40, _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77);
           }
         }
@@ -183,7 +183,7 @@ namespace QuareFen.AppCenter.DIConfig
     }
 
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void aer()
+    private void EnsureTestConfigurationForInstallations()
     {
       // Builds the test configuration from an XML document. The file path depends on the
       // deployment context, so the context is created first.
@@ -211,13 +211,13 @@ namespace QuareFen.AppCenter.DIConfig
     }
 
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void aes()
+    private void EnsureMicrosoftLoggerForInstallations()
     {
-      // The logger is created from the test configuration, so aer must have filled field 55 before
+      // The logger is created from the test configuration, so EnsureTestConfigurationForInstallations must have filled field 55 before
       // CreateLogger is called.
       if (_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39 == null)
       {
-        aer();
+        EnsureTestConfigurationForInstallations();
         if (_rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38 == null)
         {
           _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38 = new global::QuareFen.AppCenter.AppCenterLoggerFactory();
@@ -232,25 +232,25 @@ namespace QuareFen.AppCenter.DIConfig
     }
 
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void aet()
+    private void EnsureFileInstallConfigurationDataSourceForInstallations()
     {
       if (_rootM05D04di._singletonFileInstallConfigurationDataSourceM05D04di61 == null)
       {
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
-          aes();
+          EnsureMicrosoftLoggerForInstallations();
           global::QuareFen.Logging.MicrosoftLoggerImpl initParam507 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
           _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam507);
         }
         global::QuareFen.Core.Contracts.Interfaces.ILogger initParam508 = _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40;
-        // This source reads InstallConfigurationDataFilePath. The store built in aez is given the
+        // This source reads InstallConfigurationDataFilePath. The store built in EnsureFileInstallConfigurationDataStoreForInstallations is given the
         // same path, so both work on one file.
         _rootM05D04di._singletonFileInstallConfigurationDataSourceM05D04di61 = new global::QuareFen.Configuration.Installer.FileInstallConfigurationDataSource(initParam508, global::QuareFen.Constants.FilePathConstants.InstallConfigurationDataFilePath, 100, 100);
       }
     }
 
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void aeu()
+    private void EnsureJsonPayloadParserForInstallations()
     {
       // The JSON payload parser needs the logger adapter and telemetry, so both are ensured before
       // it is constructed.
@@ -258,7 +258,7 @@ namespace QuareFen.AppCenter.DIConfig
       {
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
-          aes();
+          EnsureMicrosoftLoggerForInstallations();
           global::QuareFen.Logging.MicrosoftLoggerImpl initParam509 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
           _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam509);
         }
@@ -271,14 +271,14 @@ namespace QuareFen.AppCenter.DIConfig
     }
 
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void aev()
+    private void EnsureSignaturePayloadReaderForInstallations()
     {
       // The signature payload reader uses the same logger and telemetry pair as the JSON parser.
       if (_rootM05D04di._singletonSignaturePayloadReaderM05D04di95 == null)
       {
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
-          aes();
+          EnsureMicrosoftLoggerForInstallations();
           global::QuareFen.Logging.MicrosoftLoggerImpl initParam510 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
           _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam510);
         }
@@ -291,14 +291,14 @@ namespace QuareFen.AppCenter.DIConfig
     }
 
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void aew()
+    private void EnsureExePayloadReaderForInstallations()
     {
       // The exe payload reader is built the same way as the signature reader.
       if (_rootM05D04di._singletonExePayloadReaderM05D04di96 == null)
       {
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
-          aes();
+          EnsureMicrosoftLoggerForInstallations();
           global::QuareFen.Logging.MicrosoftLoggerImpl initParam511 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
           _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam511);
         }
@@ -311,17 +311,17 @@ namespace QuareFen.AppCenter.DIConfig
     }
 
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void aex()
+    private void EnsureFallbackPayloadReaderForInstallations()
     {
       // Both inner readers are created first. They are passed signature reader first and exe
       // reader second, with the logger last.
       if (_rootM05D04di._singletonFallbackPayloadReaderM05D04di97 == null)
       {
-        aev();
-        aew();
+        EnsureSignaturePayloadReaderForInstallations();
+        EnsureExePayloadReaderForInstallations();
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
-          aes();
+          EnsureMicrosoftLoggerForInstallations();
           global::QuareFen.Logging.MicrosoftLoggerImpl initParam512 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
           _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam512);
         }
@@ -330,7 +330,7 @@ namespace QuareFen.AppCenter.DIConfig
     }
 
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void aey()
+    private void EnsurePayloadInstallConfigurationDataSourceForInstallations()
     {
       // The payload source needs the logger, telemetry, JSON parser and fallback reader. Each is
       // ensured in that order before the constructor reads them.
@@ -338,7 +338,7 @@ namespace QuareFen.AppCenter.DIConfig
       {
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
-          aes();
+          EnsureMicrosoftLoggerForInstallations();
           global::QuareFen.Logging.MicrosoftLoggerImpl initParam513 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
           _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam513);
         }
@@ -346,20 +346,20 @@ namespace QuareFen.AppCenter.DIConfig
         {
           _rootM05D04di._singletonITelemetryM05D04di41 = global::QuareFen.Telemetry.MsTelemetry.Instance;
         }
-        aeu();
-        aex();
+        EnsureJsonPayloadParserForInstallations();
+        EnsureFallbackPayloadReaderForInstallations();
         _rootM05D04di._singletonPayloadInstallConfigurationDataSourceM05D04di98 = new global::QuareFen.AppCenter.Configuration.PayloadInstallConfigurationDataSource(_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40, _rootM05D04di._singletonITelemetryM05D04di41, _rootM05D04di._singletonJsonPayloadParserM05D04di99, _rootM05D04di._singletonFallbackPayloadReaderM05D04di97);
       }
     }
 
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void aez()
+    private void EnsureFileInstallConfigurationDataStoreForInstallations()
     {
       if (_rootM05D04di._singletonFileInstallConfigurationDataStoreM05D04di62 == null)
       {
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
-          aes();
+          EnsureMicrosoftLoggerForInstallations();
           global::QuareFen.Logging.MicrosoftLoggerImpl initParam514 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
           _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam514);
         }
@@ -385,7 +385,7 @@ namespace QuareFen.AppCenter.DIConfig
     /// payload source and store are ensured before construction.
     /// </summary>
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void afa()
+    private void EnsureInstallConfigurationManagerForInstallations()
     {
       if (_rootM05D04di._singletonInstallConfigurationManagerM05D04di64 == null)
       {
@@ -395,14 +395,14 @@ namespace QuareFen.AppCenter.DIConfig
           {
             if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
             {
-              aes();
+              EnsureMicrosoftLoggerForInstallations();
               global::QuareFen.Logging.MicrosoftLoggerImpl initParam25 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
               _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam25);
             }
-            aet();
-            aey();
-            aez();
-            // After aez this field is normally set already. The guard just ensures the manager
+            EnsureFileInstallConfigurationDataSourceForInstallations();
+            EnsurePayloadInstallConfigurationDataSourceForInstallations();
+            EnsureFileInstallConfigurationDataStoreForInstallations();
+            // After EnsureFileInstallConfigurationDataStoreForInstallations this field is normally set already. The guard just ensures the manager
             // gets the generator instance that the store also holds.
             if (_rootM05D04di._singletonDefaultInstallConfigurationDataGeneratorM05D04di63 == null)
             {
@@ -424,15 +424,15 @@ namespace QuareFen.AppCenter.DIConfig
     /// field share it.
     /// </summary>
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void afb()
+    private void EnsureInstallConfigurationDataProviderForInstallations()
     {
       if (_rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77 == null)
       {
         if (_rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76 == null)
         {
-          // afc is passed as a delegate, not called here. The configuration manager and its file,
+          // GetInstallConfigurationManagerForInstallations is passed as a delegate, not called here. The configuration manager and its file,
           // payload and store chain are built only when the provider first invokes it.
-          global::System.Func<global::QuareFen.Configuration.Installer.IInstallConfigurationManager> initParam517 = new global::System.Func<global::QuareFen.Configuration.Installer.IInstallConfigurationManager>(afc);
+          global::System.Func<global::QuareFen.Configuration.Installer.IInstallConfigurationManager> initParam517 = new global::System.Func<global::QuareFen.Configuration.Installer.IInstallConfigurationManager>(GetInstallConfigurationManagerForInstallations);
           _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76 = new global::QuareFen.AppCenter.Configuration.InstallConfigurationDataProvider(initParam517);
         }
         global::QuareFen.AppCenter.Configuration.InstallConfigurationDataProvider returnValue4901 = _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76;
@@ -441,23 +441,23 @@ namespace QuareFen.AppCenter.DIConfig
     }
 
     /// <summary>
-    /// Every invocation goes through afa, so the manager is created at most once, under the lock,
+    /// Every invocation goes through EnsureInstallConfigurationManagerForInstallations, so the manager is created at most once, under the lock,
     /// however often the provider calls this.
     /// </summary>
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private global::QuareFen.Configuration.Installer.IInstallConfigurationManager afc()
+    private global::QuareFen.Configuration.Installer.IInstallConfigurationManager GetInstallConfigurationManagerForInstallations()
     {
-      afa();
+      EnsureInstallConfigurationManagerForInstallations();
       global::QuareFen.Configuration.Installer.IInstallConfigurationManager returnValue4902 = _rootM05D04di._singletonInstallConfigurationManagerM05D04di64;
       return returnValue4902;
     }
 
     /// <summary>
-    /// Builds the same test configuration as aer. Whichever runs first sets field 55, and the other
+    /// Builds the same test configuration as EnsureTestConfigurationForInstallations. Whichever runs first sets field 55, and the other
     /// then does nothing.
     /// </summary>
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void afd()
+    private void EnsureTestConfigurationCopy()
     {
       if (_rootM05D04di._singletonITestConfigurationM05D04di55 == null)
       {
@@ -479,15 +479,15 @@ namespace QuareFen.AppCenter.DIConfig
     }
 
     /// <summary>
-    /// Builds the same logger as aes, using afd for the test configuration. The guard on field 39
+    /// Builds the same logger as EnsureMicrosoftLoggerForInstallations, using EnsureTestConfigurationCopy for the test configuration. The guard on field 39
     /// keeps it from being created or added to the disposables array twice.
     /// </summary>
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void afe()
+    private void EnsureMicrosoftLoggerCopy()
     {
       if (_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39 == null)
       {
-        afd();
+        EnsureTestConfigurationCopy();
         if (_rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38 == null)
         {
           _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38 = new global::QuareFen.AppCenter.AppCenterLoggerFactory();
@@ -500,17 +500,17 @@ namespace QuareFen.AppCenter.DIConfig
     }
 
     /// <summary>
-    /// Builds the same file source as aet. Only the logger path differs, going through afe instead
-    /// of aes.
+    /// Builds the same file source as EnsureFileInstallConfigurationDataSourceForInstallations. Only the logger path differs, going through EnsureMicrosoftLoggerCopy instead
+    /// of EnsureMicrosoftLoggerForInstallations.
     /// </summary>
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void aff()
+    private void EnsureFileInstallConfigurationDataSourceCopy()
     {
       if (_rootM05D04di._singletonFileInstallConfigurationDataSourceM05D04di61 == null)
       {
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
-          afe();
+          EnsureMicrosoftLoggerCopy();
           global::QuareFen.Logging.MicrosoftLoggerImpl initParam531 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
           _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam531);
         }
@@ -520,14 +520,14 @@ namespace QuareFen.AppCenter.DIConfig
     }
 
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void afg()
+    private void EnsureJsonPayloadParserCopy()
     {
-      // Builds the same JSON parser as aeu. If either has already run, this one does nothing.
+      // Builds the same JSON parser as EnsureJsonPayloadParserForInstallations. If either has already run, this one does nothing.
       if (_rootM05D04di._singletonJsonPayloadParserM05D04di99 == null)
       {
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
-          afe();
+          EnsureMicrosoftLoggerCopy();
           global::QuareFen.Logging.MicrosoftLoggerImpl initParam533 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
           _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam533);
         }
@@ -540,14 +540,14 @@ namespace QuareFen.AppCenter.DIConfig
     }
 
     [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void afh()
+    private void EnsureSignaturePayloadReaderCopy()
     {
-      // Builds the same signature reader as aev, guarded by the same field 95.
+      // Builds the same signature reader as EnsureSignaturePayloadReaderForInstallations, guarded by the same field 95.
       if (_rootM05D04di._singletonSignaturePayloadReaderM05D04di95 == null)
       {
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
-          afe();
+          EnsureMicrosoftLoggerCopy();
           global::QuareFen.Logging.MicrosoftLoggerImpl initParam534 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
           _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam534);
         }

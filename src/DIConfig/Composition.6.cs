@@ -12,17 +12,17 @@ internal partial class Composition
     /// built first, so its constructor never receives an unset field.
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void FallbackPayloadReaderScope10004()
+    private void EnsureFallbackPayloadReaderForLazyProviderCopy()
     {
         if (_rootM05D04di._singletonFallbackPayloadReaderM05D04di97 == null)
         {
-            this.SignaturePayloadReaderScope10000();
-            this.ExePayloadReaderScope10004();
+            this.EnsureSignaturePayloadReaderForLazyProvider();
+            this.EnsureExePayloadReaderForLazyProviderCopy();
             // Every builder here repeats this adapter block on the shared root fields. Whichever
             // runs first creates the single adapter, and the rest reuse it.
             if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
             {
-                this.MicrosoftLoggerImplScope10000();
+                this.EnsureMicrosoftLoggerForLazyProvider();
                 // The adapter wraps field 39, so the logger call above must run first. Swapping
                 // the two lines would pass the field before it is filled.
                 _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
@@ -36,13 +36,13 @@ internal partial class Composition
     /// before the constructor call so that all four arguments are set.
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void PayloadInstallConfigurationDataSourceScope10004()
+    private void EnsurePayloadInstallConfigurationDataSourceForLazyProviderCopy()
     {
         if (_rootM05D04di._singletonPayloadInstallConfigurationDataSourceM05D04di98 == null)
         {
             if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
             {
-                this.MicrosoftLoggerImplScope10000();
+                this.EnsureMicrosoftLoggerForLazyProvider();
                 _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
             }
             if (_rootM05D04di._singletonITelemetryM05D04di41 == null)
@@ -51,8 +51,8 @@ internal partial class Composition
                 // object is created here.
                 _rootM05D04di._singletonITelemetryM05D04di41 = QuareFen.Telemetry.MsTelemetry.Instance;
             }
-            this.JsonPayloadParserScope10000();
-            this.FallbackPayloadReaderScope10004();
+            this.EnsureJsonPayloadParserForLazyProvider();
+            this.EnsureFallbackPayloadReaderForLazyProviderCopy();
             _rootM05D04di._singletonPayloadInstallConfigurationDataSourceM05D04di98 = new QuareFen.AppCenter.Configuration.PayloadInstallConfigurationDataSource(_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40, _rootM05D04di._singletonITelemetryM05D04di41, _rootM05D04di._singletonJsonPayloadParserM05D04di99, _rootM05D04di._singletonFallbackPayloadReaderM05D04di97);
         }
     }
@@ -62,13 +62,13 @@ internal partial class Composition
     /// generator goes into field 63, which the manager reuses, so both hold one instance.
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void FileInstallConfigurationDataStoreScope10004()
+    private void EnsureFileInstallConfigurationDataStoreForLazyProviderCopy()
     {
         if (_rootM05D04di._singletonFileInstallConfigurationDataStoreM05D04di62 == null)
         {
             if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
             {
-                this.MicrosoftLoggerImplScope10000();
+                this.EnsureMicrosoftLoggerForLazyProvider();
                 _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
             }
             if (_rootM05D04di._singletonDefaultInstallConfigurationDataGeneratorM05D04di63 == null)
@@ -81,7 +81,7 @@ internal partial class Composition
                 }
                 _rootM05D04di._singletonDefaultInstallConfigurationDataGeneratorM05D04di63 = new QuareFen.Configuration.Installer.DefaultInstallConfigurationDataGenerator(_rootM05D04di._singletonDefaultProductModulesPairM05D04di65);
             }
-            // The trailing 100 and 10 differ from the file source's 100 and 100. The 10000 variant
+            // The trailing 100 and 10 differ from the file source's 100 and 100. The ForLazyProvider store
             // passes the same literals, so change both together.
             _rootM05D04di._singletonFileInstallConfigurationDataStoreM05D04di62 = new QuareFen.Configuration.Installer.FileInstallConfigurationDataStore(_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40, _rootM05D04di._singletonDefaultInstallConfigurationDataGeneratorM05D04di63, QuareFen.Constants.FilePathConstants.InstallConfigurationDataFilePath, 100, 10);
         }
@@ -92,7 +92,7 @@ internal partial class Composition
     /// inner test stops a thread that waited on the lock from building a second manager.
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void InstallConfigurationManagerScope10004()
+    private void EnsureInstallConfigurationManagerForLazyProviderCopy()
     {
         if (_rootM05D04di._singletonInstallConfigurationManagerM05D04di64 == null)
         {
@@ -104,14 +104,14 @@ internal partial class Composition
                 {
                     if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
                     {
-                        this.MicrosoftLoggerImplScope10000();
+                        this.EnsureMicrosoftLoggerForLazyProvider();
                         _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                     }
                     // Each dependency is built before the manager constructor reads its field.
                     // That way none of the five arguments is null.
-                    this.FileInstallConfigurationDataSourceScope10000();
-                    this.PayloadInstallConfigurationDataSourceScope10004();
-                    this.FileInstallConfigurationDataStoreScope10004();
+                    this.EnsureFileInstallConfigurationDataSourceForLazyProvider();
+                    this.EnsurePayloadInstallConfigurationDataSourceForLazyProviderCopy();
+                    this.EnsureFileInstallConfigurationDataStoreForLazyProviderCopy();
                     if (_rootM05D04di._singletonDefaultInstallConfigurationDataGeneratorM05D04di63 == null)
                     {
                         if (_rootM05D04di._singletonDefaultProductModulesPairM05D04di65 == null)
@@ -131,7 +131,7 @@ internal partial class Composition
     /// when the provider invokes innerFunc.
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void InstallConfigurationDataProviderScope10004()
+    private void EnsureInstallConfigurationDataProviderForLazyProviderCopy()
     {
         if (_rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77 == null)
         {
@@ -141,7 +141,7 @@ internal partial class Composition
                 {
                     // Each invocation passes through the null check, so after the first call it
                     // returns the cached manager.
-                    this.InstallConfigurationManagerScope10004();
+                    this.EnsureInstallConfigurationManagerForLazyProviderCopy();
                     QuareFen.Configuration.Installer.IInstallConfigurationManager result = _rootM05D04di._singletonInstallConfigurationManagerM05D04di64;
                     return result;
                 };
@@ -162,7 +162,7 @@ internal partial class Composition
     /// depend on the logger or on the logger adapter.
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void ITestConfigurationScope10000()
+    private void EnsureTestConfigurationForLazyProvider()
     {
         if (_rootM05D04di._singletonITestConfigurationM05D04di55 == null)
         {
@@ -173,7 +173,7 @@ internal partial class Composition
             if (_rootM05D04di._singletonXDocumentLoaderM05D04di54 == null)
             {
                 // NullLogger is used because the real logger is built from this test
-                // configuration: MicrosoftLoggerImplScope10000 calls this method before it sets
+                // configuration: EnsureMicrosoftLoggerForLazyProvider calls this method before it sets
                 // field 39, so asking for that logger here would recurse back into this method.
                 _rootM05D04di._singletonXDocumentLoaderM05D04di54 = new QuareFen.Configuration.XDocumentLoader(new QuareFen.Logging.NullLogger());
             }
@@ -192,13 +192,13 @@ internal partial class Composition
     /// Builds the exe payload reader once, using the shared adapter and telemetry.
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void ExePayloadReaderScope10004()
+    private void EnsureExePayloadReaderForLazyProviderCopy()
     {
         if (_rootM05D04di._singletonExePayloadReaderM05D04di96 == null)
         {
             if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
             {
-                this.MicrosoftLoggerImplScope10000();
+                this.EnsureMicrosoftLoggerForLazyProvider();
                 _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
             }
             if (_rootM05D04di._singletonITelemetryM05D04di41 == null)
@@ -213,13 +213,13 @@ internal partial class Composition
     /// Creates the Microsoft logger from the test configuration and the cached factory.
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void MicrosoftLoggerImplScope10000()
+    private void EnsureMicrosoftLoggerForLazyProvider()
     {
         if (_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39 == null)
         {
             // This must run before CreateLogger, which receives field 55 and would otherwise get
             // null.
-            this.ITestConfigurationScope10000();
+            this.EnsureTestConfigurationForLazyProvider();
             if (_rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38 == null)
             {
                 _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38 = new AppCenterLoggerFactory();
@@ -237,54 +237,54 @@ internal partial class Composition
     /// Builds the local-file configuration source once, wrapping the shared logger adapter.
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void FileInstallConfigurationDataSourceScope10000()
+    private void EnsureFileInstallConfigurationDataSourceForLazyProvider()
     {
         if (_rootM05D04di._singletonFileInstallConfigurationDataSourceM05D04di61 == null)
         {
             if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
             {
-                this.MicrosoftLoggerImplScope10000();
+                this.EnsureMicrosoftLoggerForLazyProvider();
                 _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
             }
-            // The store uses the same path with 100 and 10 instead of 100 and 100. The 10004
+            // The store uses the same path with 100 and 10 instead of 100 and 100. The copies
             // variants repeat these literals.
             _rootM05D04di._singletonFileInstallConfigurationDataSourceM05D04di61 = new QuareFen.Configuration.Installer.FileInstallConfigurationDataSource(_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40, QuareFen.Constants.FilePathConstants.InstallConfigurationDataFilePath, 100, 100);
         }
     }
 
     /// <summary>
-    /// Works like the 10004 variant but resolves its logger, parser and fallback reader through the
-    /// 10000 builders. Both variants fill the same root fields, so whichever runs first supplies
+    /// Works like the copy but resolves its logger, parser and fallback reader through the
+    /// ForLazyProvider builders. Both fill the same root fields, so whichever runs first supplies
     /// the instances the other reuses.
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void PayloadInstallConfigurationDataSourceScope10000()
+    private void EnsurePayloadInstallConfigurationDataSourceForLazyProvider()
     {
         if (_rootM05D04di._singletonPayloadInstallConfigurationDataSourceM05D04di98 == null)
         {
             if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
             {
-                this.MicrosoftLoggerImplScope10000();
+                this.EnsureMicrosoftLoggerForLazyProvider();
                 _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
             }
             if (_rootM05D04di._singletonITelemetryM05D04di41 == null)
             {
                 _rootM05D04di._singletonITelemetryM05D04di41 = QuareFen.Telemetry.MsTelemetry.Instance;
             }
-            this.JsonPayloadParserScope10000();
-            this.FallbackPayloadReaderScope10000();
+            this.EnsureJsonPayloadParserForLazyProvider();
+            this.EnsureFallbackPayloadReaderForLazyProvider();
             _rootM05D04di._singletonPayloadInstallConfigurationDataSourceM05D04di98 = new QuareFen.AppCenter.Configuration.PayloadInstallConfigurationDataSource(_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40, _rootM05D04di._singletonITelemetryM05D04di41, _rootM05D04di._singletonJsonPayloadParserM05D04di99, _rootM05D04di._singletonFallbackPayloadReaderM05D04di97);
         }
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void FileInstallConfigurationDataStoreScope10000()
+    private void EnsureFileInstallConfigurationDataStoreForLazyProvider()
     {
         if (_rootM05D04di._singletonFileInstallConfigurationDataStoreM05D04di62 == null)
         {
             if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
             {
-                this.MicrosoftLoggerImplScope10000();
+                this.EnsureMicrosoftLoggerForLazyProvider();
                 _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
             }
             if (_rootM05D04di._singletonDefaultInstallConfigurationDataGeneratorM05D04di63 == null)
@@ -300,11 +300,11 @@ internal partial class Composition
     }
 
     /// <summary>
-    /// Same double-checked pattern as the 10004 manager. Both variants lock the same _lockM05D04di,
+    /// Same double-checked pattern as the manager copy. Both lock the same _lockM05D04di,
     /// so they cannot build the manager at the same time as each other.
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void InstallConfigurationManagerScope10000()
+    private void EnsureInstallConfigurationManagerForLazyProvider()
     {
         if (_rootM05D04di._singletonInstallConfigurationManagerM05D04di64 == null)
         {
@@ -314,12 +314,12 @@ internal partial class Composition
                 {
                     if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
                     {
-                        this.MicrosoftLoggerImplScope10000();
+                        this.EnsureMicrosoftLoggerForLazyProvider();
                         _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                     }
-                    this.FileInstallConfigurationDataSourceScope10000();
-                    this.PayloadInstallConfigurationDataSourceScope10000();
-                    this.FileInstallConfigurationDataStoreScope10000();
+                    this.EnsureFileInstallConfigurationDataSourceForLazyProvider();
+                    this.EnsurePayloadInstallConfigurationDataSourceForLazyProvider();
+                    this.EnsureFileInstallConfigurationDataStoreForLazyProvider();
                     if (_rootM05D04di._singletonDefaultInstallConfigurationDataGeneratorM05D04di63 == null)
                     {
                         if (_rootM05D04di._singletonDefaultProductModulesPairM05D04di65 == null)
@@ -335,11 +335,11 @@ internal partial class Composition
     }
 
     /// <summary>
-    /// Same lazy provider as the 10004 variant. Its innerFunc resolves the manager through the
-    /// 10000 builders.
+    /// Same lazy provider as the copy. Its innerFunc resolves the manager through the
+    /// ForLazyProvider builders.
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void InstallConfigurationDataProviderScope10000()
+    private void EnsureInstallConfigurationDataProviderForLazyProvider()
     {
         if (_rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77 == null)
         {
@@ -347,7 +347,7 @@ internal partial class Composition
             {
                 System.Func<QuareFen.Configuration.Installer.IInstallConfigurationManager> innerFunc = () =>
                 {
-                    this.InstallConfigurationManagerScope10000();
+                    this.EnsureInstallConfigurationManagerForLazyProvider();
                     QuareFen.Configuration.Installer.IInstallConfigurationManager result = _rootM05D04di._singletonInstallConfigurationManagerM05D04di64;
                     return result;
                 };
@@ -362,13 +362,13 @@ internal partial class Composition
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void JsonPayloadParserScope10000()
+    private void EnsureJsonPayloadParserForLazyProvider()
     {
         if (_rootM05D04di._singletonJsonPayloadParserM05D04di99 == null)
         {
             if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
             {
-                this.MicrosoftLoggerImplScope10000();
+                this.EnsureMicrosoftLoggerForLazyProvider();
                 _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
             }
             if (_rootM05D04di._singletonITelemetryM05D04di41 == null)
@@ -384,15 +384,15 @@ internal partial class Composition
     /// that order.
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void FallbackPayloadReaderScope10000()
+    private void EnsureFallbackPayloadReaderForLazyProvider()
     {
         if (_rootM05D04di._singletonFallbackPayloadReaderM05D04di97 == null)
         {
-            this.SignaturePayloadReaderScope10000();
-            this.ExePayloadReaderScope10000();
+            this.EnsureSignaturePayloadReaderForLazyProvider();
+            this.EnsureExePayloadReaderForLazyProvider();
             if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
             {
-                this.MicrosoftLoggerImplScope10000();
+                this.EnsureMicrosoftLoggerForLazyProvider();
                 _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
             }
             _rootM05D04di._singletonFallbackPayloadReaderM05D04di97 = new QuareFen.AppCenter.Payload.FallbackPayloadReader(_rootM05D04di._singletonSignaturePayloadReaderM05D04di95, _rootM05D04di._singletonExePayloadReaderM05D04di96, _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40);
@@ -400,13 +400,13 @@ internal partial class Composition
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void SignaturePayloadReaderScope10000()
+    private void EnsureSignaturePayloadReaderForLazyProvider()
     {
         if (_rootM05D04di._singletonSignaturePayloadReaderM05D04di95 == null)
         {
             if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
             {
-                this.MicrosoftLoggerImplScope10000();
+                this.EnsureMicrosoftLoggerForLazyProvider();
                 _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
             }
             if (_rootM05D04di._singletonITelemetryM05D04di41 == null)
@@ -418,13 +418,13 @@ internal partial class Composition
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-    private void ExePayloadReaderScope10000()
+    private void EnsureExePayloadReaderForLazyProvider()
     {
         if (_rootM05D04di._singletonExePayloadReaderM05D04di96 == null)
         {
             if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
             {
-                this.MicrosoftLoggerImplScope10000();
+                this.EnsureMicrosoftLoggerForLazyProvider();
                 _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
             }
             if (_rootM05D04di._singletonITelemetryM05D04di41 == null)

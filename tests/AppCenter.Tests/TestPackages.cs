@@ -229,12 +229,12 @@ namespace QuareFen.AppCenter.Tests
         public IUserFlowProvider UserFlow => Composition.Resolve<IUserFlowProvider>();
         public InstallConfigurationDataProvider DataProvider => Built<InstallConfigurationDataProvider>("EnsureInstallConfigurationDataProvider", "_singletonInstallConfigurationDataProviderM05D04di77");
         public SignaturePayloadReader SignaturePayloadReader => Built<SignaturePayloadReader>("EnsureSignaturePayloadReader", "_singletonSignaturePayloadReaderM05D04di95");
-        public InstallationsManager Manager => Built<InstallationsManager>("aen", "_singletonInstallationsManagerM05D04di42");
-        public InstallationSourcesProvider SourcesProvider => Built<InstallationSourcesProvider>("aen", "_singletonInstallationSourcesProviderM05D04di44");
+        public InstallationsManager Manager => Built<InstallationsManager>("EnsureInstallationsManager", "_singletonInstallationsManagerM05D04di42");
+        public InstallationSourcesProvider SourcesProvider => Built<InstallationSourcesProvider>("EnsureInstallationsManager", "_singletonInstallationSourcesProviderM05D04di44");
         public PackageInstaller PackageInstaller => Built<PackageInstaller>("_initializePackageInstaller", "_singletonPackageInstallerM05D04di90");
         public WinGetCliInstaller WinGetCliInstaller => Built<WinGetCliInstaller>("_initializeWinGetCliInstaller", "_singletonWinGetCliInstallerM05D04di108");
-        public ExecutableRunner ExecutableRunner => Built<ExecutableRunner>("aep", "_singletonExecutableRunnerM05D04di43");
-        public PrioritizedInstallationsProvider Prioritized => Built<PrioritizedInstallationsProvider>("aeq", "_singletonPrioritizedInstallationsProviderM05D04di46");
+        public ExecutableRunner ExecutableRunner => Built<ExecutableRunner>("EnsureExecutableRunner", "_singletonExecutableRunnerM05D04di43");
+        public PrioritizedInstallationsProvider Prioritized => Built<PrioritizedInstallationsProvider>("EnsurePrioritizedInstallationsProvider", "_singletonPrioritizedInstallationsProviderM05D04di46");
 
         // The composition creates these in the same methods as WPF types (MainWindowViewModel's getter and the item
         // view models' factories, which take a MainThreadDispatcher), which Mono cannot load; so they are built here by
