@@ -21,8 +21,7 @@ namespace QuareFen.AppCenter.DIConfig
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
           EnsureMicrosoftLoggerForInstallations();
-          global::QuareFen.Logging.MicrosoftLoggerImpl initParam500 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam500);
+          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
         }
         // The constructor at the end of this method also takes field 77, and nothing else in this
         // method sets that field.
@@ -35,8 +34,7 @@ namespace QuareFen.AppCenter.DIConfig
           _rootM05D04di._singletonFuncM05D04di107 = () =>
           {
             _initializeWinGetInstaller();
-            global::QuareFen.AppCenter.Installations.WinGetInstaller returnValue4898 = _rootM05D04di._singletonWinGetInstallerM05D04di106;
-            return returnValue4898;
+            return _rootM05D04di._singletonWinGetInstallerM05D04di106;
           }
           ;
         }
@@ -46,8 +44,7 @@ namespace QuareFen.AppCenter.DIConfig
           _rootM05D04di._singletonFuncM05D04di109 = () =>
           {
             _initializeWinGetCliInstaller();
-            global::QuareFen.AppCenter.Installations.WinGetCliInstaller returnValue4899 = _rootM05D04di._singletonWinGetCliInstallerM05D04di108;
-            return returnValue4899;
+            return _rootM05D04di._singletonWinGetCliInstallerM05D04di108;
           }
           ;
         }
@@ -71,8 +68,7 @@ namespace QuareFen.AppCenter.DIConfig
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
           EnsureMicrosoftLoggerForInstallations();
-          global::QuareFen.Logging.MicrosoftLoggerImpl initParam501 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam501);
+          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
         }
         // The sources provider takes the package info provider and field 77. Each is created only
         // while still null, so instances built elsewhere are reused.
@@ -138,8 +134,7 @@ namespace QuareFen.AppCenter.DIConfig
           if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
           {
             EnsureMicrosoftLoggerForInstallations();
-            global::QuareFen.Logging.MicrosoftLoggerImpl initParam30 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-            _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam30);
+            _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
           }
         }
       }
@@ -200,13 +195,8 @@ namespace QuareFen.AppCenter.DIConfig
           // other.
           _rootM05D04di._singletonXDocumentLoaderM05D04di54 = new global::QuareFen.Configuration.XDocumentLoader(new global::QuareFen.Logging.NullLogger());
         }
-        global::QuareFen.Windows.IDeploymentContext initParam502 = _rootM05D04di._singletonDeploymentContextM05D04di53;
-        global::QuareFen.Configuration.IXDocumentLoader initParam503 = _rootM05D04di._singletonXDocumentLoaderM05D04di54;
         // The path comes from the context's DeploymentType.
-        string initParam1103 = global::QuareFen.Windows.TestConfigurationPathProvider.GetConfigurationPath(initParam502.DeploymentType);
-        global::QuareFen.Configuration.IXDocumentProvider initParam504 = new global::QuareFen.Configuration.ReloadingXDocumentProvider(initParam503, initParam1103);
-        global::QuareFen.Configuration.ITestConfiguration returnValue4900 = new global::QuareFen.Configuration.TestConfiguration(initParam504);
-        _rootM05D04di._singletonITestConfigurationM05D04di55 = returnValue4900;
+        _rootM05D04di._singletonITestConfigurationM05D04di55 = new global::QuareFen.Configuration.TestConfiguration(new global::QuareFen.Configuration.ReloadingXDocumentProvider(_rootM05D04di._singletonXDocumentLoaderM05D04di54, global::QuareFen.Windows.TestConfigurationPathProvider.GetConfigurationPath(_rootM05D04di._singletonDeploymentContextM05D04di53.DeploymentType)));
       }
     }
 
@@ -222,9 +212,7 @@ namespace QuareFen.AppCenter.DIConfig
         {
           _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38 = new global::QuareFen.AppCenter.AppCenterLoggerFactory();
         }
-        global::QuareFen.Configuration.ITestConfiguration initParam505 = _rootM05D04di._singletonITestConfigurationM05D04di55;
-        global::QuareFen.AppCenter.IAppCenterLoggerFactory initParam506 = _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38;
-        _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39 = initParam506.CreateLogger(initParam505);
+        _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39 = _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38.CreateLogger(_rootM05D04di._singletonITestConfigurationM05D04di55);
         // The logger is added to the disposables array on the one call that creates it. The null
         // guard keeps it from being added twice.
         _rootM05D04di._disposablesM05D04di[_rootM05D04di._disposeIndexM05D04di++] = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
@@ -239,13 +227,11 @@ namespace QuareFen.AppCenter.DIConfig
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
           EnsureMicrosoftLoggerForInstallations();
-          global::QuareFen.Logging.MicrosoftLoggerImpl initParam507 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam507);
+          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
         }
-        global::QuareFen.Core.Contracts.Interfaces.ILogger initParam508 = _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40;
         // This source reads InstallConfigurationDataFilePath. The store built in EnsureFileInstallConfigurationDataStoreForInstallations is given the
         // same path, so both work on one file.
-        _rootM05D04di._singletonFileInstallConfigurationDataSourceM05D04di61 = new global::QuareFen.Configuration.Installer.FileInstallConfigurationDataSource(initParam508, global::QuareFen.Constants.FilePathConstants.InstallConfigurationDataFilePath, 100, 100);
+        _rootM05D04di._singletonFileInstallConfigurationDataSourceM05D04di61 = new global::QuareFen.Configuration.Installer.FileInstallConfigurationDataSource(_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40, global::QuareFen.Constants.FilePathConstants.InstallConfigurationDataFilePath, 100, 100);
       }
     }
 
@@ -259,8 +245,7 @@ namespace QuareFen.AppCenter.DIConfig
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
           EnsureMicrosoftLoggerForInstallations();
-          global::QuareFen.Logging.MicrosoftLoggerImpl initParam509 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam509);
+          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
         }
         if (_rootM05D04di._singletonITelemetryM05D04di41 == null)
         {
@@ -279,8 +264,7 @@ namespace QuareFen.AppCenter.DIConfig
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
           EnsureMicrosoftLoggerForInstallations();
-          global::QuareFen.Logging.MicrosoftLoggerImpl initParam510 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam510);
+          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
         }
         if (_rootM05D04di._singletonITelemetryM05D04di41 == null)
         {
@@ -299,8 +283,7 @@ namespace QuareFen.AppCenter.DIConfig
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
           EnsureMicrosoftLoggerForInstallations();
-          global::QuareFen.Logging.MicrosoftLoggerImpl initParam511 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam511);
+          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
         }
         if (_rootM05D04di._singletonITelemetryM05D04di41 == null)
         {
@@ -322,8 +305,7 @@ namespace QuareFen.AppCenter.DIConfig
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
           EnsureMicrosoftLoggerForInstallations();
-          global::QuareFen.Logging.MicrosoftLoggerImpl initParam512 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam512);
+          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
         }
         _rootM05D04di._singletonFallbackPayloadReaderM05D04di97 = new global::QuareFen.AppCenter.Payload.FallbackPayloadReader(_rootM05D04di._singletonSignaturePayloadReaderM05D04di95, _rootM05D04di._singletonExePayloadReaderM05D04di96, _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40);
       }
@@ -339,8 +321,7 @@ namespace QuareFen.AppCenter.DIConfig
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
           EnsureMicrosoftLoggerForInstallations();
-          global::QuareFen.Logging.MicrosoftLoggerImpl initParam513 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam513);
+          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
         }
         if (_rootM05D04di._singletonITelemetryM05D04di41 == null)
         {
@@ -360,8 +341,7 @@ namespace QuareFen.AppCenter.DIConfig
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
           EnsureMicrosoftLoggerForInstallations();
-          global::QuareFen.Logging.MicrosoftLoggerImpl initParam514 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam514);
+          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
         }
         // The default data generator is built from the AppCenterDefaultProductModulesPair
         // constant. It is shared, so the store and the configuration manager receive the same
@@ -374,9 +354,7 @@ namespace QuareFen.AppCenter.DIConfig
           }
           _rootM05D04di._singletonDefaultInstallConfigurationDataGeneratorM05D04di63 = new global::QuareFen.Configuration.Installer.DefaultInstallConfigurationDataGenerator(_rootM05D04di._singletonDefaultProductModulesPairM05D04di65);
         }
-        global::QuareFen.Core.Contracts.Interfaces.ILogger initParam515 = _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40;
-        global::QuareFen.Data.IInstallConfigurationDataGenerator initParam516 = _rootM05D04di._singletonDefaultInstallConfigurationDataGeneratorM05D04di63;
-        _rootM05D04di._singletonFileInstallConfigurationDataStoreM05D04di62 = new global::QuareFen.Configuration.Installer.FileInstallConfigurationDataStore(initParam515, initParam516, global::QuareFen.Constants.FilePathConstants.InstallConfigurationDataFilePath, 100, 10);
+        _rootM05D04di._singletonFileInstallConfigurationDataStoreM05D04di62 = new global::QuareFen.Configuration.Installer.FileInstallConfigurationDataStore(_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40, _rootM05D04di._singletonDefaultInstallConfigurationDataGeneratorM05D04di63, global::QuareFen.Constants.FilePathConstants.InstallConfigurationDataFilePath, 100, 10);
       }
     }
 
@@ -396,8 +374,7 @@ namespace QuareFen.AppCenter.DIConfig
             if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
             {
               EnsureMicrosoftLoggerForInstallations();
-              global::QuareFen.Logging.MicrosoftLoggerImpl initParam25 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-              _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam25);
+              _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
             }
             EnsureFileInstallConfigurationDataSourceForInstallations();
             EnsurePayloadInstallConfigurationDataSourceForInstallations();
@@ -432,11 +409,9 @@ namespace QuareFen.AppCenter.DIConfig
         {
           // GetInstallConfigurationManagerForInstallations is passed as a delegate, not called here. The configuration manager and its file,
           // payload and store chain are built only when the provider first invokes it.
-          global::System.Func<global::QuareFen.Configuration.Installer.IInstallConfigurationManager> initParam517 = new global::System.Func<global::QuareFen.Configuration.Installer.IInstallConfigurationManager>(GetInstallConfigurationManagerForInstallations);
-          _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76 = new global::QuareFen.AppCenter.Configuration.InstallConfigurationDataProvider(initParam517);
+          _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76 = new global::QuareFen.AppCenter.Configuration.InstallConfigurationDataProvider(new global::System.Func<global::QuareFen.Configuration.Installer.IInstallConfigurationManager>(GetInstallConfigurationManagerForInstallations));
         }
-        global::QuareFen.AppCenter.Configuration.InstallConfigurationDataProvider returnValue4901 = _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76;
-        _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77 = returnValue4901;
+        _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77 = _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76;
       }
     }
 
@@ -448,8 +423,7 @@ namespace QuareFen.AppCenter.DIConfig
     private global::QuareFen.Configuration.Installer.IInstallConfigurationManager GetInstallConfigurationManagerForInstallations()
     {
       EnsureInstallConfigurationManagerForInstallations();
-      global::QuareFen.Configuration.Installer.IInstallConfigurationManager returnValue4902 = _rootM05D04di._singletonInstallConfigurationManagerM05D04di64;
-      return returnValue4902;
+      return _rootM05D04di._singletonInstallConfigurationManagerM05D04di64;
     }
 
     /// <summary>
@@ -469,12 +443,7 @@ namespace QuareFen.AppCenter.DIConfig
         {
           _rootM05D04di._singletonXDocumentLoaderM05D04di54 = new global::QuareFen.Configuration.XDocumentLoader(new global::QuareFen.Logging.NullLogger());
         }
-        global::QuareFen.Windows.IDeploymentContext initParam526 = _rootM05D04di._singletonDeploymentContextM05D04di53;
-        global::QuareFen.Configuration.IXDocumentLoader initParam527 = _rootM05D04di._singletonXDocumentLoaderM05D04di54;
-        string initParam1104 = global::QuareFen.Windows.TestConfigurationPathProvider.GetConfigurationPath(initParam526.DeploymentType);
-        global::QuareFen.Configuration.IXDocumentProvider initParam528 = new global::QuareFen.Configuration.ReloadingXDocumentProvider(initParam527, initParam1104);
-        global::QuareFen.Configuration.ITestConfiguration returnValue4903 = new global::QuareFen.Configuration.TestConfiguration(initParam528);
-        _rootM05D04di._singletonITestConfigurationM05D04di55 = returnValue4903;
+        _rootM05D04di._singletonITestConfigurationM05D04di55 = new global::QuareFen.Configuration.TestConfiguration(new global::QuareFen.Configuration.ReloadingXDocumentProvider(_rootM05D04di._singletonXDocumentLoaderM05D04di54, global::QuareFen.Windows.TestConfigurationPathProvider.GetConfigurationPath(_rootM05D04di._singletonDeploymentContextM05D04di53.DeploymentType)));
       }
     }
 
@@ -492,9 +461,7 @@ namespace QuareFen.AppCenter.DIConfig
         {
           _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38 = new global::QuareFen.AppCenter.AppCenterLoggerFactory();
         }
-        global::QuareFen.Configuration.ITestConfiguration initParam529 = _rootM05D04di._singletonITestConfigurationM05D04di55;
-        global::QuareFen.AppCenter.IAppCenterLoggerFactory initParam530 = _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38;
-        _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39 = initParam530.CreateLogger(initParam529);
+        _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39 = _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38.CreateLogger(_rootM05D04di._singletonITestConfigurationM05D04di55);
         _rootM05D04di._disposablesM05D04di[_rootM05D04di._disposeIndexM05D04di++] = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
       }
     }
@@ -511,11 +478,9 @@ namespace QuareFen.AppCenter.DIConfig
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
           EnsureMicrosoftLoggerCopy();
-          global::QuareFen.Logging.MicrosoftLoggerImpl initParam531 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam531);
+          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
         }
-        global::QuareFen.Core.Contracts.Interfaces.ILogger initParam532 = _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40;
-        _rootM05D04di._singletonFileInstallConfigurationDataSourceM05D04di61 = new global::QuareFen.Configuration.Installer.FileInstallConfigurationDataSource(initParam532, global::QuareFen.Constants.FilePathConstants.InstallConfigurationDataFilePath, 100, 100);
+        _rootM05D04di._singletonFileInstallConfigurationDataSourceM05D04di61 = new global::QuareFen.Configuration.Installer.FileInstallConfigurationDataSource(_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40, global::QuareFen.Constants.FilePathConstants.InstallConfigurationDataFilePath, 100, 100);
       }
     }
 
@@ -528,8 +493,7 @@ namespace QuareFen.AppCenter.DIConfig
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
           EnsureMicrosoftLoggerCopy();
-          global::QuareFen.Logging.MicrosoftLoggerImpl initParam533 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam533);
+          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
         }
         if (_rootM05D04di._singletonITelemetryM05D04di41 == null)
         {
@@ -548,8 +512,7 @@ namespace QuareFen.AppCenter.DIConfig
         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
         {
           EnsureMicrosoftLoggerCopy();
-          global::QuareFen.Logging.MicrosoftLoggerImpl initParam534 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(initParam534);
+          _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
         }
         if (_rootM05D04di._singletonITelemetryM05D04di41 == null)
         {

@@ -152,8 +152,7 @@ internal partial class Composition
             }
             // Field 77 holds the same reference as field 76. Testing 77 first means a provider
             // already in 76 is reused rather than rebuilt.
-            var tempLocalVariable166 = _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76;
-            _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77 = tempLocalVariable166;
+            _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77 = _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76;
         }
     }
 
@@ -183,8 +182,7 @@ internal partial class Composition
             // Built only once in practice, because the resulting TestConfiguration is cached in
             // field 55 and this block is skipped afterwards.
             var xDocumentProvider = new QuareFen.Configuration.ReloadingXDocumentProvider(_rootM05D04di._singletonXDocumentLoaderM05D04di54, testConfigurationPath, null);
-            var tempLocalVariable129 = new QuareFen.Configuration.TestConfiguration(xDocumentProvider);
-            _rootM05D04di._singletonITestConfigurationM05D04di55 = tempLocalVariable129;
+            _rootM05D04di._singletonITestConfigurationM05D04di55 = new QuareFen.Configuration.TestConfiguration(xDocumentProvider);
         }
     }
 
@@ -356,8 +354,7 @@ internal partial class Composition
                         innerFunc
                     );
             }
-            var tempLocalVariable166 = _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76;
-            _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77 = tempLocalVariable166;
+            _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77 = _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76;
         }
     }
 

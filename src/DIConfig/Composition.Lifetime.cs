@@ -14,8 +14,7 @@ namespace QuareFen.AppCenter.DIConfig
         private QuareFen.Core.Contracts.Interfaces.ILogger GetLogger()
         {
             EnsureLoggerAdapter();
-            var transientResult = _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40;
-            return transientResult;
+            return _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40;
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -159,9 +158,8 @@ namespace QuareFen.AppCenter.DIConfig
                     _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76 = new QuareFen.AppCenter.Configuration.InstallConfigurationDataProvider(managerFactory);
                 }
 
-                var transientResult = _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76;
                 // Both provider fields end up pointing at the same instance.
-                _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77 = transientResult;
+                _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77 = _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76;
             }
         }
 
@@ -180,16 +178,14 @@ namespace QuareFen.AppCenter.DIConfig
                 }
             }
 
-            var transientResult = _rootM05D04di._singletonITelemetryM05D04di41;
-            return transientResult;
+            return _rootM05D04di._singletonITelemetryM05D04di41;
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         private QuareFen.AppCenter.IO.ILockedFileManager GetLockedFileManager()
         {
             EnsureLockedFileManager();
-            var transientResult = _rootM05D04di._singletonLockedFileManagerM05D04di82;
-            return transientResult;
+            return _rootM05D04di._singletonLockedFileManagerM05D04di82;
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -229,8 +225,7 @@ namespace QuareFen.AppCenter.DIConfig
                 }
             }
 
-            var transientResult = _rootM05D04di._singletonAppResourcesProviderM05D04di126;
-            return transientResult;
+            return _rootM05D04di._singletonAppResourcesProviderM05D04di126;
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]

@@ -37,24 +37,20 @@ namespace QuareFen.AppCenter.DIConfig {
       if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
       {
       EnsureMicrosoftLoggerM05D04di();
-      var RootM05D04di37 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-      _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(RootM05D04di37);
+      _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
       }
 
       if (_rootM05D04di._singletonFileInstallConfigurationDataSourceM05D04di61 == null)
       {
-      ILogger RootM05D04di36;
       if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
       {
       EnsureMicrosoftLoggerM05D04di();
-      var RootM05D04di35 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-      _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(RootM05D04di35);
+      _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
       }
 
-      RootM05D04di36 = _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40;
       // Uses the same file path as the FileInstallConfigurationDataStore built below. The numeric
       // arguments differ between the two: 100, 100 here and 100, 10 there.
-      _rootM05D04di._singletonFileInstallConfigurationDataSourceM05D04di61 = new FileInstallConfigurationDataSource(RootM05D04di36, FilePathConstants.InstallConfigurationDataFilePath, 100, 100);
+      _rootM05D04di._singletonFileInstallConfigurationDataSourceM05D04di61 = new FileInstallConfigurationDataSource(_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40, FilePathConstants.InstallConfigurationDataFilePath, 100, 100);
       }
 
       if (_rootM05D04di._singletonPayloadInstallConfigurationDataSourceM05D04di98 == null)
@@ -62,8 +58,7 @@ namespace QuareFen.AppCenter.DIConfig {
       if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
       {
       EnsureMicrosoftLoggerM05D04di();
-      var RootM05D04di34 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-      _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(RootM05D04di34);
+      _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
       }
 
       if (_rootM05D04di._singletonITelemetryM05D04di41 == null)
@@ -78,8 +73,7 @@ namespace QuareFen.AppCenter.DIConfig {
       if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
       {
       EnsureMicrosoftLoggerM05D04di();
-      var RootM05D04di33 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-      _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(RootM05D04di33);
+      _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
       }
 
       if (_rootM05D04di._singletonITelemetryM05D04di41 == null)
@@ -99,8 +93,7 @@ namespace QuareFen.AppCenter.DIConfig {
       if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
       {
       EnsureMicrosoftLoggerM05D04di();
-      var RootM05D04di32 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-      _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(RootM05D04di32);
+      _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
       }
 
       if (_rootM05D04di._singletonITelemetryM05D04di41 == null)
@@ -116,8 +109,7 @@ namespace QuareFen.AppCenter.DIConfig {
       if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
       {
       EnsureMicrosoftLoggerM05D04di();
-      var RootM05D04di31 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-      _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(RootM05D04di31);
+      _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
       }
 
       if (_rootM05D04di._singletonITelemetryM05D04di41 == null)
@@ -131,8 +123,7 @@ namespace QuareFen.AppCenter.DIConfig {
       if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
       {
       EnsureMicrosoftLoggerM05D04di();
-      var RootM05D04di30 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-      _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(RootM05D04di30);
+      _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
       }
 
       _rootM05D04di._singletonFallbackPayloadReaderM05D04di97 = new FallbackPayloadReader(_rootM05D04di._singletonSignaturePayloadReaderM05D04di95, _rootM05D04di._singletonExePayloadReaderM05D04di96, _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40);
@@ -145,13 +136,10 @@ namespace QuareFen.AppCenter.DIConfig {
 
       if (_rootM05D04di._singletonFileInstallConfigurationDataStoreM05D04di62 == null)
       {
-      ILogger RootM05D04di29;
-      IInstallConfigurationDataGenerator RootM05D04di28;
       if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
       {
       EnsureMicrosoftLoggerM05D04di();
-      var RootM05D04di27 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-      _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(RootM05D04di27);
+      _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
       }
 
       // The generator is created here so the store can take it. The same instance is later passed
@@ -166,9 +154,7 @@ namespace QuareFen.AppCenter.DIConfig {
       _rootM05D04di._singletonDefaultInstallConfigurationDataGeneratorM05D04di63 = new DefaultInstallConfigurationDataGenerator(_rootM05D04di._singletonDefaultProductModulesPairM05D04di65);
       }
 
-      RootM05D04di29 = _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40;
-      RootM05D04di28 = _rootM05D04di._singletonDefaultInstallConfigurationDataGeneratorM05D04di63;
-      _rootM05D04di._singletonFileInstallConfigurationDataStoreM05D04di62 = new FileInstallConfigurationDataStore(RootM05D04di29, RootM05D04di28, FilePathConstants.InstallConfigurationDataFilePath, 100, 10);
+      _rootM05D04di._singletonFileInstallConfigurationDataStoreM05D04di62 = new FileInstallConfigurationDataStore(_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40, _rootM05D04di._singletonDefaultInstallConfigurationDataGeneratorM05D04di63, FilePathConstants.InstallConfigurationDataFilePath, 100, 10);
       }
 
       // Needed when the store already existed from an earlier resolution but the generator did
@@ -213,15 +199,10 @@ namespace QuareFen.AppCenter.DIConfig {
       _rootM05D04di._singletonXDocumentLoaderM05D04di54 = new XDocumentLoader(new NullLogger());
       }
 
-      var RootM05D04di23 = _rootM05D04di._singletonDeploymentContextM05D04di53;
-      var RootM05D04di24 = _rootM05D04di._singletonXDocumentLoaderM05D04di54;
       // The test configuration file location depends on the deployment type, so the deployment
       // context must exist first.
-      var RootM05D04di25 = TestConfigurationPathProvider.GetConfigurationPath(RootM05D04di23.DeploymentType);
       // No reload interval is given: default(TimeSpan?) passes null.
-      IXDocumentProvider RootM05D04di22 = new ReloadingXDocumentProvider(RootM05D04di24, RootM05D04di25, default(TimeSpan?));
-      var RootM05D04di26 = new TestConfiguration(RootM05D04di22);
-      _rootM05D04di._singletonITestConfigurationM05D04di55 = RootM05D04di26;
+      _rootM05D04di._singletonITestConfigurationM05D04di55 = new TestConfiguration(new ReloadingXDocumentProvider(_rootM05D04di._singletonXDocumentLoaderM05D04di54, TestConfigurationPathProvider.GetConfigurationPath(_rootM05D04di._singletonDeploymentContextM05D04di53.DeploymentType), default(TimeSpan?)));
       }
     }
 
@@ -237,9 +218,7 @@ namespace QuareFen.AppCenter.DIConfig {
       _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38 = new AppCenterLoggerFactory();
       }
 
-      ITestConfiguration RootM05D04di21 = _rootM05D04di._singletonITestConfigurationM05D04di55;
-      IAppCenterLoggerFactory RootM05D04di20 = _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38;
-      _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39 = RootM05D04di20.CreateLogger(RootM05D04di21);
+      _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39 = _rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38.CreateLogger(_rootM05D04di._singletonITestConfigurationM05D04di55);
       // Registers the logger so that disposing the composition also disposes it. The index
       // advances once per created logger, so the array needs a free slot here.
       _rootM05D04di._disposablesM05D04di[_rootM05D04di._disposeIndexM05D04di++] = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
