@@ -133,18 +133,18 @@ namespace QuareFen.AppCenter.DIConfig
             // are also stored as singletons, so later users get the same objects.
             if (_rootM05D04di._singletonITestConfigurationM05D04di55 is null)
             {
-                if ((object)_rootM05D04di._singletonDeploymentContextM05D04di53 is null)
+                if (_rootM05D04di._singletonDeploymentContextM05D04di53 is null)
                 {
                     _rootM05D04di._singletonDeploymentContextM05D04di53 = new global::QuareFen.Windows.DeploymentContext();
                 }
 
-                if ((object)_rootM05D04di._singletonXDocumentLoaderM05D04di54 is null)
+                if (_rootM05D04di._singletonXDocumentLoaderM05D04di54 is null)
                 {
                     // The loader gets a NullLogger rather than the shared logger because the
                     // shared logger is built from this test configuration (see
                     // EnsureMicrosoftLogger). Giving the loader that logger would make each depend
                     // on the other.
-                    _rootM05D04di._singletonXDocumentLoaderM05D04di54 = new global::QuareFen.Configuration.XDocumentLoader((global::QuareFen.Core.Contracts.Interfaces.ILogger)new global::QuareFen.Logging.NullLogger());
+                    _rootM05D04di._singletonXDocumentLoaderM05D04di54 = new global::QuareFen.Configuration.XDocumentLoader(new global::QuareFen.Logging.NullLogger());
                 }
 
                 global::QuareFen.Windows.IDeploymentContext deploymentContext = _rootM05D04di._singletonDeploymentContextM05D04di53;
@@ -164,7 +164,7 @@ namespace QuareFen.AppCenter.DIConfig
         {
             // Built once. Later calls see the field set and return without creating another logger
             // or registering another disposable.
-            if ((object)_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39 is null)
+            if (_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39 is null)
             {
                 EnsureTestConfiguration();
                 if (_rootM05D04di._singletonAppCenterLoggerFactoryM05D04di38 is null)
@@ -196,11 +196,11 @@ namespace QuareFen.AppCenter.DIConfig
             // null throws NullReferenceException.
             if (installationSource.Children.Count > 0)
             {
-                if ((object)_rootM05D04di._singletonFuncM05D04di49 is null)
+                if (_rootM05D04di._singletonFuncM05D04di49 is null)
                 {
                     lock (_lockM05D04di)
                     {
-                        if ((object)_rootM05D04di._singletonFuncM05D04di49 is null)
+                        if (_rootM05D04di._singletonFuncM05D04di49 is null)
                         {
                             // The factory is created once per composition and cached. Each call
                             // then builds a new view model from the source and parent passed in.
@@ -227,11 +227,11 @@ namespace QuareFen.AppCenter.DIConfig
                                     // by every view model that either factory creates. The check
                                     // is repeated inside the lock so that two threads racing here
                                     // still create only one instance.
-                                    if ((object)_rootM05D04di._singletonPackageWatcherM05D04di80 is null)
+                                    if (_rootM05D04di._singletonPackageWatcherM05D04di80 is null)
                                     {
                                         lock (_lockM05D04di)
                                         {
-                                            if ((object)_rootM05D04di._singletonPackageWatcherM05D04di80 is null)
+                                            if (_rootM05D04di._singletonPackageWatcherM05D04di80 is null)
                                             {
                                                 _rootM05D04di._singletonPackageWatcherM05D04di80 = new global::QuareFen.Windows.Packages.PackageWatcher();
                                             }
@@ -262,11 +262,11 @@ namespace QuareFen.AppCenter.DIConfig
             }
             else
             {
-                if ((object)_rootM05D04di._singletonFuncM05D04di48 is null)
+                if (_rootM05D04di._singletonFuncM05D04di48 is null)
                 {
                     lock (_lockM05D04di)
                     {
-                        if ((object)_rootM05D04di._singletonFuncM05D04di48 is null)
+                        if (_rootM05D04di._singletonFuncM05D04di48 is null)
                         {
                             // This mirrors the group factory above. Both must pass the same
                             // services in the same constructor order, because the two view model
@@ -286,11 +286,11 @@ namespace QuareFen.AppCenter.DIConfig
                                     global::QuareFen.AppCenter.Installations.IPrioritizedInstallationsProvider prioritizedInstallationsProvider = _rootM05D04di._singletonPrioritizedInstallationsProviderM05D04di46;
                                     EnsureAnalyticsService();
                                     global::QuareFen.AppCenter.Analytics.IAnalyticsService analyticsService = _rootM05D04di._singletonAnalyticsServiceM05D04di79;
-                                    if ((object)_rootM05D04di._singletonPackageWatcherM05D04di80 is null)
+                                    if (_rootM05D04di._singletonPackageWatcherM05D04di80 is null)
                                     {
                                         lock (_lockM05D04di)
                                         {
-                                            if ((object)_rootM05D04di._singletonPackageWatcherM05D04di80 is null)
+                                            if (_rootM05D04di._singletonPackageWatcherM05D04di80 is null)
                                             {
                                                 _rootM05D04di._singletonPackageWatcherM05D04di80 = new global::QuareFen.Windows.Packages.PackageWatcher();
                                             }
@@ -375,14 +375,14 @@ namespace QuareFen.AppCenter.DIConfig
             // object.
             if (_rootM05D04di._singletonITestConfigurationM05D04di55 is null)
             {
-                if ((object)_rootM05D04di._singletonDeploymentContextM05D04di53 is null)
+                if (_rootM05D04di._singletonDeploymentContextM05D04di53 is null)
                 {
                     _rootM05D04di._singletonDeploymentContextM05D04di53 = new global::QuareFen.Windows.DeploymentContext();
                 }
 
-                if ((object)_rootM05D04di._singletonXDocumentLoaderM05D04di54 is null)
+                if (_rootM05D04di._singletonXDocumentLoaderM05D04di54 is null)
                 {
-                    _rootM05D04di._singletonXDocumentLoaderM05D04di54 = new global::QuareFen.Configuration.XDocumentLoader((global::QuareFen.Core.Contracts.Interfaces.ILogger)new global::QuareFen.Logging.NullLogger());
+                    _rootM05D04di._singletonXDocumentLoaderM05D04di54 = new global::QuareFen.Configuration.XDocumentLoader(new global::QuareFen.Logging.NullLogger());
                 }
 
                 global::QuareFen.Windows.IDeploymentContext deploymentContext = _rootM05D04di._singletonDeploymentContextM05D04di53;
@@ -397,7 +397,7 @@ namespace QuareFen.AppCenter.DIConfig
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
         private void EnsureMicrosoftLoggerForLoggerAdapter()
         {
-            if ((object)_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39 is null)
+            if (_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39 is null)
             {
                 // The Microsoft logger is built from the test configuration, so the configuration
                 // must exist first. The logger adapter used elsewhere wraps this logger, so the
@@ -418,16 +418,15 @@ namespace QuareFen.AppCenter.DIConfig
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
         private void EnsureFileInstallConfigurationDataSource()
         {
-            if ((object)_rootM05D04di._singletonFileInstallConfigurationDataSourceM05D04di61 is null)
+            if (_rootM05D04di._singletonFileInstallConfigurationDataSourceM05D04di61 is null)
             {
                 global::QuareFen.Core.Contracts.Interfaces.ILogger logger;
                 // The adapter is created here only if no other Ensure method has created it
                 // already. It wraps the Microsoft logger, so that logger is ensured first.
-                if ((object)_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
+                if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
                     EnsureMicrosoftLoggerForLoggerAdapter();
-                    global::QuareFen.Logging.MicrosoftLoggerImpl microsoftLogger = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter((global::Microsoft.Extensions.Logging.ILogger)microsoftLogger);
+                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                 }
 
                 logger = _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40;
@@ -443,11 +442,10 @@ namespace QuareFen.AppCenter.DIConfig
             {
                 // Same lazy adapter setup as in the other Ensure methods. Whichever runs first
                 // creates it, and the rest reuse it.
-                if ((object)_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
+                if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
                     EnsureMicrosoftLoggerForLoggerAdapter();
-                    global::QuareFen.Logging.MicrosoftLoggerImpl microsoftLogger = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter((global::Microsoft.Extensions.Logging.ILogger)microsoftLogger);
+                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                 }
 
                 // Telemetry is the process-wide MsTelemetry.Instance stored in a field, so all
@@ -468,11 +466,10 @@ namespace QuareFen.AppCenter.DIConfig
         {
             if (_rootM05D04di._singletonSignaturePayloadReaderM05D04di95 is null)
             {
-                if ((object)_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
+                if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
                     EnsureMicrosoftLoggerForLoggerAdapter();
-                    global::QuareFen.Logging.MicrosoftLoggerImpl microsoftLogger = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter((global::Microsoft.Extensions.Logging.ILogger)microsoftLogger);
+                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                 }
 
                 if (_rootM05D04di._singletonITelemetryM05D04di41 is null)
@@ -491,11 +488,10 @@ namespace QuareFen.AppCenter.DIConfig
         {
             if (_rootM05D04di._singletonExePayloadReaderM05D04di96 is null)
             {
-                if ((object)_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
+                if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
                     EnsureMicrosoftLoggerForLoggerAdapter();
-                    global::QuareFen.Logging.MicrosoftLoggerImpl microsoftLogger = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter((global::Microsoft.Extensions.Logging.ILogger)microsoftLogger);
+                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                 }
 
                 if (_rootM05D04di._singletonITelemetryM05D04di41 is null)
@@ -517,11 +513,10 @@ namespace QuareFen.AppCenter.DIConfig
                 // reader.
                 EnsureSignaturePayloadReader();
                 EnsureExePayloadReader();
-                if ((object)_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
+                if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
                     EnsureMicrosoftLoggerForLoggerAdapter();
-                    global::QuareFen.Logging.MicrosoftLoggerImpl microsoftLogger = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter((global::Microsoft.Extensions.Logging.ILogger)microsoftLogger);
+                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                 }
 
                 // All three arguments are set before this call: two by the Ensure calls above and
@@ -535,11 +530,10 @@ namespace QuareFen.AppCenter.DIConfig
         {
             if (_rootM05D04di._singletonPayloadInstallConfigurationDataSourceM05D04di98 is null)
             {
-                if ((object)_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
+                if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
                     EnsureMicrosoftLoggerForLoggerAdapter();
-                    global::QuareFen.Logging.MicrosoftLoggerImpl microsoftLogger = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter((global::Microsoft.Extensions.Logging.ILogger)microsoftLogger);
+                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                 }
 
                 if (_rootM05D04di._singletonITelemetryM05D04di41 is null)
@@ -559,22 +553,21 @@ namespace QuareFen.AppCenter.DIConfig
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
         private void EnsureFileInstallConfigurationDataStore()
         {
-            if ((object)_rootM05D04di._singletonFileInstallConfigurationDataStoreM05D04di62 is null)
+            if (_rootM05D04di._singletonFileInstallConfigurationDataStoreM05D04di62 is null)
             {
                 global::QuareFen.Core.Contracts.Interfaces.ILogger logger;
                 global::QuareFen.Data.IInstallConfigurationDataGenerator dataGenerator;
-                if ((object)_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
+                if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
                     EnsureMicrosoftLoggerForLoggerAdapter();
-                    global::QuareFen.Logging.MicrosoftLoggerImpl microsoftLogger = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter((global::Microsoft.Extensions.Logging.ILogger)microsoftLogger);
+                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new global::QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                 }
 
                 // The default generator is built from the AppCenter default product/modules pair,
                 // and that pair is stored in its own field so it is shared.
-                if ((object)_rootM05D04di._singletonDefaultInstallConfigurationDataGeneratorM05D04di63 is null)
+                if (_rootM05D04di._singletonDefaultInstallConfigurationDataGeneratorM05D04di63 is null)
                 {
-                    if ((object)_rootM05D04di._singletonDefaultProductModulesPairM05D04di65 is null)
+                    if (_rootM05D04di._singletonDefaultProductModulesPairM05D04di65 is null)
                     {
                         _rootM05D04di._singletonDefaultProductModulesPairM05D04di65 = global::QuareFen.Constants.InstallConfigurationDataConstants.AppCenterDefaultProductModulesPair;
                     }

@@ -409,7 +409,7 @@ namespace QuareFen.AppCenter.DIConfig
         {
           // GetInstallConfigurationManagerForInstallations is passed as a delegate, not called here. The configuration manager and its file,
           // payload and store chain are built only when the provider first invokes it.
-          _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76 = new global::QuareFen.AppCenter.Configuration.InstallConfigurationDataProvider(new global::System.Func<global::QuareFen.Configuration.Installer.IInstallConfigurationManager>(GetInstallConfigurationManagerForInstallations));
+          _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76 = new global::QuareFen.AppCenter.Configuration.InstallConfigurationDataProvider(GetInstallConfigurationManagerForInstallations);
         }
         _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77 = _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76;
       }

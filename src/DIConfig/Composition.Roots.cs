@@ -105,13 +105,11 @@ namespace QuareFen.AppCenter.DIConfig
             [MethodImpl(MethodImplOptions.AggressiveInlining)]
             get
             {
-                // The (object) cast makes this a plain reference comparison, so any == operator
-                // defined on the adapter type is bypassed.
-                if ((object)_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
+                if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
                 {
                     lock (_lockM05D04di)
                     {
-                        if ((object)_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
+                        if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
                         {
                             // This must run before _singletonMicrosoftLoggerImplM05D04di39 is read
                             // on the next line, because that field is what the adapter wraps.
@@ -158,24 +156,24 @@ namespace QuareFen.AppCenter.DIConfig
             [MethodImpl(MethodImplOptions.AggressiveInlining)]
             get
             {
-                if ((object)_rootM05D04di._singletonMainWindowViewModelM05D04di47 == null)
+                if (_rootM05D04di._singletonMainWindowViewModelM05D04di47 == null)
                 {
                     lock (_lockM05D04di)
                     {
-                        if ((object)_rootM05D04di._singletonMainWindowViewModelM05D04di47 == null)
+                        if (_rootM05D04di._singletonMainWindowViewModelM05D04di47 == null)
                         {
                             // Each dependency is checked for null again here because any other
                             // root getter may or may not have run first. Removing a check would
                             // pass null into a constructor whenever this getter happens to be the
                             // first caller.
-                            if ((object)_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
+                            if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
                             {
                                 EnsureMicrosoftLogger();
                                 QuareFen.Logging.MicrosoftLoggerImpl microsoftLoggerImplM05D04di7 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                                 _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(microsoftLoggerImplM05D04di7);
                             }
                             EnsureInstallationsManager();
-                            if ((object)_rootM05D04di._singletonFuncM05D04di50 == null)
+                            if (_rootM05D04di._singletonFuncM05D04di50 == null)
                             {
                                 // The lambda captures the Composition instance whose getter ran
                                 // first and is then cached on the root. Later scopes receive that
@@ -188,7 +186,7 @@ namespace QuareFen.AppCenter.DIConfig
                                 _rootM05D04di._singletonActionQueueM05D04di45 = new QuareFen.AppCenter.Installations.ActionQueue();
                                 _rootM05D04di._disposablesM05D04di[_rootM05D04di._disposeIndexM05D04di++] = _rootM05D04di._singletonActionQueueM05D04di45;
                             }
-                            if ((object)_rootM05D04di._singletonPackageWatcherM05D04di80 == null)
+                            if (_rootM05D04di._singletonPackageWatcherM05D04di80 == null)
                             {
                                 _rootM05D04di._singletonPackageWatcherM05D04di80 = new QuareFen.Windows.Packages.PackageWatcher();
                             }
@@ -248,7 +246,7 @@ namespace QuareFen.AppCenter.DIConfig
                                     // EnvironmentContext depends on the test configuration
                                     // singleton, so the test configuration is ensured immediately
                                     // before it.
-                                    if ((object)_rootM05D04di._singletonEnvironmentContextM05D04di56 == null)
+                                    if (_rootM05D04di._singletonEnvironmentContextM05D04di56 == null)
                                     {
                                         EnsureTestConfiguration();
                                         _rootM05D04di._singletonEnvironmentContextM05D04di56 = new EnvironmentContext(_rootM05D04di._singletonITestConfigurationM05D04di55);
@@ -264,13 +262,13 @@ namespace QuareFen.AppCenter.DIConfig
                                 EnsureInstallConfigurationDataProvider();
                                 _rootM05D04di._singletonUserFlowProviderM05D04di117 = new UserFlowProvider(_rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77);
                             }
-                            if ((object)_rootM05D04di._singletonFuncM05D04di118 == null)
+                            if (_rootM05D04di._singletonFuncM05D04di118 == null)
                             {
                                 // Method-group conversion caches a delegate bound to this
                                 // instance, the same way as the lambda above.
                                 _rootM05D04di._singletonFuncM05D04di118 = CreateInstallationProgressAccumulator;
                             }
-                            if ((object)_rootM05D04di._singletonFuncM05D04di120 == null)
+                            if (_rootM05D04di._singletonFuncM05D04di120 == null)
                             {
                                 _rootM05D04di._singletonFuncM05D04di120 = (installationSourceViewModelM05D04di5) => CreateAdditionalInstallationSourceViewModel(installationSourceViewModelM05D04di5);
                             }
@@ -317,11 +315,11 @@ namespace QuareFen.AppCenter.DIConfig
                                 }
                                 _rootM05D04di._singletonInstallConfigurationDataUpdaterM05D04di123 = new QuareFen.AppCenter.Configuration.InstallConfigurationDataUpdater(_rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77, _rootM05D04di._singletonLockedFileManagerM05D04di82, _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di78);
                             }
-                            if ((object)_rootM05D04di._singletonDefaultAppExtensionDialogServiceM05D04di128 == null)
+                            if (_rootM05D04di._singletonDefaultAppExtensionDialogServiceM05D04di128 == null)
                             {
                                 // The launcher has to exist before the dialog service, which
                                 // receives it as its first argument.
-                                if ((object)_rootM05D04di._singletonFullTrustProcessLauncherM05D04di127 == null)
+                                if (_rootM05D04di._singletonFullTrustProcessLauncherM05D04di127 == null)
                                 {
                                     _rootM05D04di._singletonFullTrustProcessLauncherM05D04di127 = new QuareFen.Windows.FullTrustProcessLauncher();
                                 }
@@ -379,7 +377,7 @@ namespace QuareFen.AppCenter.DIConfig
                         {
                             if (_rootM05D04di._singletonGA4AnalyticsAsyncImplM05D04di73 == null)
                             {
-                                if ((object)_rootM05D04di._singletonDeploymentContextM05D04di53 == null)
+                                if (_rootM05D04di._singletonDeploymentContextM05D04di53 == null)
                                 {
                                     // The deployment context has to exist before the folder choice
                                     // below, which reads its DeploymentType twice.
@@ -391,7 +389,7 @@ namespace QuareFen.AppCenter.DIConfig
                                 string quareFenFolderName;
                                 string localApplicationDataPath;
                                 string configDirPath;
-                                if ((object)_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
+                                if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
                                 {
                                     EnsureMicrosoftLogger();
                                     QuareFen.Logging.MicrosoftLoggerImpl microsoftLoggerImplM05D04di2 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
@@ -436,18 +434,18 @@ namespace QuareFen.AppCenter.DIConfig
                             EnsureInstallConfigurationDataProvider();
                             if (_rootM05D04di._singletonNicknamesToGAConfigurationConverterM05D04di70 == null)
                             {
-                                if ((object)_rootM05D04di._singletonEnvironmentContextM05D04di56 == null)
+                                if (_rootM05D04di._singletonEnvironmentContextM05D04di56 == null)
                                 {
                                     EnsureTestConfiguration();
                                     _rootM05D04di._singletonEnvironmentContextM05D04di56 = new EnvironmentContext(_rootM05D04di._singletonITestConfigurationM05D04di55);
                                 }
-                                if ((object)_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
+                                if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
                                 {
                                     EnsureMicrosoftLogger();
                                     QuareFen.Logging.MicrosoftLoggerImpl microsoftLoggerImplM05D04di6 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
                                     _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(microsoftLoggerImplM05D04di6);
                                 }
-                                if ((object)_rootM05D04di._singletonDefaultAnalyticsConfigurationM05D04di66 == null)
+                                if (_rootM05D04di._singletonDefaultAnalyticsConfigurationM05D04di66 == null)
                                 {
                                     // The AppCenter default configuration is taken as is from the
                                     // constants class, and the container keeps that reference.
