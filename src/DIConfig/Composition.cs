@@ -59,8 +59,8 @@ internal partial class Composition: IDisposable
   /// </summary>
   private UserFlowProvider _singletonUserFlowProviderM05D04di117;
   /// <summary>
-  /// Three fields of this type mean up to three separate instances can live side by side. Code that
-  /// expects one shared provider must use the field that matches its binding.
+  /// Fields 76, 77 and 78 hold the one shared provider, under the three types it is bound as
+  /// (the class, IInstallConfigurationDataProvider and IInstallConfigurationDataCache).
   /// </summary>
   private InstallConfigurationDataProvider _singletonInstallConfigurationDataProviderM05D04di77;
   private InstallConfigurationDataProvider _singletonInstallConfigurationDataProviderM05D04di76;
@@ -89,14 +89,14 @@ internal partial class Composition: IDisposable
   private AppVersionProvider _singletonAppVersionProviderM05D04di93;
   private AutoInstallationsProvider _singletonAutoInstallationsProviderM05D04di83;
   /// <summary>
-  /// Three ConfigurationManager fields mean up to three distinct instances. Changing one does not
-  /// change the others.
+  /// Fields 67, 68 and 69 hold the one shared ConfigurationManager, under the three types it is
+  /// bound as (the class, IConfigurationProvider and IConfigurationStorage).
   /// </summary>
   private ConfigurationManager _singletonConfigurationManagerM05D04di68;
   private ConfigurationManager _singletonConfigurationManagerM05D04di67;
   /// <summary>
-  /// Three fields of one type mean up to three separate AnalyticsClient instances can be held.
-  /// Merging them would join instances this class keeps apart.
+  /// Fields 74 and 75 hold the one shared AnalyticsClient, under the class and
+  /// IAnalyticsClient.
   /// </summary>
   private AnalyticsClient _singletonAnalyticsClientM05D04di74;
   private GA4AnalyticsAsyncImpl _singletonGA4AnalyticsAsyncImplM05D04di73;
