@@ -55,7 +55,7 @@ namespace QuareFen.AppCenter
         private void ShowGeneralErrorDialog(Exception ex)
         {
             // The exception is logged again here, this time with a fixed message.
-            string message = string.Format("JaltaRix failed.");
+            string message = "JaltaRix failed.";
             logger.LogError(message, ex);
             var dialog = new MessageBoxDialog2() { Title = AppCenterConstants.MainWindowTitle, Text = message, MessageBoxButton = QuareFen.Wpf.Dialogs.MessageBoxButton.OK, MessageBoxImage = QuareFen.Wpf.Dialogs.MessageBoxImage.Hand };
             dialog.ShowDialog();

@@ -33,9 +33,7 @@ namespace QuareFen.AppCenter.Converters
 
             // ^ binds tighter than ?:. For example, a match with Inverse false gives Visible, and
             // a match with Inverse true gives the hidden state.
-            var result = enumVal.Equals(targetVal) ^ Inverse ? Visibility.Visible : targetVisibility;
-
-            return result;
+            return enumVal.Equals(targetVal) ^ Inverse ? Visibility.Visible : targetVisibility;
         }
 
         public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
@@ -47,7 +45,7 @@ namespace QuareFen.AppCenter.Converters
 
             // Writes back the parameter as an int, not as the enum type, and only when visibility
             // equals Visible XOR Inverse.
-            return value.Equals(Visibility.Visible) ^ Inverse ? (object)(targetVal) : System.Windows.Data.Binding.DoNothing;
+            return value.Equals(Visibility.Visible) ^ Inverse ? targetVal : System.Windows.Data.Binding.DoNothing;
         }
     }
 }

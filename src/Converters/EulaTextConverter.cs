@@ -18,8 +18,7 @@ namespace QuareFen.AppCenter.Converters
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            string translatedString = string.Format(AppResources.EulaText, TermsOfUseHyperlink, PrivacyPolicyHyperlink);
-            return translatedString;
+            return string.Format(AppResources.EulaText, TermsOfUseHyperlink, PrivacyPolicyHyperlink);
         }
 
         /// <summary>

@@ -23,13 +23,12 @@ namespace QuareFen.AppCenter.Converters
             string packageIdentity = GetPackageIdentity(productName);
 
 
-            InstallationSourceViewModelBase toReturn = MainWindowViewModel.GetInstallationSourceViewModel(packageIdentity);
-            var bindingContext = new InstallationSourceBindingContext()
+            InstallationSourceViewModelBase viewModel = MainWindowViewModel.GetInstallationSourceViewModel(packageIdentity);
+            return new InstallationSourceBindingContext()
             {
-                ViewModel = toReturn,
+                ViewModel = viewModel,
                 ProductName = productName,
             };
-            return bindingContext;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -13,10 +13,9 @@ namespace QuareFen.AppCenter.Converters
 
             // Any non-bool entry, such as an unresolved binding value, makes the result false. An
             // empty array gives true.
-            var toReturn = isSuccessCollection.Count == values.Length
+            return isSuccessCollection.Count == values.Length
                             &&
                             isSuccessCollection.All(b => b);
-            return toReturn;
         }
     }
 }

@@ -13,8 +13,7 @@ namespace QuareFen.AppCenter.Converters
             var isSuccessCollection = values.OfType<bool>().ToList();
             // Non-bool entries are skipped rather than failing the result. An empty or
             // all-non-bool array gives false.
-            var toReturn = isSuccessCollection.Any(b => b);
-            return toReturn;
+            return isSuccessCollection.Any(b => b);
         }
     }
 }

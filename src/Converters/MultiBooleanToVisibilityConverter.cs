@@ -14,14 +14,13 @@ namespace QuareFen.AppCenter.Converters
 
             // Same rule as MultiBooleanConverter: every entry must be a true bool. A non-bool
             // entry collapses the element, and an empty array yields Visible.
-            var isVisible = isVisibleCollection.Count == values.Length
+            return isVisibleCollection.Count == values.Length
                             &&
                             isVisibleCollection.All(b => b)
                             ?
                             Visibility.Visible
                             :
                             Visibility.Collapsed;
-            return isVisible;
         }
     }
 }

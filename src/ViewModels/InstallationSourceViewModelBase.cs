@@ -177,9 +177,9 @@ namespace QuareFen.AppCenter.ViewModels
                 }
                 else
                 {
-                    foreach (var sourceInstallationSourceViewModel in childViewModelsToRun)
+                    foreach (var childViewModel in childViewModelsToRun)
                     {
-                        sourceInstallationSourceViewModel.OnBeforeInstallStart();
+                        childViewModel.OnBeforeInstallStart();
                     }
                 }
 
@@ -215,12 +215,12 @@ namespace QuareFen.AppCenter.ViewModels
                 }
                 else
                 {
-                    foreach (var sourceInstallationSourceViewModel in childViewModelsToRun)
+                    foreach (var childViewModel in childViewModelsToRun)
                     {
-                        sourceInstallationSourceViewModel.OnAfterInstallFinish(result.Result);
+                        childViewModel.OnAfterInstallFinish(result.Result);
 
                         // start service hosts of children, if needed
-                        await sourceInstallationSourceViewModel.StartServiceHostIfNeededAsync(result.Result);
+                        await childViewModel.StartServiceHostIfNeededAsync(result.Result);
                     }
                 }
 
@@ -473,7 +473,7 @@ namespace QuareFen.AppCenter.ViewModels
         /// <summary>
         /// Builds a new list on each access.
         /// </summary>
-        IReadOnlyList<IInstallationSourceInfo> IInstallationSourceInfo.Children => Children.Cast<IInstallationSourceInfo>().Select(c => c).ToList();
+        IReadOnlyList<IInstallationSourceInfo> IInstallationSourceInfo.Children => Children.Cast<IInstallationSourceInfo>().ToList();
 
         public bool ChildInstallInProgress => Children.Any(x => x.IsInstallInProgress);
 

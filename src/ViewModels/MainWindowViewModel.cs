@@ -593,11 +593,9 @@ namespace QuareFen.AppCenter.ViewModels
 
         public InstallationSourceViewModelBase GetInstallationSourceViewModel(string packageInfoId)
         {
-            var viewModel = EnumerateRecursive(InstallationSources)
+            return EnumerateRecursive(InstallationSources)
                 .Where(x => x.InstallationSource.PackageInfo.Id == packageInfoId)
                 .FirstOrDefault();
-
-            return viewModel;
         }
 
         private bool GetIsMultiInstall()
@@ -652,7 +650,7 @@ namespace QuareFen.AppCenter.ViewModels
             ResetHasError();
 
             InstallationProgressViewModel.Reset();
-            InstallationProgressViewModel.ProgressState = Installations.InstallationProgressState.Queued;
+            InstallationProgressViewModel.ProgressState = InstallationProgressState.Queued;
 
             Settings.IsVisible = false;
 
@@ -838,11 +836,9 @@ namespace QuareFen.AppCenter.ViewModels
 
         private InstallationSourceViewModelBase GetViewModel(InstallationSource installationSource)
         {
-            var viewModel = EnumerateRecursive(InstallationSources)
+            return EnumerateRecursive(InstallationSources)
                 .Where(x => x.InstallationSource == installationSource)
                 .FirstOrDefault();
-
-            return viewModel;
         }
 
         /// <summary>
@@ -965,11 +961,9 @@ namespace QuareFen.AppCenter.ViewModels
 
         private InstallationSourceSnapshot CreateSnapshot(InstallationSourceViewModelBase viewModel, Func<InstallationSourceViewModelBase, bool> canInstallChild)
         {
-            var snapshot = new InstallationSourceSnapshot(
+            return new InstallationSourceSnapshot(
                 viewModel.InstallationSource,
                 viewModel.Children.Where(x => canInstallChild(x)).Select(x => x.InstallationSource).ToList());
-
-            return snapshot;
         }
 
         /// <summary>
@@ -996,7 +990,7 @@ namespace QuareFen.AppCenter.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    logger.LogError($"{nameof(InstallationsManager_InstallationSourceProgressChanged)}", ex);
+                    logger.LogError(nameof(InstallationsManager_InstallationSourceProgressChanged), ex);
                 }
             });
         }
@@ -1019,7 +1013,7 @@ namespace QuareFen.AppCenter.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    logger.LogError($"{nameof(InstallationsManager_InstallationCompleted)}", ex);
+                    logger.LogError(nameof(InstallationsManager_InstallationCompleted), ex);
                 }
             });
         }
