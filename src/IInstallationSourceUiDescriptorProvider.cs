@@ -8,7 +8,7 @@ namespace QuareFen.AppCenter;
 /// </summary>
 public interface IInstallationSourceUiDescriptorProvider
 {
-    InstallationSourceUiDescriptor? GetUiGescriptor(InstallationSource installationSource);
+    InstallationSourceUiDescriptor? GetUiDescriptor(InstallationSource installationSource);
 
-    InstallationSourceUiDescriptor? GetUiGescriptor(string productName);
+    InstallationSourceUiDescriptor? GetUiDescriptor(string productName);
 }

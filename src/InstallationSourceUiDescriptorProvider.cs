@@ -28,7 +28,7 @@ internal class InstallationSourceUiDescriptorProvider : IInstallationSourceUiDes
         };
     }
 
-    public InstallationSourceUiDescriptor? GetUiGescriptor(InstallationSource installationSource)
+    public InstallationSourceUiDescriptor? GetUiDescriptor(InstallationSource installationSource)
     {
         // On a miss TryGetValue leaves the descriptor null, and that null is returned. A null name
         // throws ArgumentNullException.
@@ -37,7 +37,7 @@ internal class InstallationSourceUiDescriptorProvider : IInstallationSourceUiDes
         return uiDescriptor;
     }
 
-    public InstallationSourceUiDescriptor? GetUiGescriptor(string productName)
+    public InstallationSourceUiDescriptor? GetUiDescriptor(string productName)
     {
         packageInfoToDescriptorMap.TryGetValue(productName, out var uiDescriptor);
         

@@ -16,7 +16,7 @@ namespace QuareFen.AppCenter.Converters
             string productName = (string)value;
             // Unlike the source converter, the product name here is the bound value, not the
             // parameter.
-            string logoFileName = installationSourceUiDescriptorProvider.GetUiGescriptor(productName).LogoFileName;
+            string logoFileName = installationSourceUiDescriptorProvider.GetUiDescriptor(productName).LogoFileName;
             // A logo name with no matching application resource yields null, not an exception.
             return Application.Current.Resources[logoFileName];
         }

@@ -18,7 +18,7 @@ namespace QuareFen.AppCenter.ViewModels
 
             // The provider may return no descriptor, and then Description stays null, since it is
             // get-only and set only here.
-            var uiDescriptor = installationSourceUiDescriptorProvider.GetUiGescriptor(InstallationSourceViewModel.InstallationSource);
+            var uiDescriptor = installationSourceUiDescriptorProvider.GetUiDescriptor(InstallationSourceViewModel.InstallationSource);
             if (uiDescriptor != null)
             {
                 Description = uiDescriptor.AdditionalSourceDescription;
