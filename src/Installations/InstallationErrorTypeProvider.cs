@@ -22,25 +22,25 @@ namespace QuareFen.AppCenter.Installations {
                     // Only COMException codes are mapped. HResult is an int, so it is cast to
                     // uint. Otherwise literals such as 0x80073CF0, which are above int.MaxValue,
                     // could not match.
-                    InstallationErrorType installationType = installationResult.Error
+                    InstallationErrorType errorType = installationResult.Error
                         is COMException comException
                             ? (uint)comException.HResult switch {
-                            0x80073CF0 => InstallationErrorType.InstallOpenPackageFailed,                       //0x80073CF0
-                            0x80073CF9 => InstallationErrorType.InstallFailed,                                  //0x80073CF9
-                            0x80073CF6 => InstallationErrorType.InstallRegistrationFailure,                     //0x80073CF6
-                            0x80073CF3 => InstallationErrorType.InstallResolveDependencyFailed,                 //0x80073CF3
-                            0x8013153B => InstallationErrorType.ErrorCode0x8013153B,                            //0x8013153B
-                            0x80073CFF => InstallationErrorType.InstallPolicyFailure,                           //0x80073CFF
-                            0x80073D10 => InstallationErrorType.InstallWrongProcessorArchitecture,              //0x80073D10
-                            0x80073CF4 => InstallationErrorType.InstallOutOfDiskSpace,                          //0x80073CF4
-                            0x80073D23 => InstallationErrorType.DeploymentBlockedByProfilePolicy,               //0x80073D23
-                            0x80073D0A => InstallationErrorType.InstallFirewallServiceNotRunning,               //0x80073D0A
-                            0x80D03002 => InstallationErrorType.CannotDownloadPackagesDirectly,                 //0x80D03002
+                            0x80073CF0 => InstallationErrorType.InstallOpenPackageFailed,
+                            0x80073CF9 => InstallationErrorType.InstallFailed,
+                            0x80073CF6 => InstallationErrorType.InstallRegistrationFailure,
+                            0x80073CF3 => InstallationErrorType.InstallResolveDependencyFailed,
+                            0x8013153B => InstallationErrorType.ErrorCode0x8013153B,
+                            0x80073CFF => InstallationErrorType.InstallPolicyFailure,
+                            0x80073D10 => InstallationErrorType.InstallWrongProcessorArchitecture,
+                            0x80073CF4 => InstallationErrorType.InstallOutOfDiskSpace,
+                            0x80073D23 => InstallationErrorType.DeploymentBlockedByProfilePolicy,
+                            0x80073D0A => InstallationErrorType.InstallFirewallServiceNotRunning,
+                            0x80D03002 => InstallationErrorType.CannotDownloadPackagesDirectly,
                             _ => this.GetErrorTypeIfPossibleOrDefault()
                         }
                             : this.GetErrorTypeIfPossibleOrDefault();
 
-                    errorTypes.Add(installationType);
+                    errorTypes.Add(errorType);
                 }
             }
             return errorTypes;

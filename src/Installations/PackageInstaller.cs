@@ -63,7 +63,7 @@ namespace QuareFen.AppCenter.Installations
                     var currentPackage = GetInstalledPackage(package);
                     // If the main package is not installed yet, there are no current optional
                     // packages to preserve.
-                    IReadOnlyList<global::Windows.ApplicationModel.Package> currentOptionalPackages = currentPackage == null ? (IReadOnlyList<global::Windows.ApplicationModel.Package>)Array.Empty<global::Windows.ApplicationModel.Package>() : currentPackage.Dependencies.Where(x => x.IsOptional).ToList();
+                    IReadOnlyList<global::Windows.ApplicationModel.Package> currentOptionalPackages = currentPackage == null ? Array.Empty<global::Windows.ApplicationModel.Package>() : currentPackage.Dependencies.Where(x => x.IsOptional).ToList();
 
                     var appInstallerOptionalPackages = appInstaller.OptionalPackages.ToList();
 
@@ -146,8 +146,8 @@ namespace QuareFen.AppCenter.Installations
             var installedPackages = packageManager.FindPackagesForUserWithPackageTypes(
                 string.Empty,
                 packageInfo.FamilyName,
-                global::Windows.Management.Deployment.PackageTypes.Main |
-                global::Windows.Management.Deployment.PackageTypes.Optional);
+                PackageTypes.Main |
+                PackageTypes.Optional);
             // Returns the first match, or null when nothing is installed.
             return installedPackages != null && installedPackages.Any() ? installedPackages.First() : null;
         }
@@ -184,8 +184,8 @@ namespace QuareFen.AppCenter.Installations
             var installedPackages = packageManager.FindPackagesForUserWithPackageTypes(
                 string.Empty,
                 packageFamilyName,
-                global::Windows.Management.Deployment.PackageTypes.Main |
-                global::Windows.Management.Deployment.PackageTypes.Optional);
+                PackageTypes.Main |
+                PackageTypes.Optional);
             return installedPackages != null && installedPackages.Any() ? installedPackages.First() : null;
         }
 
@@ -207,7 +207,7 @@ namespace QuareFen.AppCenter.Installations
         }
 
 
-        private bool AppInstallContainsPackages(AppInstaller appInstaller, IReadOnlyList<PackageInfo> packages)
+        private bool AppInstallerContainsPackages(AppInstaller appInstaller, IReadOnlyList<PackageInfo> packages)
         {
             return packages.All(
                 x => appInstaller.OptionalPackages.Any(
@@ -276,7 +276,7 @@ namespace QuareFen.AppCenter.Installations
         {
             // This stays null until the deployment is about to be awaited, so failures before then
             // finish no child span.
-            ISpan transactionWrapper = null;
+            ISpan installSpan = null;
             InstallationResultStatus installationResultStatus = InstallationResultStatus.None;
             Exception resultException = null;
             Version resultVersion = null;
@@ -332,7 +332,7 @@ namespace QuareFen.AppCenter.Installations
 
                 // ForceApplicationShutdown closes the running app so its files can be replaced
                 // during an update.
-                var task = packageManager.AddPackageAsync(
+                var deploymentOperation = packageManager.AddPackageAsync(
                     mainPackageUri,
                     installerDependenciesUri,
                     DeploymentOptions.ForceApplicationShutdown,
@@ -345,22 +345,22 @@ namespace QuareFen.AppCenter.Installations
                 // the token calls Cancel on the WinRT operation, and the await below then throws
                 // OperationCanceledException. If the token is already cancelled, the callback runs
                 // at once and the operation is cancelled before it is awaited.
-                using var registration = cancellationToken.Register(() => task.Cancel());
+                using var registration = cancellationToken.Register(() => deploymentOperation.Cancel());
 
-                task.Progress = (a, x) =>
+                deploymentOperation.Progress = (_, progress) =>
                 {
                     // A percentage of 0 is shown as Preparing, and anything above it as
                     // Processing.
-                    progressCallback?.Invoke(packageInfo, optionalPackages, x.percentage, x.percentage == 0 ? InstallationProgressState.Preparing : InstallationProgressState.Processing);
+                    progressCallback?.Invoke(packageInfo, optionalPackages, progress.percentage, progress.percentage == 0 ? InstallationProgressState.Preparing : InstallationProgressState.Processing);
                 };
 
                 logger.LogInfo($"PackageInstaller: Installing {packageInfo.FamilyName}...");
 
-                transactionWrapper = parentTransaction?.StartChild("PackageInstall");
+                installSpan = parentTransaction?.StartChild("PackageInstall");
 
                 using var cancellationTokenSource = new CancellationTokenSource();
 
-                var deploymentResult = await task.AsTask(cancellationTokenSource.Token).ConfigureAwait(false);
+                var deploymentResult = await deploymentOperation.AsTask(cancellationTokenSource.Token).ConfigureAwait(false);
 
                 // A null result also counts as Completed here, because both checks treat null as
                 // "no error".
@@ -384,7 +384,7 @@ namespace QuareFen.AppCenter.Installations
                         SendExceptionToTelemetry(deploymentResult.ExtendedErrorCode);
                     });
 
-                    transactionWrapper?.Finish(
+                    installSpan?.Finish(
                                                 new InvalidOperationException(
                                                     $"ErrorText: {deploymentResult?.ErrorText ?? string.Empty}, ErrorCode: {deploymentResult.ExtendedErrorCode.Message}",
                                                     deploymentResult.ExtendedErrorCode), SpanStatus.InternalError);
@@ -393,7 +393,7 @@ namespace QuareFen.AppCenter.Installations
                 }
                 else
                 {
-                    transactionWrapper?.Finish(SpanStatus.Ok);
+                    installSpan?.Finish(SpanStatus.Ok);
                 }
                 logger.LogInfo($"PackageInstaller: Installation of {packageInfo.FamilyName} finished.");
             }
@@ -410,13 +410,13 @@ namespace QuareFen.AppCenter.Installations
                 if (isInstallationSourceInstalled)
                 {
                     installationResultStatus = InstallationResultStatus.Completed;
-                    transactionWrapper?.Finish(SpanStatus.Ok);
+                    installSpan?.Finish(SpanStatus.Ok);
                 }
                 else
                 {
                     resultException = operationCanceledException;
                     installationResultStatus = InstallationResultStatus.Cancelled;
-                    transactionWrapper?.Finish(SpanStatus.Cancelled);
+                    installSpan?.Finish(SpanStatus.Cancelled);
                     progressCallback?.Invoke(packageInfo, optionalPackages, 0, InstallationProgressState.None);
                 }
             }
@@ -434,7 +434,7 @@ namespace QuareFen.AppCenter.Installations
                 });
                 resultException = ex;
                 installationResultStatus = InstallationResultStatus.Error;
-                transactionWrapper?.Finish(ex, SpanStatus.InternalError);
+                installSpan?.Finish(ex, SpanStatus.InternalError);
             }
             finally
             {
