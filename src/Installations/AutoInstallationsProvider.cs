@@ -37,7 +37,7 @@ namespace QuareFen.AppCenter.Installations {
 
             // Silent mode always gets the full set and never reads the install configuration data.
             if (this.configuration.IsSilent) {
-                autoInstallSourceNames = new(7) {
+                autoInstallSourceNames = new() {
                     "mobioffice",
                     "documents",
                     "sheets",
@@ -65,14 +65,14 @@ namespace QuareFen.AppCenter.Installations {
                         // the partner. Zero or several modules give the full set, without mobipdf
                         // and mobidrive for the key-required partner.
                         if (optionalModules.Count == 1) {
-                            autoInstallSourceNames = new(2) {
+                            autoInstallSourceNames = new() {
                                 "mobioffice",
                                 optionalModules[0]
                             };
                         }
                         else {
                             if (!isRequiredKeyPartner) {
-                                autoInstallSourceNames = new(7) {
+                                autoInstallSourceNames = new() {
                                     "mobioffice",
                                     "documents",
                                     "sheets",
@@ -83,7 +83,7 @@ namespace QuareFen.AppCenter.Installations {
                                 };
                             }
                             else {
-                                autoInstallSourceNames = new(5) {
+                                autoInstallSourceNames = new() {
                                     "mobioffice",
                                     "documents",
                                     "sheets",
@@ -97,7 +97,7 @@ namespace QuareFen.AppCenter.Installations {
                         // Other partners get the full set, starting with mobipdf. The key-required
                         // partner gets mobipdf alone.
                         if (!isRequiredKeyPartner) {
-                            autoInstallSourceNames = new(7) {
+                            autoInstallSourceNames = new() {
                                 "mobipdf",
                                 "mobidrive",
                                 "mobioffice",
@@ -108,13 +108,13 @@ namespace QuareFen.AppCenter.Installations {
                             };
                         }
                         else {
-                            autoInstallSourceNames = new(1) {
+                            autoInstallSourceNames = new() {
                                 "mobipdf"
                             };
                         }
                     }
                     else if (products[0] == "mobidrive") {
-                        autoInstallSourceNames = new(1) {
+                        autoInstallSourceNames = new() {
                             "mobidrive"
                         };
                     }

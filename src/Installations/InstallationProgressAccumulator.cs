@@ -27,7 +27,7 @@ namespace QuareFen.AppCenter.Installations {
                 // Each PackageInfo may appear only once, by its own equality. A duplicate would
                 // make index lookup ambiguous, so it throws.
                 if (packageInfoMap.ContainsKey(packageInfo)) {
-                    throw new System.InvalidOperationException("Installation source already exists.");
+                    throw new InvalidOperationException("Installation source already exists.");
                 }
 
                 packageInfoMap[packageInfo] = new PackageProgressInfo(i, this.GetProgressWeight(installationSource));

@@ -13,8 +13,7 @@ namespace QuareFen.AppCenter.Installations
             var installationSources = new List<InstallationSource>();
             foreach (var installationSourceSnapshot in installationSourceSnapshots)
             {
-                var buildItems = this.BuildInternal(installationSourceSnapshot);
-                installationSources.AddRange(buildItems);
+                installationSources.AddRange(BuildInternal(installationSourceSnapshot));
             }
 
             return installationSources;
@@ -46,8 +45,7 @@ namespace QuareFen.AppCenter.Installations
             }
             else if (installationSourceSnapshot.PackageInfo.PackageType == PackageType.Package)
             {
-                var source = new InstallationSourceSnapshot(installationSourceSnapshot, children: new InstallationSource[] { });
-                installationSources.Add(source);
+                installationSources.Add(new InstallationSourceSnapshot(installationSourceSnapshot, children: new InstallationSource[] { }));
             }
 
             return installationSources;

@@ -9,6 +9,7 @@ using Windows.Foundation;
 using Windows.Management.Deployment;
 using QuareFen.AppCenter.Analytics;
 using QuareFen.Core.Contracts.Interfaces;
+using QuareFen.Telemetry;
 using QuareFen.Windows;
 
 namespace QuareFen.AppCenter.Installations
@@ -23,17 +24,17 @@ namespace QuareFen.AppCenter.Installations
         public event EventHandler<InstallationProgressChangedEventArgs> InstallationSourceProgressChanged;
         public event EventHandler<InstallationCompletedEventArgs> InstallationCompleted;
 
-        private readonly Core.Contracts.Interfaces.ILogger logger;
+        private readonly ILogger logger;
         private readonly IInstallationSourcesProvider installationSourcesProvider;
         private readonly IActionQueue actionQueue;
-        private readonly Analytics.IAnalyticsService analyticsService;
+        private readonly IAnalyticsService analyticsService;
         private readonly IPackageInstaller packageInstaller;
         private readonly Func<IReadOnlyList<InstallationSource>, IInstallationProgressAccumulator> installationProgressAccumulatorFactory;
         private readonly IInstallationSourcesBuilder installationSourcesBuilder;
         private readonly IWinGetInstaller winGetInstaller;
-        private readonly global::QuareFen.Telemetry.ITelemetry telemetry;
+        private readonly ITelemetry telemetry;
 
-        public InstallationsManager(ILogger logger, IInstallationSourcesProvider installationSourcesProvider, IActionQueue actionQueue, Analytics.IAnalyticsService analyticsService, IPackageInstaller packageInstaller, Func<IReadOnlyList<InstallationSource>, IInstallationProgressAccumulator> installationProgressAccumulatorFactory, IInstallationSourcesBuilder installationSourcesBuilder, IWinGetInstaller winGetInstaller, global::QuareFen.Telemetry.ITelemetry telemetry)
+        public InstallationsManager(ILogger logger, IInstallationSourcesProvider installationSourcesProvider, IActionQueue actionQueue, IAnalyticsService analyticsService, IPackageInstaller packageInstaller, Func<IReadOnlyList<InstallationSource>, IInstallationProgressAccumulator> installationProgressAccumulatorFactory, IInstallationSourcesBuilder installationSourcesBuilder, IWinGetInstaller winGetInstaller, ITelemetry telemetry)
         {
             this.logger = logger;
             this.installationSourcesProvider = installationSourcesProvider;
@@ -169,7 +170,7 @@ namespace QuareFen.AppCenter.Installations
             // Materialized once, so the accumulator and the loop see the same list and the
             // installed checks are not repeated.
             IReadOnlyList<InstallationSource> sources = installationSourcesBuilder.Build(new[] { installationSourceSnapshot }).Where(x => !IsInstallationSourceInstalled(x)).ToList();
-            IInstallationProgressAccumulator progressAccumulator = installationProgressAccumulatorFactory.Invoke(sources);
+            IInstallationProgressAccumulator progressAccumulator = installationProgressAccumulatorFactory(sources);
 
             // Every report is raised under the snapshot's own package, not the source being
             // installed, so subscribers see one product-level percentage from the accumulator.
@@ -276,22 +277,20 @@ namespace QuareFen.AppCenter.Installations
             {
                 // The fallback gets no optional package list and no progress callback, and its
                 // result replaces the first one.
-                var winGetResult = await winGetInstaller.InstallAsync(packageInfo, null, transaction, cancellationToken);
-
-                result = winGetResult;
+                result = await winGetInstaller.InstallAsync(packageInfo, null, transaction, cancellationToken);
             }
 
             switch (result.InstallationStatus)
             {
                 case InstallationResultStatus.Completed:
-                    transaction.Finish(global::QuareFen.Telemetry.SpanStatus.Ok);
+                    transaction.Finish(SpanStatus.Ok);
                     break;
                 case InstallationResultStatus.Cancelled:
-                    transaction.Finish(global::QuareFen.Telemetry.SpanStatus.Cancelled);
+                    transaction.Finish(SpanStatus.Cancelled);
                     break;
                 // Error and any other status, such as None, are recorded as an internal error.
                 default:
-                    transaction.Finish(result.Error, global::QuareFen.Telemetry.SpanStatus.InternalError);
+                    transaction.Finish(result.Error, SpanStatus.InternalError);
                     break;
             }
 
@@ -300,7 +299,7 @@ namespace QuareFen.AppCenter.Installations
 
         private void OnInstallationProgress(InstallationSourceSnapshot installationSourceSnapshot, PackageInfo package, IReadOnlyList<PackageInfo> optionalPackages, uint progress, InstallationProgressState progressState)
         {
-            this.logger.LogInfo($"InstallationsManager.ProgressChanged: Product: {package.FamilyName}, Progress: {progress}%");
+            logger.LogInfo($"InstallationsManager.ProgressChanged: Product: {package.FamilyName}, Progress: {progress}%");
             var args = new InstallationProgressChangedEventArgs(installationSourceSnapshot, package, optionalPackages, progress, progressState);
             InstallationSourceProgressChanged?.Invoke(this, args);
         }
@@ -317,9 +316,7 @@ namespace QuareFen.AppCenter.Installations
             }
 
             var result = results.FirstOrDefault(x => x.PackageInfo == childSource.PackageInfo && x.InstallationStatus == InstallationResultStatus.Completed);
-            var version = result?.Version;
-
-            return version;
+            return result?.Version;
         }
     }
 }

@@ -157,8 +157,7 @@ namespace QuareFen.AppCenter.Installations
 
                     // Cancelling the caller's token here surfaces as OperationCanceledException,
                     // which is handled as Cancelled below.
-                    var connectAwaitable = catalogRef.ConnectAsync().AsTask(cancellationToken);
-                    ConnectResult connectResult = await connectAwaitable.ConfigureAwait(false);
+                    ConnectResult connectResult = await catalogRef.ConnectAsync().AsTask(cancellationToken).ConfigureAwait(false);
 
                     logger.LogInfo($"WinGetInstaller: ConnectAsync status: {connectResult.Status}");
 
@@ -184,8 +183,7 @@ namespace QuareFen.AppCenter.Installations
 
                     findOptions.Filters.Add(matchFilter);
 
-                    var findAwaitable = connectResult.PackageCatalog.FindPackagesAsync(findOptions).AsTask(cancellationToken);
-                    FindPackagesResult findResult = await findAwaitable.ConfigureAwait(false);
+                    FindPackagesResult findResult = await connectResult.PackageCatalog.FindPackagesAsync(findOptions).AsTask(cancellationToken).ConfigureAwait(false);
 
                     logger.LogInfo($"WinGetInstaller: FindPackagesAsync status: {findResult.Status}; Matches: {findResult.Matches.Count}");
 
@@ -275,13 +273,11 @@ namespace QuareFen.AppCenter.Installations
 
                     // Bound to the local token, not the caller's, so cancellation goes through the
                     // registration above.
-                    var taskWithToken = installOperation.AsTask(cts.Token);
-                    InstallResult installResult = await taskWithToken.ConfigureAwait(false);
+                    InstallResult installResult = await installOperation.AsTask(cts.Token).ConfigureAwait(false);
 
                     logger.LogInfo($"WinGetInstaller: InstallPackageAsync completed. Status: {installResult.Status}; InstallerErrorCode: {installResult.InstallerErrorCode}; ExtendedErrorCode: {installResult.ExtendedErrorCode}");
 
-                    // Fully qualified because the local result enum has the same name.
-                    if (installResult.Status == Microsoft.Management.Deployment.InstallResultStatus.Ok)
+                    if (installResult.Status == InstallResultStatus.Ok)
                     {
                         status = InstallationResultStatus.Completed;
                         span?.Finish(SpanStatus.Ok);
