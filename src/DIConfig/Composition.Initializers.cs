@@ -52,8 +52,7 @@ namespace QuareFen.AppCenter.DIConfig
                         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                         {
                             EnsureMicrosoftLogger();
-                            var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                            _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
+                            _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                         }
                         { EnsureFileInstallConfigurationDataSource(); }
                         { EnsurePayloadInstallConfigurationDataSource(); }
@@ -106,14 +105,12 @@ namespace QuareFen.AppCenter.DIConfig
                     // invokes the delegate, not when the provider is created. Each invocation goes
                     // through the locked initializer and returns the same instance after the
                     // first.
-                    var installConfigurationManagerFuncM05D04di = new Func<IInstallConfigurationManager>(_resolveInstallConfigurationManager);
 
                     _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76 =
-                        new InstallConfigurationDataProvider(installConfigurationManagerFuncM05D04di);
+                        new InstallConfigurationDataProvider(new Func<IInstallConfigurationManager>(_resolveInstallConfigurationManager));
                 }
 
-                var localSingletonVarM05D04di = _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76;
-                _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77 = localSingletonVarM05D04di;
+                _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77 = _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76;
             }
         }
 
@@ -126,8 +123,7 @@ namespace QuareFen.AppCenter.DIConfig
             { _initializeInstallConfigurationManager(); }
             // Read after initialization, so this is the single shared manager for every call after
             // the first.
-            var localResultM05D04di = _rootM05D04di._singletonInstallConfigurationManagerM05D04di64;
-            return localResultM05D04di;
+            return _rootM05D04di._singletonInstallConfigurationManagerM05D04di64;
         }
 
         /// <summary>
@@ -145,49 +141,42 @@ namespace QuareFen.AppCenter.DIConfig
                     _rootM05D04di._singletonDeploymentContextM05D04di53 = new DeploymentContext();
                 }
 
-                var arg1M05D04di = _rootM05D04di._singletonDeploymentContextM05D04di53;
+                var deploymentContext = _rootM05D04di._singletonDeploymentContextM05D04di53;
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
                     EnsureMicrosoftLogger();
-                    var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
+                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                 }
 
-                var arg2M05D04di = _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40;
                 if (_rootM05D04di._singletonUIApplicationActivationM05D04di72 is null)
                 {
                     _rootM05D04di._singletonUIApplicationActivationM05D04di72 = new UIApplicationActivation();
                 }
 
-                var arg3M05D04di = _rootM05D04di._singletonUIApplicationActivationM05D04di72;
                 // The folder name and the branch below both depend on the deployment type of the
                 // same context, so they always agree on it.
-                var obnoVelFolderNameM05D04di = MsAppDataPathProvider.GetQuareFenFolderName(_rootM05D04di._singletonDeploymentContextM05D04di53.DeploymentType);
-                string localObnoVelAppDataM05D04di;
+                var obnoVelFolderName = MsAppDataPathProvider.GetQuareFenFolderName(_rootM05D04di._singletonDeploymentContextM05D04di53.DeploymentType);
+                string localObnoVelAppData;
                 // Sideloaded deployments store under the package LocalCacheFolder plus "Local",
                 // and desktop deployments under the user's LocalApplicationData. Any other
                 // deployment type throws NotSupportedException, so the GA4 client, and the
                 // analytics client that depends on it, cannot be created for it.
                 // ApplicationData.Current is reached only on the sideloaded branch.
-                if (arg1M05D04di.DeploymentType == DeploymentType.SideLoading)
+                if (deploymentContext.DeploymentType == DeploymentType.SideLoading)
                 {
-                    localObnoVelAppDataM05D04di = System.IO.Path.Combine(ApplicationData.Current.LocalCacheFolder.Path, "Local");
+                    localObnoVelAppData = System.IO.Path.Combine(ApplicationData.Current.LocalCacheFolder.Path, "Local");
                 }
-                else if (arg1M05D04di.DeploymentType == DeploymentType.Desktop)
+                else if (deploymentContext.DeploymentType == DeploymentType.Desktop)
                 {
-                    localObnoVelAppDataM05D04di = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                    localObnoVelAppData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
                 }
                 else throw new NotSupportedException();
 
                 // Example: with folder name F, desktop gives <LocalApplicationData>\F\AppCenter
                 // and sideloading gives <LocalCacheFolder>\Local\F\AppCenter.
-                var localAppCenterAppDataFolderM05D04di = System.IO.Path.Combine(localObnoVelAppDataM05D04di, obnoVelFolderNameM05D04di, "AppCenter");
-
-                // The constructor takes its arguments from the fields directly. Those fields hold
-                // the same objects as arg1 to arg3.
                 _rootM05D04di._singletonGA4AnalyticsAsyncImplM05D04di73 =
                     new GA4AnalyticsAsyncImpl(
-                        analyticsFolder: localAppCenterAppDataFolderM05D04di,
+                        analyticsFolder: System.IO.Path.Combine(localObnoVelAppData, obnoVelFolderName, "AppCenter"),
                         logger: _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40,
                         applicationActivation: _rootM05D04di._singletonUIApplicationActivationM05D04di72);
             }
@@ -214,8 +203,7 @@ namespace QuareFen.AppCenter.DIConfig
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
                     EnsureMicrosoftLogger();
-                    var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
+                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                 }
 
                 if (_rootM05D04di._singletonDefaultAnalyticsConfigurationM05D04di66 is null)
@@ -295,8 +283,7 @@ namespace QuareFen.AppCenter.DIConfig
                     _rootM05D04di._singletonConfigurationManagerM05D04di67 = new ConfigurationManager();
                 }
 
-                var localCurrentValueM05D04di = _rootM05D04di._singletonConfigurationManagerM05D04di67;
-                _rootM05D04di._singletonConfigurationManagerM05D04di68 = localCurrentValueM05D04di;
+                _rootM05D04di._singletonConfigurationManagerM05D04di68 = _rootM05D04di._singletonConfigurationManagerM05D04di67;
             }
         }
 
@@ -311,8 +298,7 @@ namespace QuareFen.AppCenter.DIConfig
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
                     EnsureMicrosoftLogger();
-                    var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
+                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                 }
 
                 // Field 75 is set to the same client reference as 74, which is already registered
@@ -351,8 +337,7 @@ namespace QuareFen.AppCenter.DIConfig
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
                     EnsureMicrosoftLogger();
-                    var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
+                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                 }
 
                 _rootM05D04di._singletonAppxPackageReaderFactoryM05D04di86 = new AppxPackageReaderFactory(_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40);
@@ -369,8 +354,7 @@ namespace QuareFen.AppCenter.DIConfig
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
                     EnsureMicrosoftLogger();
-                    var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
+                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                 }
 
                 { _initializeAppxPackageReaderFactory(); }
@@ -406,8 +390,7 @@ namespace QuareFen.AppCenter.DIConfig
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
                     EnsureMicrosoftLogger();
-                    var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
+                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                 }
                 if (_rootM05D04di._singletonITelemetryM05D04di41 is null)
                 {
@@ -471,8 +454,7 @@ namespace QuareFen.AppCenter.DIConfig
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
                     EnsureMicrosoftLogger();
-                    var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
+                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                 }
                 if (_rootM05D04di._singletonITelemetryM05D04di41 is null)
                 {
@@ -493,8 +475,7 @@ namespace QuareFen.AppCenter.DIConfig
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
                     EnsureMicrosoftLogger();
-                    var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
+                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                 }
 
                 _rootM05D04di._singletonComInstanceProviderM05D04di104 = new ComInstanceProvider(_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40);
@@ -512,8 +493,7 @@ namespace QuareFen.AppCenter.DIConfig
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
                     EnsureMicrosoftLogger();
-                    var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
+                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                 }
 
                 _rootM05D04di._singletonWebView2InstallerM05D04di105 = new WebView2Installer(_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40);
@@ -540,8 +520,7 @@ namespace QuareFen.AppCenter.DIConfig
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
                     EnsureMicrosoftLogger();
-                    var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
+                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                 }
 
                 _rootM05D04di._singletonExternalPackageInstallerM05D04di103 =
@@ -579,8 +558,7 @@ namespace QuareFen.AppCenter.DIConfig
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
                     EnsureMicrosoftLogger();
-                    var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
+                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                 }
 
                 _rootM05D04di._singletonExternalPackageInstallationManagerM05D04di102 =
@@ -619,8 +597,7 @@ namespace QuareFen.AppCenter.DIConfig
                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                 {
                     EnsureMicrosoftLogger();
-                    var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
+                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                 }
 
                 _rootM05D04di._singletonPackageInstallerM05D04di90 =
@@ -658,8 +635,7 @@ namespace QuareFen.AppCenter.DIConfig
                         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                         {
                             EnsureMicrosoftLogger();
-                            var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                            _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
+                            _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                         }
 
                         _rootM05D04di._singletonWinGetInstallerM05D04di106 =
@@ -693,8 +669,7 @@ namespace QuareFen.AppCenter.DIConfig
                         if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 is null)
                         {
                             EnsureMicrosoftLogger();
-                            var loggerM05D04di = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                            _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(loggerM05D04di);
+                            _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                         }
 
                         _rootM05D04di._singletonWinGetCliInstallerM05D04di108 =

@@ -61,8 +61,8 @@ namespace QuareFen.AppCenter.DIConfig
                             // These are method-group delegates, not calls. The logger and
                             // telemetry are only produced when Bootstrapper invokes them, not
                             // while this getter runs.
-                            Func<QuareFen.Core.Contracts.Interfaces.ILogger> funcM05D04di5 = GetLogger;
-                            Func<QuareFen.Telemetry.ITelemetry> funcM05D04di6 = GetTelemetry;
+                            Func<QuareFen.Core.Contracts.Interfaces.ILogger> loggerFactory = GetLogger;
+                            Func<QuareFen.Telemetry.ITelemetry> telemetryFactory = GetTelemetry;
                             if (_rootM05D04di._singletonActionQueueM05D04di45 == null)
                             {
                                 // ActionQueue is shared with the main window view model. Whichever
@@ -78,16 +78,15 @@ namespace QuareFen.AppCenter.DIConfig
                                 {
                                     _rootM05D04di._singletonConfigurationManagerM05D04di67 = new QuareFen.AppCenter.Configuration.ConfigurationManager();
                                 }
-                                QuareFen.AppCenter.Configuration.ConfigurationManager configurationManagerM05D04di68 = _rootM05D04di._singletonConfigurationManagerM05D04di67;
-                                _rootM05D04di._singletonConfigurationManagerM05D04di69 = configurationManagerM05D04di68;
+                                _rootM05D04di._singletonConfigurationManagerM05D04di69 = _rootM05D04di._singletonConfigurationManagerM05D04di67;
                             }
                             EnsureAnalyticsService();
-                            Func<QuareFen.AppCenter.IO.ILockedFileManager> funcM05D04di8 = GetLockedFileManager;
-                            Func<QuareFen.Wpf.IAppResourcesProvider> funcM05D04di9 = GetAppResourcesProvider;
                             // The analytics service field is read here right after
                             // EnsureAnalyticsService(), so that call has to stay before
                             // this constructor.
-                            _rootM05D04di._singletonBootstrapperM05D04di35 = new Bootstrapper(funcM05D04di5, funcM05D04di6, _rootM05D04di._singletonActionQueueM05D04di45, _rootM05D04di._singletonConfigurationManagerM05D04di69, _rootM05D04di._singletonAnalyticsServiceM05D04di79, funcM05D04di8, funcM05D04di9);
+                            Func<QuareFen.AppCenter.IO.ILockedFileManager> lockedFileManagerFactory = GetLockedFileManager;
+                            Func<QuareFen.Wpf.IAppResourcesProvider> appResourcesProviderFactory = GetAppResourcesProvider;
+                            _rootM05D04di._singletonBootstrapperM05D04di35 = new Bootstrapper(loggerFactory, telemetryFactory, _rootM05D04di._singletonActionQueueM05D04di45, _rootM05D04di._singletonConfigurationManagerM05D04di69, _rootM05D04di._singletonAnalyticsServiceM05D04di79, lockedFileManagerFactory, appResourcesProviderFactory);
                         }
                     }
                 }
@@ -114,8 +113,7 @@ namespace QuareFen.AppCenter.DIConfig
                             // This must run before _singletonMicrosoftLoggerImplM05D04di39 is read
                             // on the next line, because that field is what the adapter wraps.
                             EnsureMicrosoftLogger();
-                            QuareFen.Logging.MicrosoftLoggerImpl microsoftLoggerImplM05D04di6 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                            _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(microsoftLoggerImplM05D04di6);
+                            _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                         }
                     }
                 }
@@ -169,8 +167,7 @@ namespace QuareFen.AppCenter.DIConfig
                             if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
                             {
                                 EnsureMicrosoftLogger();
-                                QuareFen.Logging.MicrosoftLoggerImpl microsoftLoggerImplM05D04di7 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                                _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(microsoftLoggerImplM05D04di7);
+                                _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                             }
                             EnsureInstallationsManager();
                             if (_rootM05D04di._singletonFuncM05D04di50 == null)
@@ -178,7 +175,7 @@ namespace QuareFen.AppCenter.DIConfig
                                 // The lambda captures the Composition instance whose getter ran
                                 // first and is then cached on the root. Later scopes receive that
                                 // same delegate, still bound to the first instance.
-                                _rootM05D04di._singletonFuncM05D04di50 = (installationSourceM05D04di2, installationSourceViewModelM05D04di7) => CreateInstallationSourceViewModel(installationSourceM05D04di2, installationSourceViewModelM05D04di7);
+                                _rootM05D04di._singletonFuncM05D04di50 = (installationSource, parentInstallationSourceViewModel) => CreateInstallationSourceViewModel(installationSource, parentInstallationSourceViewModel);
                             }
                             EnsureAnalyticsService();
                             if (_rootM05D04di._singletonActionQueueM05D04di45 == null)
@@ -270,7 +267,7 @@ namespace QuareFen.AppCenter.DIConfig
                             }
                             if (_rootM05D04di._singletonFuncM05D04di120 == null)
                             {
-                                _rootM05D04di._singletonFuncM05D04di120 = (installationSourceViewModelM05D04di5) => CreateAdditionalInstallationSourceViewModel(installationSourceViewModelM05D04di5);
+                                _rootM05D04di._singletonFuncM05D04di120 = (installationSourceViewModelBase) => CreateAdditionalInstallationSourceViewModel(installationSourceViewModelBase);
                             }
                             if (_rootM05D04di._singletonInstallConfigurationDataUpdaterM05D04di123 == null)
                             {
@@ -289,29 +286,24 @@ namespace QuareFen.AppCenter.DIConfig
                                         }
                                         _rootM05D04di._singletonFileWriteLockFactoryM05D04di81 = new QuareFen.AppCenter.IO.FileWriteLockFactory(_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40, _rootM05D04di._singletonITelemetryM05D04di41);
                                     }
-                                    QuareFen.AppCenter.IO.IFileWriteLockFactory fileWriteLockFactoryM05D04di5 = _rootM05D04di._singletonFileWriteLockFactoryM05D04di81;
                                     // The manager is tied to the fixed install configuration data
                                     // file path from FilePathConstants. Every user of this
                                     // singleton therefore locks that one file.
-                                    string installConfigurationDataFilePathM05D04di3 = QuareFen.Constants.FilePathConstants.InstallConfigurationDataFilePath;
-                                    _rootM05D04di._singletonLockedFileManagerM05D04di82 = new QuareFen.AppCenter.IO.LockedFileManager(fileWriteLockFactoryM05D04di5, installConfigurationDataFilePathM05D04di3);
+                                    _rootM05D04di._singletonLockedFileManagerM05D04di82 = new QuareFen.AppCenter.IO.LockedFileManager(_rootM05D04di._singletonFileWriteLockFactoryM05D04di81, QuareFen.Constants.FilePathConstants.InstallConfigurationDataFilePath);
                                     // LockedFileManager goes into the disposal list, so whatever
                                     // it holds is released along with the root.
                                     _rootM05D04di._disposablesM05D04di[_rootM05D04di._disposeIndexM05D04di++] = _rootM05D04di._singletonLockedFileManagerM05D04di82;
                                 }
                                 if (_rootM05D04di._singletonInstallConfigurationDataProviderM05D04di78 == null)
                                 {
-                                    QuareFen.AppCenter.Configuration.InstallConfigurationDataProvider installConfigurationDataProviderM05D04di2;
                                     // Field 78 is only an alias of field 76. If field 76 is
                                     // already set, the existing instance is reused rather than a
                                     // second provider being built.
                                     if (_rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76 == null)
                                     {
-                                        Func<QuareFen.Configuration.Installer.IInstallConfigurationManager> funcM05D04di9 = GetInstallConfigurationManager;
-                                        _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76 = new QuareFen.AppCenter.Configuration.InstallConfigurationDataProvider(funcM05D04di9);
+                                        _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76 = new QuareFen.AppCenter.Configuration.InstallConfigurationDataProvider(GetInstallConfigurationManager);
                                     }
-                                    installConfigurationDataProviderM05D04di2 = _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76;
-                                    _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di78 = installConfigurationDataProviderM05D04di2;
+                                    _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di78 = _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76;
                                 }
                                 _rootM05D04di._singletonInstallConfigurationDataUpdaterM05D04di123 = new QuareFen.AppCenter.Configuration.InstallConfigurationDataUpdater(_rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77, _rootM05D04di._singletonLockedFileManagerM05D04di82, _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di78);
                             }
@@ -383,30 +375,29 @@ namespace QuareFen.AppCenter.DIConfig
                                     // below, which reads its DeploymentType twice.
                                     _rootM05D04di._singletonDeploymentContextM05D04di53 = new QuareFen.Windows.DeploymentContext();
                                 }
-                                QuareFen.Windows.IDeploymentContext deploymentContextM05D04di2;
-                                QuareFen.Core.Contracts.Interfaces.ILogger quareFenLoggerAdapterM05D04di2;
-                                Quarefen.GA4Analytics.IApplicationActivation applicationActivationM05D04di2;
+                                QuareFen.Windows.IDeploymentContext deploymentContext;
+                                QuareFen.Core.Contracts.Interfaces.ILogger quareFenLoggerAdapter;
+                                Quarefen.GA4Analytics.IApplicationActivation applicationActivation;
                                 string quareFenFolderName;
                                 string localApplicationDataPath;
                                 string configDirPath;
                                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
                                 {
                                     EnsureMicrosoftLogger();
-                                    QuareFen.Logging.MicrosoftLoggerImpl microsoftLoggerImplM05D04di2 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(microsoftLoggerImplM05D04di2);
+                                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                                 }
                                 if (_rootM05D04di._singletonUIApplicationActivationM05D04di72 == null)
                                 {
                                     _rootM05D04di._singletonUIApplicationActivationM05D04di72 = new Quarefen.GA4AnalyticsLegacy.UIApplicationActivation();
                                 }
-                                deploymentContextM05D04di2 = _rootM05D04di._singletonDeploymentContextM05D04di53;
-                                quareFenLoggerAdapterM05D04di2 = _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40;
-                                applicationActivationM05D04di2 = _rootM05D04di._singletonUIApplicationActivationM05D04di72;
+                                deploymentContext = _rootM05D04di._singletonDeploymentContextM05D04di53;
+                                quareFenLoggerAdapter = _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40;
+                                applicationActivation = _rootM05D04di._singletonUIApplicationActivationM05D04di72;
                                 // Worked example: for a Desktop deployment, configDirPath becomes
                                 // LocalApplicationData combined with this folder name and
                                 // "AppCenter".
-                                quareFenFolderName = QuareFen.Windows.MsAppDataPathProvider.GetQuareFenFolderName(deploymentContextM05D04di2.DeploymentType);
-                                if (deploymentContextM05D04di2.DeploymentType == QuareFen.Platform.DeploymentType.SideLoading)
+                                quareFenFolderName = QuareFen.Windows.MsAppDataPathProvider.GetQuareFenFolderName(deploymentContext.DeploymentType);
+                                if (deploymentContext.DeploymentType == QuareFen.Platform.DeploymentType.SideLoading)
                                 {
                                     // ApplicationData.Current needs package identity, so it is
                                     // touched only on the side-loading branch. Under that
@@ -414,7 +405,7 @@ namespace QuareFen.AppCenter.DIConfig
                                     // appended.
                                     localApplicationDataPath = System.IO.Path.Combine(global::Windows.Storage.ApplicationData.Current.LocalCacheFolder.Path, "Local");
                                 }
-                                else if (deploymentContextM05D04di2.DeploymentType == QuareFen.Platform.DeploymentType.Desktop)
+                                else if (deploymentContext.DeploymentType == QuareFen.Platform.DeploymentType.Desktop)
                                 {
                                     localApplicationDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
                                 }
@@ -426,7 +417,7 @@ namespace QuareFen.AppCenter.DIConfig
                                     throw new NotSupportedException();
                                 }
                                 configDirPath = System.IO.Path.Combine(localApplicationDataPath, quareFenFolderName, "AppCenter");
-                                _rootM05D04di._singletonGA4AnalyticsAsyncImplM05D04di73 = new QuareFen.AppCenter.Analytics.GA4AnalyticsAsyncImpl(configDirPath, quareFenLoggerAdapterM05D04di2, applicationActivationM05D04di2);
+                                _rootM05D04di._singletonGA4AnalyticsAsyncImplM05D04di73 = new QuareFen.AppCenter.Analytics.GA4AnalyticsAsyncImpl(configDirPath, quareFenLoggerAdapter, applicationActivation);
                             }
                             // Both Ensure calls precede the converters that read the default
                             // configuration and the install configuration data provider.
@@ -442,8 +433,7 @@ namespace QuareFen.AppCenter.DIConfig
                                 if (_rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 == null)
                                 {
                                     EnsureMicrosoftLogger();
-                                    QuareFen.Logging.MicrosoftLoggerImpl microsoftLoggerImplM05D04di6 = _rootM05D04di._singletonMicrosoftLoggerImplM05D04di39;
-                                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(microsoftLoggerImplM05D04di6);
+                                    _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFen.Logging.QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                                 }
                                 if (_rootM05D04di._singletonDefaultAnalyticsConfigurationM05D04di66 == null)
                                 {
@@ -493,8 +483,7 @@ namespace QuareFen.AppCenter.DIConfig
                                 {
                                     _rootM05D04di._singletonConfigurationManagerM05D04di67 = new QuareFen.AppCenter.Configuration.ConfigurationManager();
                                 }
-                                QuareFen.AppCenter.Configuration.ConfigurationManager configurationManagerM05D04di7 = _rootM05D04di._singletonConfigurationManagerM05D04di67;
-                                _rootM05D04di._singletonConfigurationManagerM05D04di68 = configurationManagerM05D04di7;
+                                _rootM05D04di._singletonConfigurationManagerM05D04di68 = _rootM05D04di._singletonConfigurationManagerM05D04di67;
                             }
                             EnsureInstallConfigurationDataProvider();
                             _rootM05D04di._singletonAutoInstallationsProviderM05D04di83 = new QuareFen.AppCenter.Installations.AutoInstallationsProvider(_rootM05D04di._singletonConfigurationManagerM05D04di68, _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77);
@@ -587,14 +576,11 @@ namespace QuareFen.AppCenter.DIConfig
                             // fields refer to one instance.
                             if (_rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77 == null)
                             {
-                                QuareFen.AppCenter.Configuration.InstallConfigurationDataProvider installConfigurationDataProviderM05D04di5;
                                 if (_rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76 == null)
                                 {
-                                    Func<QuareFen.Configuration.Installer.IInstallConfigurationManager> funcM05D04di9 = GetInstallConfigurationManager;
-                                    _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76 = new QuareFen.AppCenter.Configuration.InstallConfigurationDataProvider(funcM05D04di9);
+                                    _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76 = new QuareFen.AppCenter.Configuration.InstallConfigurationDataProvider(GetInstallConfigurationManager);
                                 }
-                                installConfigurationDataProviderM05D04di5 = _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76;
-                                _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77 = installConfigurationDataProviderM05D04di5;
+                                _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77 = _rootM05D04di._singletonInstallConfigurationDataProviderM05D04di76;
                             }
                             _rootM05D04di._singletonUserFlowProviderM05D04di117 = new UserFlowProvider(_rootM05D04di._singletonInstallConfigurationDataProviderM05D04di77);
                         }
@@ -623,11 +609,10 @@ namespace QuareFen.AppCenter.DIConfig
         {
             // RuntimeHelpers.GetHashCode gives the identity hash of the Type object and ignores
             // any GetHashCode override. That identity hash is stable for the life of the process.
-            int hashCodeM05D04di = System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(type);
             // The uint cast makes the remainder non-negative even for a negative hash. For
             // example, hash 47 falls into bucket 7, so the index is 7 × _bucketSizeM05D04di, the
             // first slot of that bucket.
-            int indexM05D04di = (int) (_bucketSizeM05D04di * ((uint)hashCodeM05D04di % 20));
+            int indexM05D04di = (int) (_bucketSizeM05D04di * ((uint)System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(type) % 20));
             ref Pair<IResolver<Composition, object>> resolverM05D04di = ref _bucketsM05D04di[indexM05D04di];
             // Checking the first slot inline keeps the common case short. Only a miss falls
             // through to the non-inlined scan.
@@ -640,9 +625,9 @@ namespace QuareFen.AppCenter.DIConfig
         [MethodImpl(MethodImplOptions.NoInlining)]
         private object ResolveM05D04di(Type type, int index)
         {
-            int lastIndexM05D04di = index + _bucketSizeM05D04di;
             // The pre-increment skips the first slot, which the caller has already checked, and
             // stops before the next bucket begins. Only this bucket is ever scanned.
+            int lastIndexM05D04di = index + _bucketSizeM05D04di;
             while (++index < lastIndexM05D04di)
             {
                 ref Pair<IResolver<Composition, object>> resolverRefM05D04di = ref _bucketsM05D04di[index];
@@ -662,8 +647,7 @@ namespace QuareFen.AppCenter.DIConfig
         {
             // The tagged lookup uses the same bucket arithmetic as Resolve(Type). Only the final
             // call passes the tag through.
-            int hashCodeM05D04di = System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(type);
-            int indexM05D04di = (int) (_bucketSizeM05D04di * ((uint)hashCodeM05D04di % 20));
+            int indexM05D04di = (int) (_bucketSizeM05D04di * ((uint)System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(type) % 20));
             ref Pair<IResolver<Composition, object>> resolverM05D04di = ref _bucketsM05D04di[indexM05D04di];
             return resolverM05D04di.Key == type ? resolverM05D04di.Value.ResolveByTag(this, tag) : ResolveM05D04di(type, tag, indexM05D04di);
         }
