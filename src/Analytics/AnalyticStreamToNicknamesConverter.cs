@@ -1,4 +1,5 @@
 using QuareFen.AppCenter.Configuration;
+using QuareFen.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,7 +26,7 @@ namespace QuareFen.AppCenter.Analytics
         {
             var nicknames = new List<string>();
 
-            Data.InstallConfigurationData installConfigurationData = installConfigurationDataProvider.GetInstallConfigurationData();
+            InstallConfigurationData installConfigurationData = installConfigurationDataProvider.GetInstallConfigurationData();
 
             if (analyticStreams.HasFlag(AppCenterEvents.AnalyticStreams.QuareFen))
             {

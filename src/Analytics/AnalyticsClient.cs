@@ -112,7 +112,7 @@ namespace QuareFen.AppCenter.Analytics
             Event myEvent = CreateEventInternal(analyticEvent.Action, analyticEvent.Params);
             // The same event object goes into one request per resolved configuration. Streams that
             // resolve to no nickname send nothing.
-            string[] nicknames = streamToNicknamesConverter.Convert(analyticEvent.AnalyicStreams);
+            string[] nicknames = streamToNicknamesConverter.Convert(analyticEvent.AnalyticStreams);
 
             IReadOnlyList<AnalyticsConstants.GA4Configuration> configurations = nicknamesToGAConverter.Convert(nicknames);
             foreach (AnalyticsConstants.GA4Configuration configuration in configurations)
@@ -148,8 +148,7 @@ namespace QuareFen.AppCenter.Analytics
                 parameters.Add("debug_mode", 1);
             }
 
-            Event myEvent = analytics.CreateEvent(action, parameters);
-            return myEvent;
+            return analytics.CreateEvent(action, parameters);
         }
 
         private EventRequest CreateRequest(AnalyticsConstants.GA4Configuration ga4Configuration, Event myEvent)
@@ -158,7 +157,7 @@ namespace QuareFen.AppCenter.Analytics
 
             // Client and user ids come from the install data on each request. OS details go on as
             // request properties rather than event parameters.
-            var request = new EventRequest(
+            return new EventRequest(
                 ga4Configuration.MeasurementId,
                 ga4Configuration.ApiSecret,
                 clientId: installConfigurationData.AccountId,
@@ -168,8 +167,6 @@ namespace QuareFen.AppCenter.Analytics
                 AddProperty("os", OSInfo.Name).
                 AddProperty("os_version", OSInfo.Version).
                 AddProperty("os_system_type", OSInfo.Architecture);
-
-            return request;
         }
 
         #endregion

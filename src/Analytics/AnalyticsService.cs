@@ -127,8 +127,7 @@ namespace QuareFen.AppCenter.Analytics
             {
                 if (installationSource.Children.Count > 0)
                 {
-                    IEnumerable<string> updatedList = installationSource.Children.Select(x => x.InstallConfigurationDataName);
-                    optionalModulesList.AddRange(updatedList);
+                    optionalModulesList.AddRange(installationSource.Children.Select(x => x.InstallConfigurationDataName));
                 }
 
                 programsList.Add(installationSource.InstallConfigurationDataName);

@@ -76,7 +76,7 @@ namespace QuareFen.AppCenter.Analytics
             {
                 Action = action;
                 Params = parameters;
-                AnalyicStreams = analyticStreams;
+                AnalyticStreams = analyticStreams;
             }
 
             public string Action
@@ -89,10 +89,7 @@ namespace QuareFen.AppCenter.Analytics
                 get;
             }
 
-            /// <summary>
-            /// Spelled as AnalyticsClient reads it.
-            /// </summary>
-            public AnalyticStreams AnalyicStreams
+            public AnalyticStreams AnalyticStreams
             {
                 get;
             }

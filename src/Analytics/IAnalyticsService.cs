@@ -42,9 +42,9 @@ namespace QuareFen.AppCenter.Analytics
         void SendInstallerAppLaunchAnalytic(string productName, bool isAutoLaunch = true);
 
         /// <summary>
-        /// pre tells whether this is sent before the default-app prompt, post whether the product
+        /// beforePrompt tells whether this is sent before the default-app prompt, isDefault whether the product
         /// is then the default app of the extension.
         /// </summary>
-        void SendInstallerDefaultExtensionAnalytic(UserFlow userFlow, bool pre, bool post);
+        void SendInstallerDefaultExtensionAnalytic(UserFlow userFlow, bool beforePrompt, bool isDefault);
     }
 }

@@ -469,7 +469,7 @@ namespace QuareFen.AppCenter.ViewModels
                 productName = mainModuleProductName;
 
                 bool isPackageDefaultForExtension = DefaultAppUtil.IsPackageDefaultForExtension(packageId, extension);
-                analyticsService.SendInstallerDefaultExtensionAnalytic(UserFlow, pre: true, post: isPackageDefaultForExtension);
+                analyticsService.SendInstallerDefaultExtensionAnalytic(UserFlow, beforePrompt: true, isDefault: isPackageDefaultForExtension);
                 if (isPackageDefaultForExtension)
                 {
                     logger.LogInfo($"The extension {extension} is already associated to package {packageId}");
@@ -490,7 +490,7 @@ namespace QuareFen.AppCenter.ViewModels
                     // Re-checked after the dialog, so the post analytic reports the actual
                     // association whatever the dialog returned.
                     isPackageDefaultForExtension = DefaultAppUtil.IsPackageDefaultForExtension(packageId, extension);
-                    analyticsService.SendInstallerDefaultExtensionAnalytic(UserFlow, pre: false, post: isPackageDefaultForExtension);
+                    analyticsService.SendInstallerDefaultExtensionAnalytic(UserFlow, beforePrompt: false, isDefault: isPackageDefaultForExtension);
                     logger.LogInfo(isPackageDefaultForExtension
                         ? $"POST DefaultAppExtensionDialog: The extension {extension} is now associated to package {packageId}"
                         : $"POST DefaultAppExtensionDialog: The extension {extension} is still not associated to package {packageId}");
