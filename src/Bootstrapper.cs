@@ -24,7 +24,7 @@ namespace QuareFen.AppCenter
     /// </summary>
     class Bootstrapper
     {
-        private const string TelemetryHost = "https://SENTRY_PUBLIC_KEY@sentry.example/PROJECT_ID";
+        private const string SentryDsn = "https://SENTRY_PUBLIC_KEY@sentry.example/PROJECT_ID";
 
         private readonly ILogger logger;
         private readonly TelemetryRuntime telemetryRuntime;
@@ -43,8 +43,8 @@ namespace QuareFen.AppCenter
             IActionQueue actionQueue,
             IConfigurationStorage configurationStorage,
             IAnalyticsService analyticsService,
-            Func<ILockedFileManager> lockedFileManager,
-            Func<IAppResourcesProvider> appResourcesProvider)
+            Func<ILockedFileManager> lockedFileManagerFactory,
+            Func<IAppResourcesProvider> appResourcesProviderFactory)
         {
             // Hooked first so failures during the rest of construction are caught. The handlers
             // use the logger and telemetry fields assigned just below.
@@ -60,9 +60,9 @@ namespace QuareFen.AppCenter
             this.actionQueue = actionQueue;
             this.configurationStorage = configurationStorage;
             // Each factory is invoked once, and the instance it returns is kept for the whole run.
-            this.lockedFileManager = lockedFileManager();
+            this.lockedFileManager = lockedFileManagerFactory();
             this.analyticsService = analyticsService;
-            this.appResourcesProvider = appResourcesProvider();
+            this.appResourcesProvider = appResourcesProviderFactory();
 
             windowUtils = new WindowUtils(logger);
             prerequisiteChecker = new BootstrapperPrerequisiteChecker(logger, telemetry);
@@ -216,7 +216,7 @@ namespace QuareFen.AppCenter
         {
             var telemetryRuntimeParameters = new TelemetryRuntimeParameters(
                 product: QuareFen.Constants.ProductInfo.ProductName,
-                dsn: TelemetryHost,
+                dsn: SentryDsn,
                 release: DeploymentTypeDetector.DeploymentType.GetDeploymentTypeName(),
                 sentryLevelPredicate: l => true);
 

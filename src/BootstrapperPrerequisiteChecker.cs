@@ -31,11 +31,11 @@ namespace QuareFen.AppCenter
             var result = true;
             if (!WindowsVersion.IsCurrentWindowsVersionSupportedForInstall())
             {
-                string message = $"Unsupported Windows version";
+                string message = "Unsupported Windows version";
                 logger.LogError($"{nameof(Bootstrapper)}:" + message);
                 telemetry.SendMessage(message, SeverityLevel.Error);
 
-                MessageBox.Show("The current Windows version is not supported by the application. You need to update your Windows version to run this application." + "\n" + "Min Windows version required" + " " + Windows.WindowsVersion.MinSupportedVersionForInstall.ToString()
+                MessageBox.Show("The current Windows version is not supported by the application. You need to update your Windows version to run this application." + "\n" + "Min Windows version required" + " " + WindowsVersion.MinSupportedVersionForInstall.ToString()
                     ,
                     "An Error Has Occurred",
                     MessageBoxButton.OK,
@@ -52,8 +52,6 @@ namespace QuareFen.AppCenter
         /// </summary>
         public bool CheckNetFrameworkVersionSupported()
         {
-            var result = true;
-
             if (TryFindInstalledNetFrameworkVersion(out var releaseKey))
             {
                 logger.LogInfo($"{nameof(Bootstrapper)}:" + string.Format(".NET Framework Registry Release Key Value: {0}", releaseKey));
@@ -64,7 +62,7 @@ namespace QuareFen.AppCenter
                 logger.LogError($"{nameof(Bootstrapper)}:" + "Unable to read .NET Framework Release key from Registry");
             }
 
-            return result;
+            return true;
         }
         
 
@@ -95,9 +93,9 @@ namespace QuareFen.AppCenter
         /// <summary>
         /// Docs: https://msdn.microsoft.com/en-us/library/hh925568(v=vs.110).aspx 
         /// </summary>
-        private bool TryFindInstalledNetFrameworkVersion(out int version)
+        private bool TryFindInstalledNetFrameworkVersion(out int releaseKey)
         {
-            version = 0;
+            releaseKey = 0;
             try
             {
                 // A missing key or Release value returns false with version 0. A value that is not
@@ -106,7 +104,7 @@ namespace QuareFen.AppCenter
                 {
                     if (ndpKey != null && ndpKey.GetValue("Release") != null)
                     {
-                        version = (int)ndpKey.GetValue("Release");
+                        releaseKey = (int)ndpKey.GetValue("Release");
                         return true;
                     }
                 }

@@ -18,24 +18,23 @@ namespace QuareFen.AppCenter
         /// <returns>An System.Drawing.Icon representing the icon of the specified file.</returns>
         public static Icon ExtractIcon(string path, bool largeIcon)
         {
-            var shinfo = new IntPtr[1];
-            var iconHandles = new IntPtr[1];
+            var smallIconHandles = new IntPtr[1];
+            var largeIconHandles = new IntPtr[1];
 
             const int index = 0;
             try
             {
-                var extraction = NativeMethods.ExtractIconEx(path, index, iconHandles, shinfo, 1);
+                var extraction = NativeMethods.ExtractIconEx(path, index, largeIconHandles, smallIconHandles, 1);
                 if (extraction > 0)
                 {
                     // ExtractIconEx fills the third argument with large icons and the fourth with
                     // small ones.
-                    var handle = largeIcon ? iconHandles[0] : shinfo[0];
+                    var handle = largeIcon ? largeIconHandles[0] : smallIconHandles[0];
                     if (handle != IntPtr.Zero)
                     {
                         // Clone gives the result its own copy, so it stays valid after the finally
                         // block destroys the native handle.
-                        var icon = (Icon)Icon.FromHandle(handle).Clone();
-                        return icon;
+                        return (Icon)Icon.FromHandle(handle).Clone();
                     }
                 }
 
@@ -46,7 +45,7 @@ namespace QuareFen.AppCenter
             {
                 // Releases the handles of both sizes on every path, including when an exception is
                 // thrown.
-                foreach (var handle in shinfo)
+                foreach (var handle in smallIconHandles)
                 {
                     if (handle != IntPtr.Zero)
                     {
@@ -54,7 +53,7 @@ namespace QuareFen.AppCenter
                     }
                 }
 
-                foreach (var handle in iconHandles)
+                foreach (var handle in largeIconHandles)
                 {
                     if (handle != IntPtr.Zero)
                     {

@@ -65,9 +65,9 @@ internal class ImageUrisProvider : IImageUrisProvider
         var uris = new List<Uri>();
         var baseUrl = GetBaseUrl();
         var relativeUris = GetRelativeUris();
-        foreach (var item in relativeUris)
+        foreach (var relativeUri in relativeUris)
         {
-            if (TryBuildImageUri(baseUrl, item, out var uri))
+            if (TryBuildImageUri(baseUrl, relativeUri, out var uri))
             {
                 uris.Add(uri);
             }

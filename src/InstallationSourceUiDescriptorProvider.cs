@@ -8,14 +8,14 @@ namespace QuareFen.AppCenter;
 /// </summary>
 internal class InstallationSourceUiDescriptorProvider : IInstallationSourceUiDescriptorProvider
 {
-    private readonly Dictionary<string, InstallationSourceUiDescriptor> packageInfoToDescriptorMap;
+    private readonly Dictionary<string, InstallationSourceUiDescriptor> productNameToDescriptorMap;
 
     public InstallationSourceUiDescriptorProvider()
     {
         // Keys are case-sensitive and must match source names exactly, including the space in
         // "MobiPDF Reader". Both PDF entries share one logo. Products without extra text use an
         // empty string.
-        packageInfoToDescriptorMap = new Dictionary<string, InstallationSourceUiDescriptor>
+        productNameToDescriptorMap = new Dictionary<string, InstallationSourceUiDescriptor>
         {
             { "MobiOffice", new InstallationSourceUiDescriptor("OSLogo", AppResources.InstallationSourceDescription_MobiOffice)},
             { "MobiDocs", new InstallationSourceUiDescriptor("DocsLogo", string.Empty)},
@@ -32,14 +32,14 @@ internal class InstallationSourceUiDescriptorProvider : IInstallationSourceUiDes
     {
         // On a miss TryGetValue leaves the descriptor null, and that null is returned. A null name
         // throws ArgumentNullException.
-        packageInfoToDescriptorMap.TryGetValue(installationSource.Name, out var uiDescriptor);
+        productNameToDescriptorMap.TryGetValue(installationSource.Name, out var uiDescriptor);
         
         return uiDescriptor;
     }
 
     public InstallationSourceUiDescriptor? GetUiDescriptor(string productName)
     {
-        packageInfoToDescriptorMap.TryGetValue(productName, out var uiDescriptor);
+        productNameToDescriptorMap.TryGetValue(productName, out var uiDescriptor);
         
         return uiDescriptor;
     }

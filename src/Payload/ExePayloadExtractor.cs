@@ -75,10 +75,10 @@ namespace QuareFen.AppCenter.Payload
                         {
                             if (IsMarkerMatch(buffer, markerBytes, i))
                             {
-                                long realPayloadPosition = position + i;
+                                long markerPosition = position + i;
 
                                 // Read the 8-byte value (int64) before the marker to get the size of the stashed data
-                                fileStream.Seek(realPayloadPosition - PayloadSizeLength, SeekOrigin.Begin);
+                                fileStream.Seek(markerPosition - PayloadSizeLength, SeekOrigin.Begin);
                                 byte[] sizeBuffer = new byte[PayloadSizeLength];
                                 fileStream.Read(sizeBuffer, 0, PayloadSizeLength);
                                 // BitConverter uses machine byte order; big-endian machines were
@@ -86,7 +86,7 @@ namespace QuareFen.AppCenter.Payload
                                 long stashedDataSize = BitConverter.ToInt64(sizeBuffer, 0);
 
                                 // Calculate the start of the stashed data, which precedes the size value
-                                long payloadStartPosition = realPayloadPosition - PayloadSizeLength - stashedDataSize;
+                                long payloadStartPosition = markerPosition - PayloadSizeLength - stashedDataSize;
 
                                 // A size larger than the bytes before it gives a negative start.
                                 // Such a marker is skipped, and the scan goes on with the earlier
@@ -137,10 +137,10 @@ namespace QuareFen.AppCenter.Payload
                 }
 
                 // Check if the byte is 'P'
-                if (byteRead == (int)'P')
+                if (byteRead == 'P')
                 {
                     int nextByte = fileStream.ReadByte();
-                    if (nextByte == (int)'E')
+                    if (nextByte == 'E')
                     {
                         int nextByte2 = fileStream.ReadByte();
                         if (nextByte2 == 0)
@@ -187,7 +187,7 @@ namespace QuareFen.AppCenter.Payload
             }
             else
             {
-                throw new InvalidDataException($"Unsupported machine type 0x{machine:X4} while parsing PE header. Expected 0x{(ushort)0x14C:X4} or 0x{(ushort)0x8664:X4}.");
+                throw new InvalidDataException($"Unsupported machine type 0x{machine:X4} while parsing PE header. Expected 0x{0x14C:X4} or 0x{0x8664:X4}.");
             }
 
             // Minus 2 because the Machine field has already been consumed.

@@ -9,6 +9,6 @@ namespace QuareFen.AppCenter.Payload
     /// </summary>
     internal interface IPayloadParser
     {
-        bool TryParse(string jsonString, out InstallConfigurationData payload);
+        bool TryParse(string jsonString, out InstallConfigurationData installConfigurationData);
     }
 }

@@ -22,16 +22,16 @@ namespace QuareFen.AppCenter.Payload
 
         /// <summary>
         /// Any deserialization failure, including a null string or malformed JSON, returns false
-        /// with payload null and logs the full text. A JSON literal null returns true with a null
-        /// payload.
+        /// with installConfigurationData null and logs the full text. A JSON literal null returns true with a null
+        /// installConfigurationData.
         /// </summary>
-        public bool TryParse(string jsonString, out InstallConfigurationData payload)
+        public bool TryParse(string jsonString, out InstallConfigurationData installConfigurationData)
         {
-            payload = null;
+            installConfigurationData = null;
 
             try
             {
-                payload = Deserialize(jsonString);
+                installConfigurationData = Deserialize(jsonString);
                 return true;
             }
             catch (Exception ex)
