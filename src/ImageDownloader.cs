@@ -19,7 +19,7 @@ namespace QuareFen.AppCenter
             httpClient = new HttpClient();
         }
 
-        public async Task<byte[]> DownloadImageDataAsync(Uri uri, System.Threading.CancellationToken cancellationToken)
+        public async Task<byte[]> DownloadImageDataAsync(Uri uri, CancellationToken cancellationToken)
         {
             // Check if the URI is a local file path or a remote URL
             if (uri.Scheme == "file")

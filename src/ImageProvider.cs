@@ -78,7 +78,7 @@ namespace QuareFen.AppCenter
             lock (imageInfos)
             {
                 // Add the default image info as first element. It will always be loaded from the resources.
-                imageInfos.Add(new ImageInfo(string.Empty, string.Empty, (ImageSource)null));
+                imageInfos.Add(new ImageInfo(string.Empty, string.Empty, null));
 
                 // Failed downloads are dropped, and the rest are sorted by file name, so the order
                 // does not depend on which download finished first. Example: a.png and b.png with

@@ -11,7 +11,7 @@ public class MainThreadDispatcher : IDispatcher
     /// <summary>
     /// Initializes a new instance of the <see cref="MainThreadDispatcher"/> class.
     /// </summary>
-    public MainThreadDispatcher() : base()
+    public MainThreadDispatcher()
     {
     }
 
