@@ -29,10 +29,10 @@ namespace Windows.Storage
         {
             get
             {
-                var baseDirectory = global::System.IO.Path.GetFullPath(AppContext.BaseDirectory).TrimEnd(global::System.IO.Path.DirectorySeparatorChar) + global::System.IO.Path.DirectorySeparatorChar;
+                var baseDirectory = Path.GetFullPath(AppContext.BaseDirectory).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
                 var package = PackageStore.GetPackages().FirstOrDefault(p =>
                     !string.IsNullOrEmpty(p.InstallLocation)
-                    && baseDirectory.StartsWith(global::System.IO.Path.GetFullPath(p.InstallLocation).TrimEnd(global::System.IO.Path.DirectorySeparatorChar) + global::System.IO.Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase));
+                    && baseDirectory.StartsWith(Path.GetFullPath(p.InstallLocation).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase));
                 if (package == null)
                 {
                     throw new InvalidOperationException("The process has no package identity.");
@@ -47,7 +47,7 @@ namespace Windows.Storage
         {
             get
             {
-                var path = global::System.IO.Path.Combine(
+                var path = Path.Combine(
                     Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify),
                     "Packages",
                     familyName,

@@ -117,7 +117,7 @@ namespace Windows.Internal
         /// <summary>The manifest identity of a package file (path or URI), for catalogs that show a name.</summary>
         public static PackageManifest ReadManifest(string packagePath)
         {
-            using (var archive = ZipFile(packagePath))
+            using (var archive = OpenZipArchive(packagePath))
             {
                 return ReadPackage(archive, packagePath).Manifest;
             }
@@ -213,7 +213,7 @@ namespace Windows.Internal
             }
 
             Directory.CreateDirectory(installLocation);
-            using (var archive = ZipFile(package.LocalPath))
+            using (var archive = OpenZipArchive(package.LocalPath))
             {
                 var content = archive;
                 ZipArchive inner = null;
@@ -319,7 +319,7 @@ namespace Windows.Internal
 
             try
             {
-                using (var archive = ZipFile(localPath))
+                using (var archive = OpenZipArchive(localPath))
                 {
                     var file = ReadPackage(archive, uri.ToString());
                     file.LocalPath = localPath;
@@ -332,7 +332,7 @@ namespace Windows.Internal
             }
         }
 
-        private static ZipArchive ZipFile(string path) => new ZipArchive(File.OpenRead(path), ZipArchiveMode.Read);
+        private static ZipArchive OpenZipArchive(string path) => new ZipArchive(File.OpenRead(path), ZipArchiveMode.Read);
 
         /// <summary>
         /// A copy of a package's AppxManifest.xml; for a bundle, that of the application package that fits this machine
@@ -539,7 +539,7 @@ namespace Windows.Internal
             {
                 Name = name,
                 Publisher = publisher,
-                Version = global::System.Version.Parse((string)identity.Attribute("Version") ?? "0.0.0.0"),
+                Version = Version.Parse((string)identity.Attribute("Version") ?? "0.0.0.0"),
                 Architecture = ((string)identity.Attribute("ProcessorArchitecture") ?? "neutral").ToLowerInvariant(),
                 ResourceId = (string)identity.Attribute("ResourceId"),
             };
@@ -556,7 +556,7 @@ namespace Windows.Internal
                     manifest.Dependencies.Add(new PackageManifestDependency(
                         (string)element.Attribute("Name"),
                         (string)element.Attribute("Publisher"),
-                        global::System.Version.TryParse((string)element.Attribute("MinVersion"), out var minVersion) ? minVersion : new Version(0, 0, 0, 0)));
+                        Version.TryParse((string)element.Attribute("MinVersion"), out var minVersion) ? minVersion : new Version(0, 0, 0, 0)));
                 }
                 else if (element.Name.LocalName == "MainPackageDependency")
                 {

@@ -74,7 +74,7 @@ namespace Windows.Internal
         public static string RootPath =>
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), FolderName);
 
-        /// <summary>The folder of package records (one *.json per package), for a FileSystemWatcher.</summary>
+        /// <summary>The folder of package records (one *.json per package).</summary>
         public static string PackagesPath => Path.Combine(RootPath, "Packages");
 
         public static string ProgramsPath => Path.Combine(RootPath, "Programs");

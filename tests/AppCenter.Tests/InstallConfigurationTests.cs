@@ -83,7 +83,7 @@ namespace QuareFen.AppCenter.Tests
             };
 
             byte[] read = null;
-            Exception exception = Record.Exception(() => read = SignaturePayloadExtractor.ReadStampFromFile(exe, "CN=QuareFen", "1.3.6.1.4.1.35432.134517"));
+            Exception exception = Record.Exception(() => read = SignaturePayloadExtractor.ReadStampFromFile(exe, "CN=QuareFen", Exe.StampOid));
 
             Assert.Equal(expectedException, exception?.GetType());
             Assert.Equal(expectedException == null ? stamp : null, read == null ? null : Encoding.UTF8.GetString(read));
@@ -121,7 +121,7 @@ namespace QuareFen.AppCenter.Tests
     /// <summary>Copies of the built AppCenter.exe, signed with osslsigncode, stamped, with a trailer, and run.</summary>
     internal static class Exe
     {
-        private const string StampOid = "1.3.6.1.4.1.35432.134517";
+        internal const string StampOid = "1.3.6.1.4.1.35432.134517";
 
         // Every copy of this run lives under one temporary folder, removed when the test domain ends.
         private static readonly string Root = Path.Combine(Path.GetTempPath(), "appcenter-exe-" + Guid.NewGuid().ToString("N"));

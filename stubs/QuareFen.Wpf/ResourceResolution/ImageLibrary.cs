@@ -31,7 +31,7 @@ namespace QuareFen.Wpf.ResourceResolution
                 return null;
             }
 
-            return (object)LoadBitmapImage(new ImageMoniker(monikerKey)) ?? LoadImageFallback(monikerKey, frameworkElement);
+            return LoadBitmapImage(new ImageMoniker(monikerKey)) ?? LoadImageFallback(monikerKey, frameworkElement);
         }
 
         protected virtual BitmapSource LoadBitmapImage(ImageMoniker imageMoniker)
