@@ -54,9 +54,9 @@ namespace QuareFen.AppCenter.DIConfig
                             EnsureMicrosoftLogger();
                             _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                         }
-                        { EnsureFileInstallConfigurationDataSource(); }
-                        { EnsurePayloadInstallConfigurationDataSource(); }
-                        { EnsureFileInstallConfigurationDataStore(); }
+                        EnsureFileInstallConfigurationDataSource();
+                        EnsurePayloadInstallConfigurationDataSource();
+                        EnsureFileInstallConfigurationDataStore();
 
                         // The pair field gets the AppCenter default constant only while it is
                         // still null, so a value already stored there is kept and passed to the
@@ -120,7 +120,7 @@ namespace QuareFen.AppCenter.DIConfig
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         private IInstallConfigurationManager _resolveInstallConfigurationManager()
         {
-            { _initializeInstallConfigurationManager(); }
+            _initializeInstallConfigurationManager();
             // Read after initialization, so this is the single shared manager for every call after
             // the first.
             return _rootM05D04di._singletonInstallConfigurationManagerM05D04di64;
@@ -195,7 +195,7 @@ namespace QuareFen.AppCenter.DIConfig
                 // only when the context is still null.
                 if (_rootM05D04di._singletonEnvironmentContextM05D04di56 is null)
                 {
-                    { EnsureTestConfiguration(); }
+                    EnsureTestConfiguration();
 
                     _rootM05D04di._singletonEnvironmentContextM05D04di56 = new EnvironmentContext(_rootM05D04di._singletonITestConfigurationM05D04di55);
                 }
@@ -233,13 +233,13 @@ namespace QuareFen.AppCenter.DIConfig
             if (_rootM05D04di._singletonAnalyticsClientM05D04di74 is null)
             {
                 { _initializeGA4AnalyticsAsync(); }
-                { EnsureTestConfiguration(); }
-                { _initializeInstallConfigurationDataProvider(); }
-                { _initializeNicknamesToGAConfigurationConverter(); }
+                EnsureTestConfiguration();
+                _initializeInstallConfigurationDataProvider();
+                _initializeNicknamesToGAConfigurationConverter();
 
                 if (_rootM05D04di._singletonAnalyticStreamToNicknamesConverterM05D04di71 is null)
                 {
-                    { _initializeInstallConfigurationDataProvider(); }
+                    _initializeInstallConfigurationDataProvider();
 
                     // The converter receives the provider from field 77, which still defers
                     // building the install configuration manager until its first use.
@@ -305,14 +305,14 @@ namespace QuareFen.AppCenter.DIConfig
                 // for disposal when it is built.
                 if (_rootM05D04di._singletonAnalyticsClientM05D04di75 is null)
                 {
-                    { _initializeAnalyticsClient(); }
+                    _initializeAnalyticsClient();
 
                     var localClient = _rootM05D04di._singletonAnalyticsClientM05D04di74;
                     _rootM05D04di._singletonAnalyticsClientM05D04di75 = localClient;
                 }
 
-                { _initializeConfigurationManager(); }
-                { _initializeInstallConfigurationDataProvider(); }
+                _initializeConfigurationManager();
+                _initializeInstallConfigurationDataProvider();
 
                 // The service receives the 75 client, the 68 ConfigurationManager and the 77
                 // provider. The calls above must all run before this constructor reads those
@@ -357,7 +357,7 @@ namespace QuareFen.AppCenter.DIConfig
                     _rootM05D04di._singletonQuareFenLoggerAdapterM05D04di40 = new QuareFenLoggerAdapter(_rootM05D04di._singletonMicrosoftLoggerImplM05D04di39);
                 }
 
-                { _initializeAppxPackageReaderFactory(); }
+                _initializeAppxPackageReaderFactory();
 
                 // The manifest reader depends on an AsyncXDocumentLoader that is created at most
                 // once and kept in its own field.
@@ -399,7 +399,7 @@ namespace QuareFen.AppCenter.DIConfig
                     _rootM05D04di._singletonITelemetryM05D04di41 = MsTelemetry.Instance;
                 }
 
-                { _initializeAppInstallerDependenciesProvider(); }
+                _initializeAppInstallerDependenciesProvider();
 
                 _rootM05D04di._singletonPackageDependenciesProviderM05D04di84 =
                     new PackageDependenciesProvider(
@@ -417,7 +417,7 @@ namespace QuareFen.AppCenter.DIConfig
         {
             if (_rootM05D04di._singletonUpdateUriProviderM05D04di57 is null)
             {
-                { EnsureTestConfiguration(); }
+                EnsureTestConfiguration();
 
                 if (_rootM05D04di._singletonUpdateChannelTypeProviderM05D04di60 is null)
                 {
@@ -510,7 +510,7 @@ namespace QuareFen.AppCenter.DIConfig
             // both installers work through one ComInstanceProvider.
             if (_rootM05D04di._singletonExternalPackageInstallerM05D04di103 is null)
             {
-                { _initializeComInstanceProvider(); }
+                _initializeComInstanceProvider();
                 { _initializeWebView2Installer(); }
 
                 if (_rootM05D04di._singletonITelemetryM05D04di41 is null)
@@ -549,7 +549,7 @@ namespace QuareFen.AppCenter.DIConfig
                     _rootM05D04di._singletonExternalPackageInstallationDetectorM05D04di101 = new ExternalPackageInstallationDetector(_rootM05D04di._singletonWebView2InstallationDetectorM05D04di100);
                 }
 
-                { _initializeExternalPackageInstaller(); }
+                _initializeExternalPackageInstaller();
 
                 if (_rootM05D04di._singletonITelemetryM05D04di41 is null)
                 {
@@ -578,7 +578,7 @@ namespace QuareFen.AppCenter.DIConfig
         {
             if (_rootM05D04di._singletonPackageInstallerM05D04di90 is null)
             {
-                { _initializePackageDependenciesProvider(); }
+                _initializePackageDependenciesProvider();
 
                 if (_rootM05D04di._singletonAppInstallerDownloaderM05D04di59 is null)
                 {
@@ -587,8 +587,8 @@ namespace QuareFen.AppCenter.DIConfig
                     _rootM05D04di._singletonAppInstallerDownloaderM05D04di59 = new AppInstallerDownloader("QuareFen-Installer/1.0");
                 }
 
-                { _initializeUpdateUriProvider(); }
-                { _initializeExternalPackageInstallationManager(); }
+                _initializeUpdateUriProvider();
+                _initializeExternalPackageInstallationManager();
 
                 if (_rootM05D04di._singletonITelemetryM05D04di41 is null)
                 {
@@ -626,7 +626,7 @@ namespace QuareFen.AppCenter.DIConfig
                 {
                     if (_rootM05D04di._singletonWinGetInstallerM05D04di106 is null)
                     {
-                        { _initializeComInstanceProvider(); }
+                        _initializeComInstanceProvider();
 
                         if (_rootM05D04di._singletonITelemetryM05D04di41 is null)
                         {

@@ -1,5 +1,3 @@
-// Target .NET Framework 4.7.2
-
 #nullable enable
 #pragma warning disable 8618, 8625
 
