@@ -71,8 +71,7 @@ namespace QuareFen.AppCenter.DIConfig
                     EnsureAnalyticsClient();
                     // Field 75 ends up referencing the same AnalyticsClient instance as field 74,
                     // not a second client, and that client is already registered for disposal.
-                    global::QuareFen.AppCenter.Analytics.AnalyticsClient analyticsClient = _rootM05D04di._singletonAnalyticsClientM05D04di74;
-                    _rootM05D04di._singletonAnalyticsClientM05D04di75 = analyticsClient;
+                    _rootM05D04di._singletonAnalyticsClientM05D04di75 = _rootM05D04di._singletonAnalyticsClientM05D04di74;
                 }
 
                 // The analytics service constructor takes the logger adapter, the client, the

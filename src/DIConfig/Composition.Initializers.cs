@@ -306,9 +306,7 @@ namespace QuareFen.AppCenter.DIConfig
                 if (_rootM05D04di._singletonAnalyticsClientM05D04di75 is null)
                 {
                     _initializeAnalyticsClient();
-
-                    var localClient = _rootM05D04di._singletonAnalyticsClientM05D04di74;
-                    _rootM05D04di._singletonAnalyticsClientM05D04di75 = localClient;
+                    _rootM05D04di._singletonAnalyticsClientM05D04di75 = _rootM05D04di._singletonAnalyticsClientM05D04di74;
                 }
 
                 _initializeConfigurationManager();
